@@ -330,7 +330,8 @@ namespace Miteria.Ortak
             int kayan = 0;
             foreach (var d in Donanimlar)
             {
-                var s = GemiSinifi.Bul(d.Sinif);
+                // GemiSinifi.Bul never returns null, so the exact lookup is used here.
+                var s = Icerik.Simdi.Gemi(d.Sinif);
                 if (s == null)
                     continue;
                 kayan += Kirp(d.Lazerler, s.LazerYuvasi)
@@ -398,7 +399,7 @@ namespace Miteria.Ortak
         public bool MadenIsini;
 
         /// <summary>
-        /// Assumes the class exists; an unknown sinif makes s null and the first access throws.
+        /// An unknown sinif gets ship 1's stats, since GemiSinifi.Bul falls back to the first ship.
         /// Escorts beyond the class's Eslikci count are ignored.
         /// </summary>
         public static GemiDegerleri Hesapla(Hangar h, ushort sinif, byte taraf = 0)

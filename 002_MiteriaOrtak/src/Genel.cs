@@ -155,7 +155,7 @@ namespace Miteria.Ortak
             atisCarpani = 1;
             if (h == null) return;
             uye = h.Uye(DateTimeOffset.UtcNow.ToUnixTimeMilliseconds());
-            if (aktifGemi != 0 && GemiSinifi.Bul(aktifGemi) != null)
+            if (aktifGemi != 0 && Icerik.Simdi.Gemi(aktifGemi) != null)
             {
                 double carpan = GemiDegerleri.Hesapla(h, aktifGemi, 0).AtisAralikCarpani;
                 // A non-positive multiplier is ignored so the interval later used as a divisor

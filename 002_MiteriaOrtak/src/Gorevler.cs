@@ -160,8 +160,8 @@ namespace Miteria.Ortak
                 switch (t)
                 {
                     case GorevTuru.KayaKaz:
-                        ushort m = (ushort)(seviye >= 18 ? (ushort)Maden.Letarsiebeg
-                            : (seviye >= 10 ? (ushort)Maden.Deuterium : (ushort)Maden.Kristaltanit));
+                        ushort m = (ushort)(seviye >= 18 ? (ushort)Maden.Plazmit
+                            : (seviye >= 10 ? (ushort)Maden.Kuvarsit : (ushort)Maden.Zegronit));
                         liste.Add(Yeni(ay, t, m, 4 + r.Next(0, 3), seviye));
                         break;
                     case GorevTuru.KutuTopla:

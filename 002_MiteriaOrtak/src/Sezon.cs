@@ -11,5 +11,8 @@ namespace Miteria.Ortak
         /// <summary>Verilen UTC an için sezon no (en az 1).</summary>
         public static int No(DateTime utc)
             => Math.Max(1, (int)((utc - Baslangic).TotalDays / GunSayisi) + 1);
+
+        /// <summary>Verilen sezonun bittiği UTC an (bir sonrakinin başladığı an).</summary>
+        public static DateTime Bitis(int sezonNo) => Baslangic.AddDays(sezonNo * (double)GunSayisi);
     }
 }
