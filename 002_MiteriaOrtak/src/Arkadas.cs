@@ -20,4 +20,5 @@ public enum SikayetNedeni : byte
     Hile = 3,
     UygunsuzAd = 4,
     Diger = 5,
+    Yok = 0,
 }

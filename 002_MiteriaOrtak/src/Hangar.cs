@@ -26,6 +26,9 @@ public enum Dizilim : byte
     Kama = 1,
     KalkanHalkasi = 2,
     Kuyruk = 3,
+    Dortuc331 = 4,
+    Dortuc1212 = 5,
+    UcGen = 6,
 }
 
 /// <summary>
@@ -56,4 +59,5 @@ public enum HangarIslemTuru : byte
     GorevBonusu = 20,
     SeferOdulu = 21,
     MuhimmatAl = 22,
+    YarikAyril = 23,
 }

@@ -12,6 +12,7 @@ public enum Kanal : byte
     Klan = 4,
     Ozel = 5,
     Sistem = 6,
+    Grupsuz = 7,
 }
 
 public enum BildirimTuru : byte
@@ -21,4 +22,6 @@ public enum BildirimTuru : byte
     SeviyeAtladi = 2,
     Uyari = 3,
     Olum = 4,
+    Sistem = 5,
+    Etkinlik = 6,
 }

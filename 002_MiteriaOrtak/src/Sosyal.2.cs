@@ -40,4 +40,10 @@ public enum HesapIslemTuru : byte
     MuhimmatDurumIste = 9,
     GalaksiDurumIste = 10,
     Ek071Iste = 11,
+    DurumIste = 12,
+    ModDurumuIste = 13,
+    KaziSonuIste = 14,
+    HangarIste = 15,
+    OzellikIste = 16,
+    AyarlarIste = 17,
 }

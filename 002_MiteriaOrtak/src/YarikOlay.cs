@@ -21,6 +21,7 @@ public enum EfektTuru : byte
     KalkanEmildi = 14,
     KalkanSilindi = 15,
     YavaslamaBilgisi = 16,
+    Isinlanma = 17,
 }
 
 /// <summary>

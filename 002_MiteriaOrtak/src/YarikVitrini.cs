@@ -7,4 +7,4 @@ public enum YarikSonucu : byte { Suruyor, Kazanildi, Kaybedildi }
 /// <summary>
 /// Order sets the byte value sent on the wire.
 /// </summary>
-public enum AtisTuru : byte { Lazer, Fuze, Alan }
+public enum AtisTuru : byte { Lazer, Fuze, Alan, Kapi }

@@ -21,6 +21,12 @@ public enum Bolge : byte
     KaranlikSiniri = 3,
     ErMeydani = 4,
     Kizilelma = 5,
+    Kuzey = 6,
+    Kuzeydoğu = 7,
+    Umutlu = 8,
+    Curuf = 9,
+    Ates = 10,
+    Derinlik = 11,
 }
 
 /// <summary>
@@ -38,6 +44,19 @@ public enum HaritaPaleti : byte
     Yelbegen = 7,
     Kilic = 8,
     Kizilelma = 9,
+    Akin = 10,
+    Parkur = 11,
+    KanKalesi = 12,
+    DemirTaht = 13,
+    Ormanlik = 14,
+    Cehennem = 15,
+    Mutasyon = 16,
+    Gezgin = 17,
+    ArseneliSerbest = 18,
+    Tunel = 19,
+    Sarkacli = 20,
+    Camlik = 21,
+    Kai = 22,
 }
 
 /// <summary>

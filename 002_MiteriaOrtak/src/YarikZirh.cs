@@ -10,6 +10,7 @@ public enum Yetenek : byte
     OnarimSurusu = 3,
     FuzeSalvosu = 4,
     Emp = 5,
+    Robot12 = 6,
 }
 
 /// <summary>
