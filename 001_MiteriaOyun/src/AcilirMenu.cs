@@ -416,7 +416,7 @@ namespace Miteria.Oyun
                 // An explicit item colour wins; launch types otherwise use the ship's laser
                 // colour, or the side's colour when there is no ship.
                 Color renk = m.Renk != 0 ? GemiGorunumu.RgbRenk(m.Renk)
-                    : tur == MuhimmatTuru.Firlatma ? (o.Benim != null ? o.Benim.LazerRenk : Renkler.Taraf(o.BenimTaraf))
+                    : tur == MuhimmatTuru.Lazer ? (o.Benim != null ? o.Benim.LazerRenk : Renkler.Taraf(o.BenimTaraf))
                     : Gorsel.MuhimmatRengi(m);
                 Oge oge = new Oge
                 {
@@ -427,7 +427,7 @@ namespace Miteria.Oyun
                     Soluk = adet <= 0,
                     Kilitli = kilitli,
                     Simge = () => new Simge(Gorsel.MuhimmatSimgesi(tur), renk, 40f)
-                        { Varyant = tur == MuhimmatTuru.Firlatma ? mt.Gorsel : mt.No }
+                        { Varyant = tur == MuhimmatTuru.Lazer ? mt.Gorsel : mt.No }
                 };
                 if (adet > 0)
                 {

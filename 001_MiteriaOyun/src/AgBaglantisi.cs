@@ -7,11 +7,10 @@ using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine;
 using Miteria.Ortak;
+using Debug = UnityEngine.Debug;
 
 namespace Miteria.Oyun
 {
-    public enum BaglantiDurumu { Yok, Baglaniyor, Bagli, Koptu }
-
     /// <summary>
     /// WebSocket üzeri Miteria istemcisi.
     /// Otomatik yeniden bağlanma yok; yeniden bağlanmayı çağıran yapar.

@@ -153,7 +153,7 @@ namespace Miteria.Oyun
             public readonly Label Yazi;
             private float _oran = -1f;
 
-            public Cubuk(string dolguSinifi, bool yazili, params string[] ekSinif)
+            public Cubuk(string dolguSinifi, bool yazili = false, params string[] ekSinif)
             {
                 Dis = Arayuz.Kutu("cubuk");
                 foreach (string s in ekSinif) Dis.AddToClassList(s);
@@ -228,7 +228,7 @@ namespace Miteria.Oyun
                     return;
                 case "klan-form":
                     o.KlanAcik = true;
-                    o.KlanIslemi(KlanIslemTuru.Listele, "", "");
+                    o.KlanIslemi(KlanIslemTuru.Bilgi, "", "");
                     _klan.FormuAc();
                     return;
                 case "giris": o.KayitKipi = false; return;
@@ -237,8 +237,8 @@ namespace Miteria.Oyun
                     o.KayitKipi = true; GirisEkrani.DenemeTarafaKaydir = true;
                     if (arg != null && byte.TryParse(arg, out byte tr)) o.SeciliTaraf = tr;
                     return;
-                case "klan": o.KlanAcik = true; o.KlanIslemi(KlanIslemTuru.Listele, "", ""); return;
-                case "arkadas": o.ArkadasAcik = true; o.ArkadasIslemi(ArkadasIslemTuru.Listele, ""); return;
+                case "klan": o.KlanAcik = true; o.KlanIslemi(KlanIslemTuru.Bilgi, "", ""); return;
+                case "arkadas": o.ArkadasAcik = true; o.ArkadasIslemi(ArkadasIslemTuru.Liste, ""); return;
                 case "harita": o.HaritaAcik = true; if (arg != null && int.TryParse(arg, out int hv)) GalaksiHaritasi.DenemeSecim = hv; return;
                 case "yeniden": YenidenBaglanmaKaplamasi.Deneme = true; return;
                 case "sikayet": o.SikayetPenceresiAc(arg ?? "Pilot"); return;

@@ -126,7 +126,7 @@ namespace Miteria.Oyun
             var ad = Alan(false, 16); ad.style.flexGrow = 1f;
             ekle.Add(ad);
             // Input is trimmed, and a blank name sends nothing.
-            var btn = Dugme("ENGELLE", () => { var n = (ad.value ?? "").Trim(); if (n.Length > 0) o.EngelIslemi(Ortak.EngelIslemTuru.Engelle, n); });
+            var btn = Dugme("ENGELLE", () => { var n = (ad.value ?? "").Trim(); if (n.Length > 0) o.EngelIslemi(Ortak.EngelIslemTuru.Ekle, n); });
             btn.style.width = 200f; btn.style.marginLeft = 8f;
             ekle.Add(btn);
             _engel.Add(ekle);
@@ -542,7 +542,7 @@ namespace Miteria.Oyun
             // Doğrulanmamış e-posta için bağlantı yeniden gönderilebilir.
             if (!string.IsNullOrEmpty(eposta) && !d.Dogru)
             {
-                var bagla = Dugme("BAĞLANTIYI YENİDEN GÖNDER", () => o.HesapIslemi(Ortak.HesapIslemTuru.DogrulamaYenile, "", ""));
+                var bagla = Dugme("BAĞLANTIYI YENİDEN GÖNDER", () => o.HesapIslemi(Ortak.HesapIslemTuru.DogrulamaGonder, "", ""));
                 bagla.style.flexGrow = 1f;
                 bagla.style.marginLeft = 8f;
                 sObss.Add(bagla);
@@ -630,7 +630,7 @@ namespace Miteria.Oyun
                 if (!onay.value) { Mesaj("Önce onay kutusunu işaretle.", false); return; }
                 // The fixed word "SİL" is sent as the second value with the password, or with an
                 // empty string when none exists.
-                o.HesapIslemi(Ortak.HesapIslemTuru.HesabiSil, sp != null ? sp.value : "", "SİL");
+                o.HesapIslemi(Ortak.HesapIslemTuru.HesapSil, sp != null ? sp.value : "", "SİL");
             });
             silmeBtn.style.marginTop = 8f;
             silmeBtn.style.backgroundColor = new Color(0.45f, 0.1f, 0.1f, 0.9f);

@@ -98,7 +98,7 @@ namespace Miteria.Oyun
             if (i != _turSira)
             {
                 _turSira = i; _turCekildi = false;
-                if (Dil.Kod != dil) Dil.Ayarla(dil, elle: false);
+                if (Dil.Kod != dil) Dil.Ayarla(dil, kaydet: false);
                 var ar = OyunYoneticisi.O.Arayuz;
                 // Outside gameplay, only screens whose names start with "giris" or "ayarlar" are
                 // opened; the others stay on the current screen.

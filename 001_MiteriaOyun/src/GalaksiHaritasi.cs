@@ -53,8 +53,8 @@ namespace Miteria.Oyun
         {
             // Sizes are diameters in pixels. The same value sets the button size, the label offset
             // and the badge positions.
-            return h.Bolge == Bolge.Savas ? 62f
-                : h.Bolge == Bolge.Dar || h.Bolge == Bolge.Karanlik ? 46f
+            return h.Bolge == Bolge.Kizilelma ? 62f
+                : h.Bolge == Bolge.ErMeydani || h.Bolge == Bolge.KaranlikSiniri ? 46f
                 : h.Bolge == Bolge.Umutlu ? 44f : 40f;
         }
         /// <summary>
@@ -209,7 +209,7 @@ namespace Miteria.Oyun
                 d.style.top = v.y - boy / 2f;
                 d.style.borderTopLeftRadius = d.style.borderTopRightRadius =
                     d.style.borderBottomLeftRadius = d.style.borderBottomRightRadius = boy / 2f;
-                d.style.fontSize = h.Bolge == Bolge.Savas ? 15 : 11.5f;
+                d.style.fontSize = h.Bolge == Bolge.Kizilelma ? 15 : 11.5f;
                 d.style.paddingLeft = d.style.paddingRight = d.style.paddingTop = d.style.paddingBottom = 0;
                 d.style.marginLeft = d.style.marginRight = d.style.marginTop = d.style.marginBottom = 0;
                 d.style.letterSpacing = 0; // kod uçta: artı aralık kodu tuvalin dışına taşırıyordu
@@ -484,9 +484,9 @@ namespace Miteria.Oyun
             ad.style.color = Color.Lerp(renk, Color.white, 0.35f);
             _satirKutu.Add(ad);
             var tur = h.Taraf != 0 ? Taraflar.Ad(h.Taraf)
-                : h.Bolge == Bolge.Savas ? "Galaksinin kalbi"
-                : h.Bolge == Bolge.Dar ? "Er meydanı"
-                : h.Bolge == Bolge.Karanlik ? "Karanlık bölgesi" : "Tarafsız bölge";
+                : h.Bolge == Bolge.Kizilelma ? "Galaksinin kalbi"
+                : h.Bolge == Bolge.ErMeydani ? "Er meydanı"
+                : h.Bolge == Bolge.KaranlikSiniri ? "Karanlık bölgesi" : "Tarafsız bölge";
             Satir(tur + " · " + h.Kod, new Color(0.75f, 0.85f, 0.95f));
             _satirKutu.Add(Motif.Ayrac(Gorsel.Saydam(renk, 0.8f), 14));
 
@@ -654,7 +654,7 @@ namespace Miteria.Oyun
                 {
                     // 44 dashes around the ring, each covering 58% of its slot, which leaves 42%
                     // gaps.
-                    var a = i * Mathf.PI * 2 / Adim, b = a + Mathf.PI * 2 / Adim * 0.58f;
+                    var a = i * Mathf.PI * 2 / Adim; var b = a + Mathf.PI * 2 / Adim * 0.58f;
                     p.BeginPath();
                     p.MoveTo(m + new Vector2(Mathf.Cos(a) * yari * 1.14f, Mathf.Sin(a) * yari * 0.93f));
                     p.LineTo(m + new Vector2(Mathf.Cos(b) * yari * 1.14f, Mathf.Sin(b) * yari * 0.93f));
@@ -671,7 +671,7 @@ namespace Miteria.Oyun
                         if (h2 == null) continue;
                         // This relies on the Bolge enum order: Dar and every value after it count
                         // as dangerous.
-                        var diya = h.Bolge >= Bolge.Dar || h2.Bolge >= Bolge.Dar;
+                        var diya = h.Bolge >= Bolge.ErMeydani || h2.Bolge >= Bolge.ErMeydani;
                         var kesik = Halka(h.No) || Halka(h2.No);
                         p.lineWidth = diya ? 2.5f : 2f;
                         p.strokeColor = diya ? Gorsel.Saydam(Motif.Kor, 0.5f)

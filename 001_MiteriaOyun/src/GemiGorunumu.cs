@@ -15,9 +15,9 @@ namespace Miteria.Oyun
         public bool Npc => Tur == NesneTuru.Npc;
         public bool Kaya => Tur == NesneTuru.Kaya;
         public bool Kutu => Tur == NesneTuru.Kutu;
-        public bool Gemi => Tur == NesneTuru.Gemi || Tur == NesneTuru.Npc;
-        public bool Mayin => Tur == NesneTuru.Muhimmat;
-        public bool Premium => Tur == NesneTuru.Gemi && GemiSinifi.Bul(Sinif).Premium;
+        public bool Gemi => Tur == NesneTuru.Oyuncu || Tur == NesneTuru.Npc;
+        public bool Mayin => Tur == NesneTuru.Mayin;
+        public bool Premium => Tur == NesneTuru.Oyuncu && GemiSinifi.Bul(Sinif).Premium;
         public ushort Sinif;
         public byte Taraf;
         public byte Seviye;
@@ -247,7 +247,7 @@ namespace Miteria.Oyun
             Boya = m.Boya;
             IzRengi = m.IzRengi;
             // Sınıf / boya değişmişse görünüm yeniden kurulur (eşlikçi + renk).
-            if (_model != null && Sinif != m.Sinif | boyaDegismis && Tur == NesneTuru.Gemi)
+            if (_model != null && Sinif != m.Sinif | boyaDegismis && Tur == NesneTuru.Oyuncu)
             {
                 // Sinif is assigned only inside this branch. For NPCs and for a ship before Kur
                 // has run, a new class number in the message is ignored.
@@ -287,18 +287,18 @@ namespace Miteria.Oyun
             float uz = Uzunluk, gen = Genislik;
             switch ((Miteria.Ortak.Dizilim)Dizilim)
             {
-                case Miteria.Ortak.Dizilim.KoseKos: // Çekik: arkada kademeli köşeler.
+                case Miteria.Ortak.Dizilim.Kama: // Çekik: arkada kademeli köşeler.
                     // Escorts pair up on alternating sides. Indices 0 and 1 form row 1, 2 and 3
                     // row 2, and each row sits 0.9 farther out and 1.1 farther back.
                     int kade = i / 2 + 1;
                     return new Vector3((i % 2 == 0 ? 1 : -1) * (gen * 0.45f + kade * 0.9f), 0.3f, -uz * 0.15f - kade * 1.1f);
-                case Miteria.Ortak.Dizilim.Cember: // Çember: yavaş dönen çember.
+                case Miteria.Ortak.Dizilim.KalkanHalkasi: // Çember: yavaş dönen çember.
                     // Evenly spaced around the circle and advancing 1.2 rad/s. The radius is 75%
                     // of the larger hull side plus 0.6.
                     float aci = (i / (float)n) * Mathf.PI * 2f + zaman * 1.2f;
                     float r = Mathf.Max(uz, gen) * 0.75f + 0.6f;
                     return new Vector3(Mathf.Cos(aci) * r, 0.35f, Mathf.Sin(aci) * r);
-                case Miteria.Ortak.Dizilim.Cift: // Çift: tam arkada, küçük salınım.
+                case Miteria.Ortak.Dizilim.Kuyruk: // Çift: tam arkada, küçük salınım.
                     return new Vector3(Mathf.Sin(zaman * 2f + i) * 0.3f, 0.25f, -uz * 0.6f - (i + 1) * 1.2f);
                 default: // Dağınık
                     float aci2 = (i / (float)n) * Mathf.PI * 2f + zaman * 0.6f;
@@ -777,7 +777,7 @@ namespace Miteria.Oyun
                 _cekirdekIzler[a].emitting = Hareketli;
 
             // Premium hale döner ve nabız atar
-            if (_hale != null && Tur == NesneTuru.Gemi)
+            if (_hale != null && Tur == NesneTuru.Oyuncu)
             {
                 _hale.transform.localRotation = Quaternion.Euler(0f, Time.time * 70f, 0f);
                 _hale.widthMultiplier = 0.06f + 0.025f * Mathf.Sin(Time.time * 3f + Id);
@@ -792,7 +792,7 @@ namespace Miteria.Oyun
             }
 
             // Eşlikçiler dizilimdeki yerlerine yumuşakça gider
-            if (Tur == NesneTuru.Gemi)
+            if (Tur == NesneTuru.Oyuncu)
             {
                 EslikcileriKur();
                 float zaman = Time.time;

@@ -155,8 +155,8 @@ public static class GemiModeli
             // degrees, and the 0.35 factor flattens them vertically.
             float a = i*120f*Mathf.Deg2Rad + Mathf.PI/2;
             var d = new UnityEngine.Vector3(Mathf.Cos(a), Mathf.Sin(a)*.35f, 0);
-            Koni(y, new(0,0,-.1f) + d*.2f, new(0,0,-1.1f) + d*1.2f, .12f, 3, 0);
-            Koni(y, new(0,0,-.1f) + d*.2f, new(0,0, .7f) + d*.5f, .08f, 3, 0);
+            Koni(y, new Vector3(0,0,-.1f) + d*.2f, new Vector3(0,0,-1.1f) + d*1.2f, .12f, 3, 0);
+            Koni(y, new Vector3(0,0,-.1f) + d*.2f, new Vector3(0,0, .7f) + d*.5f, .08f, 3, 0);
         }
         Elmas(y, new(0,.10f,.10f), new(.18f,.18f,.35f), 1); // merkez çekirdek
     }

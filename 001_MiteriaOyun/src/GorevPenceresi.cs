@@ -134,7 +134,7 @@ namespace Miteria.Oyun
                 // Copies the index for the claim closure. The button sends the task's position in
                 // h.Gorevler, so it relies on that order staying the same.
                 int sira = i;
-                Button dugme = new Button(() => o.HangarIslemi(HangarIslemTuru.GorevAl, sira, 0, 0)) { text = g.Alindi ? "ALINDI" : "ÖDÜLÜ AL" };
+                Button dugme = new Button(() => o.HangarIslemi(HangarIslemTuru.GorevOdulu, sira, 0, 0)) { text = g.Alindi ? "ALINDI" : "ÖDÜLÜ AL" };
                 dugme.AddToClassList("dugme-ikincil");
                 dugme.style.width = 170; dugme.style.height = 38;
                 if (g.Bitti && !g.Alindi) { dugme.style.backgroundColor = new Color(0.75f, 0.5f, 0.1f, 0.95f); dugme.style.color = Color.white; }
@@ -268,7 +268,7 @@ namespace Miteria.Oyun
             odul.style.flexShrink = 1f;
             alt.Add(odul);
             alt.Add(Arayuz.Kutu("bosluk"));
-            Button dugme = new Button(() => o.HangarIslemi(HangarIslemTuru.SeferAdimi,  0, 0, 0)) { text = hazir ? "ÖDÜLÜ AL" : "SÜRÜYOR" };
+            Button dugme = new Button(() => o.HangarIslemi(HangarIslemTuru.SeferOdulu,  0, 0, 0)) { text = hazir ? "ÖDÜLÜ AL" : "SÜRÜYOR" };
             dugme.AddToClassList("dugme-ikincil");
             dugme.style.width = 170; dugme.style.height = 40;
             if (hazir) { dugme.style.backgroundColor = new Color(0.75f, 0.5f, 0.1f, 0.95f); dugme.style.color = Color.white; }

@@ -277,7 +277,7 @@ namespace Miteria.Oyun
         /// Yatay küçük rozet: isteğe bağlı simge ve metin.
         /// </summary>
         public static VisualElement Rozet(string metin, Color renk, bool dolu = false, SimgeTuru simge = SimgeTuru.Yok,
-            float yazi = 17f)
+            float yazi = 17f, bool yildizli = false)
         {
             var r = Arayuz.Kutu("satir", "zrozet");
             r.style.alignSelf = Align.FlexStart;
@@ -296,6 +296,17 @@ namespace Miteria.Oyun
             l.style.fontSize = yazi;
             l.style.color = dolu ? Color.white : Color.Lerp(renk, Color.white, 0.35f);
             r.Add(l);
+            if (yildizli)
+            {
+                // A starred badge (premium, best, selected) carries a small star pinned to its
+                // top-right corner, over its own icon.
+                r.AddToClassList("zrozet-yildizli");
+                var y = new Simge(SimgeTuru.Yildiz8, Color.Lerp(renk, Color.white, 0.5f), yazi * 0.6f);
+                y.style.position = Position.Absolute;
+                y.style.top = -yazi * 0.3f;
+                y.style.right = -yazi * 0.3f;
+                r.Add(y);
+            }
             return r;
         }
 
@@ -312,7 +323,7 @@ namespace Miteria.Oyun
             r.style.flexShrink = 0f;
             if (yon != 0)
             {
-                var s = new Simge(yon > 0 ? SimgeTuru.Artis : SimgeTuru.Azalis, renk, yazi * 0.8f);
+                var s = new Simge(yon > 0 ? SimgeTuru.OkYukari : SimgeTuru.OkAsagi, renk, yazi * 0.8f);
                 s.style.marginRight = 3f;
                 r.Add(s);
             }
@@ -530,9 +541,9 @@ namespace Miteria.Oyun
 
         public static Color TurRengi(EsyaTuru t) => t switch
         {
-            EsyaTuru.Silah => new Color(1f, 0.46f, 0.40f),
+            EsyaTuru.Lazer => new Color(1f, 0.46f, 0.40f),
             EsyaTuru.Kalkan => new Color(0.36f, 0.72f, 1f),
-            EsyaTuru.Hareket => new Color(0.48f, 1f, 0.62f),
+            EsyaTuru.Itici => new Color(0.48f, 1f, 0.62f),
             _ => new Color(1f, 0.78f, 0.38f),
         };
 
@@ -554,9 +565,9 @@ namespace Miteria.Oyun
 
         public static SimgeTuru EsyaSimgesi(EsyaTanimi t) => t.Tur switch
         {
-            EsyaTuru.Silah => SimgeTuru.LazerTopu,
+            EsyaTuru.Lazer => SimgeTuru.LazerTopu,
             EsyaTuru.Kalkan => SimgeTuru.Kalkan,
-            EsyaTuru.Hareket => SimgeTuru.Itici,
+            EsyaTuru.Itici => SimgeTuru.Itici,
             _ => t.No == 41 ? SimgeTuru.Onarim : t.No == 42 ? SimgeTuru.Hedefleme : SimgeTuru.MadenIsini,
         };
 
@@ -572,9 +583,9 @@ namespace Miteria.Oyun
         /// </summary>
         public static string EsyaGorevi(EsyaTanimi t) => t.Tur switch
         {
-            EsyaTuru.Silah => "SALDIRI",
+            EsyaTuru.Lazer => "SALDIRI",
             EsyaTuru.Kalkan => "SAVUNMA",
-            EsyaTuru.Hareket => "HIZ",
+            EsyaTuru.Itici => "HIZ",
             _ => "DESTEK",
         };
 

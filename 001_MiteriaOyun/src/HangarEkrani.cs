@@ -87,7 +87,7 @@ namespace Miteria.Oyun
             ust.Add(kredi);
             var magaza = Gorsel.SimgeliDugme(SimgeTuru.Kristal, "MAĞAZA",
                 () => { MagazayiAc(KristalMagazasi.Sekme.Gemi); }, Gorsel.Altin,
-                renk: Gorsel.Kristal);
+                simgeRengi: Gorsel.Kristal);
             magaza.style.marginLeft = 12;
             ust.Add(magaza);
             _pencere.KapatiEkle();
@@ -116,7 +116,7 @@ namespace Miteria.Oyun
             // Komut satırından açılış sekmesi ve yuvası.
             var o = OyunYoneticisi.O;
             var ekAdi = Komut.Deger("-hangar");
-            var ekran = Komut.Deger("-ekran");
+            var ekran = Komut.Deger("-ekran", "");
             // If "-ekran" begins with "hangar", it overrides "-hangar". The text after ':' names
             // the tab, and a bare "hangar" opens the ship tab.
             if (ekran.StartsWith("hangar")) ekAdi = ekran.Contains(":") ? ekran.Substring(ekran.IndexOf(':') + 1) : "gemi";
@@ -254,7 +254,7 @@ namespace Miteria.Oyun
             }
         }
 
-        private static Label Metin(string metin, float boy = 18, Color? renk = null)
+        internal static Label Metin(string metin, float boy = 18, Color? renk = null)
         {
             var m = Arayuz.Yazi(metin, "yazi-kucuk");
             m.style.fontSize = boy;
@@ -263,7 +263,7 @@ namespace Miteria.Oyun
             return m;
         }
 
-        private static Label Ad(string metin, float boy, Color renk)
+        internal static Label Ad(string metin, float boy, Color renk)
         {
             var m = Arayuz.Yazi(metin, "yazi-deger");
             m.style.fontSize = boy;
@@ -283,8 +283,8 @@ namespace Miteria.Oyun
             switch (t.Tur)
             {
                 case EsyaTuru.Lazer: return "Hasar " + Arayuz.Sayi((long)Math.Round(t.Deger * c * YaylimOlcegi));
-                case EsyaTuru.Jenerator: return "Kalkan " + Arayuz.Sayi((long)(t.Deger * c));
-                case EsyaTuru.Hiz: return "Hız +" + Mathf.RoundToInt((float)(t.Deger * c));
+                case EsyaTuru.Kalkan: return "Kalkan " + Arayuz.Sayi((long)(t.Deger * c));
+                case EsyaTuru.Itici: return "Hız +" + Mathf.RoundToInt((float)(t.Deger * c));
                 default: return t.Aciklama;
             }
         }
@@ -305,7 +305,7 @@ namespace Miteria.Oyun
         private Button MagazayaGit(string metin, KristalMagazasi.Sekme sekme)
         {
             return Gorsel.SimgeliDugme(SimgeTuru.Kristal, metin, () => MagazayiAc(sekme), Gorsel.Altin,
-                renk: Gorsel.Kristal);
+                simgeRengi: Gorsel.Kristal);
         }
 
         /// <summary>Düğmenin yeri ve rengi saklanır: işlem başarılı dönerse kutlama oradan patlar.</summary>
@@ -368,8 +368,8 @@ namespace Miteria.Oyun
         {
             return y == YuvaTuru.Lazer ? t.Tur == EsyaTuru.Lazer
                 : y == YuvaTuru.Ek ? t.Tur == EsyaTuru.Ek
-                : y == YuvaTuru.Eslikci ? (t.Tur == EsyaTuru.Lazer || t.Tur == EsyaTuru.Jenerator)
-                : (t.Tur == EsyaTuru.Jenerator || t.Tur == EsyaTuru.Hiz);
+                : y == YuvaTuru.Eslikci ? (t.Tur == EsyaTuru.Lazer || t.Tur == EsyaTuru.Kalkan)
+                : (t.Tur == EsyaTuru.Kalkan || t.Tur == EsyaTuru.Itici);
         }
 
         private static string YuvaAdiMetni(YuvaTuru y) => y == YuvaTuru.Eslikci ? "EŞLİKÇİ YUVASI" :
@@ -378,7 +378,7 @@ namespace Miteria.Oyun
 
         private static Color YuvaRengi(YuvaTuru y) =>
             y == YuvaTuru.Eslikci ? new Color(0.6f, 0.8f, 1f) : y == YuvaTuru.Ek ? Gorsel.TurRengi(EsyaTuru.Ek)
-            : y == YuvaTuru.Lazer ? Gorsel.TurRengi(EsyaTuru.Lazer) : Gorsel.TurRengi(EsyaTuru.Jenerator);
+            : y == YuvaTuru.Lazer ? Gorsel.TurRengi(EsyaTuru.Lazer) : Gorsel.TurRengi(EsyaTuru.Kalkan);
 
         private static SimgeTuru YuvaSimgesi(YuvaTuru y) =>
             y == YuvaTuru.Eslikci ? SimgeTuru.Eslikci : y == YuvaTuru.Ek ? SimgeTuru.Onarim
@@ -666,8 +666,8 @@ namespace Miteria.Oyun
             foreach (var t in EsyaTanimi.Hepsi)
             {
                 if (t.Tur == EsyaTuru.Lazer) enLazer = Math.Max(enLazer, t.Deger);
-                else if (t.Tur == EsyaTuru.Jenerator) enKalkan = Math.Max(enKalkan, t.Deger);
-                else if (t.Tur == EsyaTuru.Hiz) enHiz = Math.Max(enHiz, t.Deger);
+                else if (t.Tur == EsyaTuru.Kalkan) enKalkan = Math.Max(enKalkan, t.Deger);
+                else if (t.Tur == EsyaTuru.Itici) enHiz = Math.Max(enHiz, t.Deger);
             }
             var carpan = EsyaTanimi.YukseltmeCarpani(10);
             var tavanYaylim = (float)((s.LazerYuvasi + s.Eslikci) * enLazer * carpan * (1 + s.HasarBonus) * 1.05);
@@ -703,13 +703,13 @@ namespace Miteria.Oyun
                 new Color(1f, 0.72f, 0.4f), SimgeTuru.Sure, atisFark, atisYon, oncekiAtis / 320f));
             panel.Add(Cubuk("Kalkan", v.Kalkan, farkGoster ? taban.Kalkan : -1,
                 v.Kalkan / Mathf.Max(1f, tavanKalkan), taban.Kalkan / Mathf.Max(1f, tavanKalkan),
-                Gorsel.TurRengi(EsyaTuru.Jenerator), SimgeTuru.Kalkan));
+                Gorsel.TurRengi(EsyaTuru.Kalkan), SimgeTuru.Kalkan));
             panel.Add(Cubuk("Gövde", v.Govde, farkGoster ? taban.Govde : -1,
                 v.Govde / tavanGovde, taban.Govde / tavanGovde,
                 new Color(0.55f, 0.95f, 0.55f), SimgeTuru.Govde));
             panel.Add(Cubuk("Hız", v.Hiz, farkGoster ? taban.Hiz : -1,
                 v.Hiz / Mathf.Max(1f, tavanHiz), taban.Hiz / Mathf.Max(1f, tavanHiz),
-                Gorsel.TurRengi(EsyaTuru.Hiz), SimgeTuru.Hiz));
+                Gorsel.TurRengi(EsyaTuru.Itici), SimgeTuru.Hiz));
             panel.Add(Gorsel.DegerCubugu("Menzil", Arayuz.Sayi(1000), 1f, new Color(0.8f, 0.7f, 1f),
                 SimgeTuru.Menzil, null, 0, 1f));
 
@@ -895,13 +895,13 @@ namespace Miteria.Oyun
                     // part's own figure.
                     fark = Dps(deneme) - Dps(v);
                 }
-                else if (p.t.Tur == EsyaTuru.Jenerator)
+                else if (p.t.Tur == EsyaTuru.Kalkan)
                 {
                     etiket = "Kalkan";
                     deger = deneme.Kalkan;
                     fark = deneme.Kalkan - v.Kalkan;
                 }
-                else if (p.t.Tur == EsyaTuru.Hiz)
+                else if (p.t.Tur == EsyaTuru.Itici)
                 {
                     etiket = "Hız";
                     deger = deneme.Hiz;
@@ -1096,7 +1096,7 @@ namespace Miteria.Oyun
                 slotlar.style.flexWrap = Wrap.Wrap;
                 slotlar.style.marginTop = 8;
                 slotlar.Add(YuvaSayisi(SimgeTuru.LazerTopu, Gorsel.TurRengi(EsyaTuru.Lazer), "Lazer yuvası", s.LazerYuvasi));
-                slotlar.Add(YuvaSayisi(SimgeTuru.Kalkan, Gorsel.TurRengi(EsyaTuru.Jenerator), "Jeneratör yuvası", s.KalkanYuvasi));
+                slotlar.Add(YuvaSayisi(SimgeTuru.Kalkan, Gorsel.TurRengi(EsyaTuru.Kalkan), "Jeneratör yuvası", s.KalkanYuvasi));
                 slotlar.Add(YuvaSayisi(SimgeTuru.Onarim, Gorsel.TurRengi(EsyaTuru.Ek), "Ek yuva", s.EkYuva));
                 slotlar.Add(YuvaSayisi(SimgeTuru.Eslikci, YuvaRengi(YuvaTuru.Eslikci), "Eşlikçi", s.Eslikci));
                 gemi.Add(slotlar);
@@ -1121,7 +1121,7 @@ namespace Miteria.Oyun
                 if (!aktif)
                 {
                     var sec = Islem("BU GEMİYE GEÇ",
-                        () => o.HangarIslemi(HangarIslemTuru.GemiDegistir, sNo), sinif, yukseklik: 52, yazi: 20);
+                        () => o.HangarIslemi(HangarIslemTuru.GemiSec, sNo), sinif, yukseklik: 52, yazi: 20);
                     sec.style.marginTop = 8;
                     // The switch button is drawn for every owned ship, but it is enabled only at
                     // the home station.
@@ -1330,7 +1330,7 @@ namespace Miteria.Oyun
                 var acik = h.Dizilim == i;
                 var dizilimNo = i;
                 var k = Gorsel.Kart(acik ? Gorsel.Altin : Vurgu,
-                    () => { _islemNoktasi = Vector2.zero; o.HangarIslemi(HangarIslemTuru.Dizilim, dizilimNo); }, acik);
+                    () => { _islemNoktasi = Vector2.zero; o.HangarIslemi(HangarIslemTuru.DizilimSec, dizilimNo); }, acik);
                 k.style.flexGrow = 1;
                 k.style.flexBasis = 0;
                 k.style.marginRight = i < 3 ? 10 : 0;
@@ -1356,7 +1356,7 @@ namespace Miteria.Oyun
             var boyaSonra = h.Eslikciler == null ? null : h.Esyalar
                 .Where(e => !h.Takili(e.Id))
                 .Select(e => new { e, t = EsyaTanimi.Bul(e.No) })
-                .Where(x => x.t.Tur == EsyaTuru.Lazer || x.t.Tur == EsyaTuru.Jenerator)
+                .Where(x => x.t.Tur == EsyaTuru.Lazer || x.t.Tur == EsyaTuru.Kalkan)
                 .OrderByDescending(x => x.t.No).ThenByDescending(x => x.e.Yukseltme).ToList();
             var satirList = Arayuz.Kutu("satir");
             satirList.style.flexWrap = Wrap.Wrap;

@@ -58,7 +58,7 @@ namespace Miteria.Oyun
             boyut = Mathf.Min(w, h * 0.78f);
             float b = boyut * 0.3f;
             // Perde is drawn in orange; every other ability uses the default blue.
-            Color renk = Yetenek == Yetenek.Perde ? new Color(1f, 0.72f, 0.38f) : _renk;
+            Color renk = Yetenek == Yetenek.FuzeSalvosu ? new Color(1f, 0.72f, 0.38f) : _renk;
             // A faded icon takes priority over the cooldown dimming; during a cooldown the colour
             // is halved per channel, alpha kept.
             Color anaRengi = _soluk ? new Color(0.42f, 0.46f, 0.52f) : (_bekleme > 0f ? new Color(renk.r * 0.5f, renk.g * 0.5f, renk.b * 0.5f) : renk);
@@ -69,7 +69,7 @@ namespace Miteria.Oyun
             p.lineCap = LineCap.Round;
             switch (Yetenek)
             {
-                case Yetenek.Hiz:
+                case Yetenek.Itki:
                     // İki birbirlerine kaymış ok — hız/atılım.
                     for (int t = 0; t < 2; t++)
                     {
@@ -83,7 +83,7 @@ namespace Miteria.Oyun
                         p.Stroke();
                     }
                     break;
-                case Yetenek.Kalkan:
+                case Yetenek.KalkanDalgasi:
                     p.BeginPath();
                     p.MoveTo(new Vector2(m.x, m.y - b));
                     p.LineTo(new Vector2(m.x + b * 0.85f, m.y - b * 0.6f));
@@ -98,7 +98,7 @@ namespace Miteria.Oyun
                     p.LineTo(new Vector2(m.x, m.y + b * 0.55f));
                     p.Stroke();
                     break;
-                case Yetenek.BuyukOnar:
+                case Yetenek.OnarimSurusu:
                     // bk is the half-width of the cross arms; the twelve points trace the outline
                     // of a plus sign.
                     float bk = b * 0.28f;
@@ -118,7 +118,7 @@ namespace Miteria.Oyun
                     p.ClosePath();
                     p.Stroke();
                     break;
-                case Yetenek.Perde:
+                case Yetenek.FuzeSalvosu:
                     // Üç paralel çapraz ok.
                     for (int i = -1; i <= 1; i++)
                     {
@@ -140,7 +140,7 @@ namespace Miteria.Oyun
                         p.Fill();
                     }
                     break;
-                case Yetenek.OnarmaKorumasi:
+                case Yetenek.Emp:
                     p.BeginPath();
                     p.Arc(m, b * 1.05f, Angle.Degrees(0f), Angle.Degrees(360f), ArcDirection.Clockwise);
                     p.Stroke();
@@ -488,7 +488,7 @@ namespace Miteria.Oyun
                 HaritaTanimi hedef = HaritaTanimi.Bul(k.HedefHarita);
                 // An Otağ target takes priority over PvP. A gate whose target map cannot be found
                 // gets the ordinary pale-blue colour.
-                Color kapi = (hedef != null && hedef.Bolge == Bolge.Otag) ? new Color(1f, 0.69f, 0.18f)
+                Color kapi = (hedef != null && hedef.Bolge == Bolge.Kizilelma) ? new Color(1f, 0.69f, 0.18f)
                     : (hedef != null && hedef.PvP) ? new Color(1f, 0.45f, 0.4f) : new Color(0.7f, 0.85f, 1f);
                 p.strokeColor = kapi; p.lineWidth = 2f;
                 p.BeginPath(); p.Arc(new Vector2(k.X * kx, k.Y * ky), 5.5f, Angle.Degrees(0), Angle.Degrees(360), ArcDirection.Clockwise); p.Stroke();

@@ -102,7 +102,7 @@ namespace Miteria.Oyun
         }
 
         /// <summary>Yuvanın tuşu.</summary>
-        public static Eylem Tus(int yuva) => Eylem.Kisayol1 + yuva;
+        public static Eylem Tus(int yuva) => Eylem.Yetenek1 + yuva;
 
         /// <summary>Eylemin karşılığı olan yetenek; yetenek olmayan eylemlerde null.</summary>
         public static Yetenek? YetenegiNe(KisayolEylemi e)
@@ -110,9 +110,9 @@ namespace Miteria.Oyun
             switch (e)
             {
                 case KisayolEylemi.Itki: return Yetenek.Itki;
-                case KisayolEylemi.Kalkan: return Yetenek.Kalkan;
-                case KisayolEylemi.Onarim: return Yetenek.Onarim;
-                case KisayolEylemi.Salvo: return Yetenek.Salvo;
+                case KisayolEylemi.Kalkan: return Yetenek.KalkanDalgasi;
+                case KisayolEylemi.Onarim: return Yetenek.OnarimSurusu;
+                case KisayolEylemi.Salvo: return Yetenek.FuzeSalvosu;
                 case KisayolEylemi.Emp: return Yetenek.Emp;
             }
             return null;

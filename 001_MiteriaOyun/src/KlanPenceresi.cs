@@ -183,8 +183,8 @@ namespace Miteria.Oyun
                 // the current role.
                 if (k.Rolum == KlanRolu.Lider && uye.Rol != KlanRolu.Lider)
                 {
-                    s.Add(Dugme(uye.Rol == KlanRolu.Subay ? "ÜYE YAP" : "SUBAY YAP", () => o.KlanIslemi(KlanIslemTuru.Rolonerme, uad, "")));
-                    Button at = Dugme("ÇIKAR", () => o.KlanIslemi(KlanIslemTuru.Cikar, uad, ""));
+                    s.Add(Dugme(uye.Rol == KlanRolu.Subay ? "ÜYE YAP" : "SUBAY YAP", () => o.KlanIslemi(KlanIslemTuru.Terfi, uad, "")));
+                    Button at = Dugme("ÇIKAR", () => o.KlanIslemi(KlanIslemTuru.At, uad, ""));
                     at.style.marginLeft = 6;
                     s.Add(at);
                 }

@@ -45,7 +45,7 @@ namespace Miteria.Oyun
         {
             // Only the Basari status counts as success; every other status is reported as a
             // failure.
-            Bildir(m.Metin, m.Durum == MakbuzDurumu.Basari);
+            Bildir(m.Metin, m.Durum == MakbuzDurumu.Tamam);
         }
     }
 }

@@ -32,7 +32,7 @@ namespace Miteria.Oyun
         /// </summary>
         public static Color SektorRengi(HaritaTanimi h)
         {
-            if (h.Taraf != Taraf.Notr) return Renkler.Taraf(h.Taraf);
+            if (h.Taraf != (byte)Taraf.Yok) return Renkler.Taraf(h.Taraf);
             switch (h.Bolge)
             {
                 case Bolge.Curuf: return new Color(1f, 0.69f, 0.18f);

@@ -257,6 +257,21 @@ namespace Miteria.Oyun
             SikayetHedef = ad.Trim(); SikayetIletisi = ileti; SikayetAcik = true;
         }
 
+        /// <summary>Şikâyeti sunucuya gönderir; şikâyet bir iletiyle ilgiliyse iletinin zamanı ve metni de eklenir.</summary>
+        public void SikayetEt(string ad, SikayetNedeni neden, string aciklama, SohbetMesaji ileti)
+        {
+            ad = (ad ?? "").Trim();
+            if (Ag == null || ad.Length == 0 || !Sosyal.SikayetNedeniGecerli(neden) || !EngelDestegiVar()) return;
+            // The server's IslemSonucuMesaji is then shown in the chat, as for blocking.
+            _sosyalSonucBekleniyor = true;
+            Ag.Gonder(new SikayetMesaji
+            {
+                Ad = ad, Neden = neden, Aciklama = (aciklama ?? "").Trim(),
+                IletiZamanMs = ileti != null ? ileti.ZamanMs : 0,
+                IletiMetni = ileti != null ? ileti.Metin ?? "" : "",
+            });
+        }
+
         public Miteria.Ortak.SiparisYanitiMesaji SonSiparis { get; private set; }
         public event System.Action<Miteria.Ortak.SiparisYanitiMesaji> SiparisGeldi;
         public event System.Action HesapDegisti;
@@ -339,9 +354,9 @@ namespace Miteria.Oyun
                 {
                     var t = EsyaTanimi.Bul(bos[i].No);
                     if (t == null) continue;
-                    YuvaTuru y = t.Tur == EsyaTuru.Motor ? YuvaTuru.Motor
-                               : t.Tur == EsyaTuru.Kalkan ? YuvaTuru.Kalkan : YuvaTuru.Silah;
-                    HangarIslemi(HangarIslemTuru.EsyaTak, bos[i].Id, AktifGemi, (int)y);
+                    YuvaTuru y = t.Tur == EsyaTuru.Itici ? YuvaTuru.Jenerator
+                               : t.Tur == EsyaTuru.Kalkan ? YuvaTuru.Jenerator : YuvaTuru.Lazer;
+                    HangarIslemi(HangarIslemTuru.Tak, bos[i].Id, AktifGemi, (int)y);
                     yield return new WaitForSeconds(0.15f);
                 }
             }
@@ -829,7 +844,7 @@ namespace Miteria.Oyun
             else if (ad == "yarik")
             {
                 Yarik = new YarikDurumuMesaji { Kademe = 3, Dalga = 6, ToplamDalga = 8, Can = 2, Kalan = 14,
-                    Sonuc = YarikSonucu.Devam, SonrakiDalgaMs = 0 };
+                    Sonuc = YarikSonucu.Suruyor, SonrakiDalgaMs = 0 };
                 _denemeYarik = true;
             }
             else if (ad == "olum") { DogusMs = SunucuMs + 600000; _denemeOlum = true; }
@@ -841,7 +856,7 @@ namespace Miteria.Oyun
                     KutYuzde = 10, OtagTaraf = (byte)(BenimTaraf % 4 + 1), OtagIlerleme = 64, OtagCekismeli = false,
                     OtagAcilisUnixMs = 0 };
                 if (_asilGalaksi != null) Galaksi.Sektorler.AddRange(_asilGalaksi.Sektorler);
-                Ulca = new UlcaDurumuMesaji { Olay = UlcaOlayi.Belirsiz, Kredi = 12480000, Evvozot = 1840,
+                Ulca = new UlcaDurumuMesaji { Olay = UlcaOlayi.Durum, Kredi = 12480000, Zegronit = 1840,
                     Kuvarsit = 960, Plazmit = 420 };
                 Sira = new SiraDurumuMesaji { HaritaNo = 29, Sira = 3, Toplam = 12 };
                 if (ad == "sira" && BildirimGeldi != null)
@@ -856,7 +871,7 @@ namespace Miteria.Oyun
         {
             GemiGorunumu en = null;
             foreach (var g in Gemiler.Values)
-                if (g != null && !g.Ben && g.Tur == NesneTuru.Pilot && (en == null || (Benim != null && (g.transform.position - Benim.transform.position).sqrMagnitude < (en.transform.position - Benim.transform.position).sqrMagnitude))) en = g;
+                if (g != null && !g.Ben && g.Tur == NesneTuru.Oyuncu && (en == null || (Benim != null && (g.transform.position - Benim.transform.position).sqrMagnitude < (en.transform.position - Benim.transform.position).sqrMagnitude))) en = g;
             if (en != null) HedefSec(en.Id);
             Debug.Log("[Miteria] deneme pilot hedefi: " + (en == null ? "görüşte pilot yok (örnek pilotla gösterilir)" : en.Ad));
             return en != null;
@@ -867,8 +882,8 @@ namespace Miteria.Oyun
             foreach (var g in Gemiler.Values)
                 if (g != null && !g.Ben && !g.Mayin)
                 {
-                    int oncelik = g.Tur == NesneTuru.Pilot ? 3 : g.Kaya || g.Kutu ? 1 : 2;
-                    int mevcut = en == null ? 0 : (en.Tur == NesneTuru.Pilot ? 3 : en.Kaya || en.Kutu ? 1 : 2);
+                    int oncelik = g.Tur == NesneTuru.Oyuncu ? 3 : g.Kaya || g.Kutu ? 1 : 2;
+                    int mevcut = en == null ? 0 : (en.Tur == NesneTuru.Oyuncu ? 3 : en.Kaya || en.Kutu ? 1 : 2);
                     // eşit öncelikte en yakını seç
                     if (oncelik > mevcut || (oncelik == mevcut && Benim != null && (g.transform.position - Benim.transform.position).sqrMagnitude < (en.transform.position - Benim.transform.position).sqrMagnitude))
                         en = g;
@@ -894,11 +909,11 @@ namespace Miteria.Oyun
                         if (YenidenBaglaniyor)
                         {
                             // Geçici hatada bir sonraki denemede dönebilir
-                            bool gecici = yanit.Hata == GirisHatasi.SunucuDolu || yanit.Hata == GirisHatasi.Dahili || yanit.Hata == GirisHatasi.YogunDeneme;
+                            bool gecici = yanit.Hata == GirisHatasi.SunucuDolu || yanit.Hata == GirisHatasi.SunucuHatasi || yanit.Hata == GirisHatasi.CokDeneme;
                             if (gecici && YenidenBaglanmayiPlanla()) return;
-                            if (yanit.Hata == GirisHatasi.OturumBitti) BelirteciUnut();
+                            if (yanit.Hata == GirisHatasi.BelirtecGecersiz) BelirteciUnut();
                             Hata = gecici ? "Sunucuya yeniden bağlanılamadı. İnternet bağlantını denetleyip tekrar gir." : GirisHatasiMetni(yanit.Hata);
-                            GuncellemeAdresi = yanit.Hata == GirisHatasi.SurumEski ? MagazaAdresi() : null;
+                            GuncellemeAdresi = yanit.Hata == GirisHatasi.SurumUyumsuz ? MagazaAdresi() : null;
                             YenidenBaglanmayiBirak();
                             Ekran = Ekran.Koptu;
                             if (Ag != null) { Ag.Dispose(); Ag = null; }
@@ -913,8 +928,8 @@ namespace Miteria.Oyun
                             return;
                         }
                         Hata = GirisHatasiMetni(yanit.Hata);
-                        GuncellemeAdresi = yanit.Hata == GirisHatasi.SurumEski ? MagazaAdresi() : null;
-                        if (yanit.Hata == GirisHatasi.OturumBitti) BelirteciUnut();
+                        GuncellemeAdresi = yanit.Hata == GirisHatasi.SurumUyumsuz ? MagazaAdresi() : null;
+                        if (yanit.Hata == GirisHatasi.BelirtecGecersiz) BelirteciUnut();
                         Ekran = Ekran.Koptu;
                         if (Ag != null) { Ag.Dispose(); Ag = null; }
                         return;
@@ -1045,7 +1060,7 @@ namespace Miteria.Oyun
                     if (Gemiler.TryGetValue(o.Id, out var gidenGemi))
                     {
                         float olcek = gidenGemi.Npc ? Mathf.Max(0.8f, gidenGemi.Boy) : 1.2f;
-                        if (gidenGemi.Npc || gidenGemi.Tur == NesneTuru.Pilot)
+                        if (gidenGemi.Npc || gidenGemi.Tur == NesneTuru.Oyuncu)
                             Efektler.O.GemiPatlamasi(gidenGemi.transform.position, olcek, gidenGemi.Npc ? Renkler.Karanlik : gidenGemi.Renk, !gidenGemi.Npc);
                         else Efektler.O.Patlama(gidenGemi.transform.position, olcek, gidenGemi.Renk);
                         if (gidenGemi.Npc) OdulNoktasiKoy(gidenGemi.transform.position);
@@ -1142,7 +1157,7 @@ namespace Miteria.Oyun
                     if (mm.OtoRoket != Ayarlar.Oto && Hangar != null && Hangar.Uye(DateTimeOffset.UtcNow.ToUnixTimeMilliseconds()) && Time.unscaledTime - _sonOtoEsitleme > 2)
                     {
                         _sonOtoEsitleme = Time.unscaledTime;
-                        MuhimmatGonder(MuhimmatIslemTuru.OtoAyarla, (ushort)(Ayarlar.Oto ? 1 : 0));
+                        MuhimmatGonder(MuhimmatIslemTuru.OtoRoket, (ushort)(Ayarlar.Oto ? 1 : 0));
                     }
                     if (Hangar != null)     // hangardaki sayılar sunucunun mühimmat durumuna uydurulur
                     {
@@ -1162,7 +1177,7 @@ namespace Miteria.Oyun
                 case UlcaDurumuMesaji ul:
                     long onceki = Ulca != null ? Ulca.Kredi : 0;
                     Ulca = ul;
-                    if (ul.Olay == UlcaOlayi.Kazanc || ul.Olay == UlcaOlayi.Basarisiz || ul.Olay == UlcaOlayi.Gecti) { if (ul.Olay == UlcaOlayi.Kazanc) Ses.O.Cal("kredi"); UlcaOlayiOldu?.Invoke(ul.Olay, ul.Olay == UlcaOlayi.Kazanc ? onceki : ul.Kredi); }
+                    if (ul.Olay == UlcaOlayi.Kesinlesti || ul.Olay == UlcaOlayi.Kaybedildi || ul.Olay == UlcaOlayi.Kapildi) { if (ul.Olay == UlcaOlayi.Kesinlesti) Ses.O.Cal("kredi"); UlcaOlayiOldu?.Invoke(ul.Olay, ul.Olay == UlcaOlayi.Kesinlesti ? onceki : ul.Kredi); }
                     break;
                 case SiraDurumuMesaji si:
                     Sira = si.Sira > 0 ? si : null;
@@ -1213,7 +1228,7 @@ namespace Miteria.Oyun
                 case SiralamaMesaji sir:
                     Siralama = sir; break;
                 case SosyalYanitMesaji so:
-                    if (so.Durum == SosyalYanitDurumu.KayitGerekli && Ekran != Ekran.Oyunda)
+                    if (so.Durum == SosyalYanitDurumu.YeniPilotGerekli && Ekran != Ekran.Oyunda)
                     { SosyalBekleyen = so.BekleyenKimlik; SosyalBekleyenSaglayici = so.Saglayici; SosyalOnerilenAd = so.OnerilenAd; SosyalKayitHata = null; Hata = null; _sosyalKayitGitti = false; if (Ag != null) { Ag.Dispose(); Ag = null; } Ekran = Ekran.Giris; }
                     else if (so.Durum == SosyalYanitDurumu.Hata && Ekran != Ekran.Oyunda) { if (_sosyalKayitGitti) SosyalBekleyen = null; _sosyalKayitGitti = false; Hata = so.Metin; if (Ag != null) { Ag.Dispose(); Ag = null; } Ekran = Ekran.Giris; }
                     break;
@@ -1281,12 +1296,12 @@ namespace Miteria.Oyun
                 else switch (Harita.Palet)
                 {
                     case HaritaPaleti.Karanlik: parca = "muzik_karanlik"; break;
-                    case HaritaPaleti.UlserKapi: parca = "muzik_orta"; break;
-                    case HaritaPaleti.DemirKapi: parca = "muzik_demirkapi"; break;
-                    case HaritaPaleti.AyCinar: parca = "muzik_aycinar"; break;
+                    case HaritaPaleti.Orta: parca = "muzik_orta"; break;
+                    case HaritaPaleti.Demirkapi: parca = "muzik_demirkapi"; break;
+                    case HaritaPaleti.Aycinar: parca = "muzik_aycinar"; break;
                     case HaritaPaleti.Akin: case HaritaPaleti.Parkur: case HaritaPaleti.KanKalesi:
                     case HaritaPaleti.DemirTaht: parca = "muzik_savas"; break;
-                    case HaritaPaleti.BenguTasi: parca = "muzik_bengutas"; break;
+                    case HaritaPaleti.Bengutas: parca = "muzik_bengutas"; break;
                     default: parca = "muzik_gokboru"; break;
                 }
             }
@@ -1402,7 +1417,7 @@ namespace Miteria.Oyun
                     }
                     break;
 
-                case AtisTuru.Roket:
+                case AtisTuru.Fuze:
                 {
                     var rMm = MuhimmatTanimi.Gorselden(MuhimmatTuru.Roket, bayrakGorsel);
                     Color rket = rMm != null && rMm.Renk != 0 ? GemiGorunumu.RgbRenk(rMm.Renk) : new Color(1f, 0.7f, 0.35f);
@@ -1472,10 +1487,10 @@ namespace Miteria.Oyun
             string[] sesler = { null, "itki", "kalkan_dalgasi", "onarim", "emp", "kapi", "patlama_kucuk", "onarim",
                 "kutu", "kaya_kirildi" };
             if ((int)ef.EfektTuru < sesler.Length && sesler[(int)ef.EfektTuru] != null)
-                Ses.O.Cal(sesler[(int)ef.EfektTuru], 0.6f, ef.EfektTuru == EfektTuru.GucSarmali ? 0.6f : 1f, merkez);
+                Ses.O.Cal(sesler[(int)ef.EfektTuru], 0.6f, ef.EfektTuru == EfektTuru.Iyilestirme ? 0.6f : 1f, merkez);
             switch (ef.EfektTuru)
             {
-                case EfektTuru.AtifSarsintisi:
+                case EfektTuru.Itki:
                     Efektler.O.LekeAt(merkez, (kaynak != null ? kaynak.Renk : Color.white) * 2f, 1.5f, 4f, 0.35f);
                     Efektler.O.Dalga(merkez, 3f, (kaynak != null ? kaynak.Renk : Color.white) * 1.5f, 0.4f, 0.08f);
                     break;
@@ -1497,15 +1512,15 @@ namespace Miteria.Oyun
                     Efektler.O.Dalga(merkez, 6f, new Color(0.6f, 0.85f, 1f) * 2f, 0.7f, 0.08f);
                     Efektler.O.IsikPatlat(merkez, new Color(0.7f, 0.85f, 1f), 7f, 20f, 0.6f);
                     break;
-                case EfektTuru.Sizinti:
-                    float yaricap = (kaynak != null && kaynak.NpcTuru != null && kaynak.NpcTuru.Davranis == NpcDavranisi.RingDusman ? 1300 : 650) * 0.01f;
+                case EfektTuru.AlanHasari:
+                    float yaricap = (kaynak != null && kaynak.NpcTuru != null && kaynak.NpcTuru.Davranis == NpcDavranisi.Patron ? 1300 : 650) * 0.01f;
                     Efektler.O.Dalga(merkez, yaricap, Renkler.Karanlik * 2.5f, 0.7f, 0.12f);
                     Efektler.O.LekeAt(merkez, Renkler.Karanlik * 2f, yaricap * 0.5f, yaricap * 2f, 0.5f);
                     break;
-                case EfektTuru.GucSarmali:
+                case EfektTuru.Iyilestirme:
                     Efektler.O.Dalga(merkez, 10f, new Color(0.9f, 0.2f, 0.6f) * 1.5f, 0.9f, 0.05f);
                     break;
-                case EfektTuru.Odul:
+                case EfektTuru.KutuAlindi:
                     Efektler.O.LekeAt(merkez, new Color(1f, 0.85f, 0.4f) * 3f, 1f, 5f, 0.4f);
                     Efektler.O.Kivilcimlar(merkez, Vector3.up, new Color(1f, 0.85f, 0.4f), 30, 6f, 0.8f);
                     if (Benim != null && (Benim.transform.position - merkez).sqrMagnitude < 49f)
@@ -1529,7 +1544,7 @@ namespace Miteria.Oyun
                     Ses.O.Cal("tik", 0.5f, 0.7f, merkez);
                     Efektler.O.Dalga(merkez, 1.6f, (kaynak != null ? kaynak.Renk : Color.white) * 1.6f, 0.35f, 0.06f);
                     break;
-                 case EfektTuru.MayinPatlamasi:
+                 case EfektTuru.MayinPatladi:
                  {
                      var mayin = kaynak != null && kaynak.Mayin ? MuhimmatTanimi.Bul(kaynak.Sinif) : null;
                      Color mayinRenk = mayin != null && mayin.Renk != 0 ? GemiGorunumu.RgbRenk(mayin.Renk) : new Color(1f, 0.5f, 0.3f);
@@ -1550,7 +1565,7 @@ namespace Miteria.Oyun
                      }
                      break;
                  }
-                case EfektTuru.AlanPatlamasi:
+                case EfektTuru.RoketAlani:
                 {
                     var alanMm = MuhimmatTanimi.Bul(ef.Kaynak);
                     Color alanRenk = alanMm != null && alanMm.Renk != 0 ? GemiGorunumu.RgbRenk(alanMm.Renk) : new Color(1f, 0.45f, 0.25f);
@@ -1561,7 +1576,7 @@ namespace Miteria.Oyun
                     Ses.O.Cal("patlama", 0.75f, 0.8f, merkez);
                     break;
                 }
-                case EfektTuru.Yavaslatma:
+                case EfektTuru.Yavasladi:
                     if (kaynak != null) kaynak.Yavasladi(4.5f);
                     Efektler.O.Dalga(merkez, 2.8f * (kaynak != null ? kaynak.Boy : 1f), new Color(0.55f, 0.9f, 1f) * 2.2f, 0.7f, 0.09f);
                     Efektler.O.LekeAt(merkez, new Color(0.55f, 0.9f, 1f) * 1.6f, 1.2f, 3.6f, 0.5f);
@@ -1569,19 +1584,19 @@ namespace Miteria.Oyun
                     Ses.O.Cal("kalkan_isabet", 0.5f, 0.55f, merkez);
                     if (kaynak != null && kaynak.Ben && !_yavasBilgiVar) _yavasBitis = Time.unscaledTime + 6f;
                     break;
-                case EfektTuru.YavaslatmaDurumu:
+                case EfektTuru.YavaslamaBilgisi:
                     _yavasBilgiVar = true;
                     _yavasYuzde = Mathf.Clamp(ef.X, 0, 90);
                     _yavasBitisMs = ef.X > 0 && ef.Y > 0 ? SunucuMs + ef.Y : 0;
                     _yavasBitis = 0f;
                     if (kaynak != null && ef.X > 0) kaynak.Yavasladi(ef.Y / 1000f);
                     break;
-                case EfektTuru.KalkanDarbesi:
+                case EfektTuru.KalkanEmildi:
                     if (kaynak != null) kaynak.KalkanParlat(0.9f);
                     Efektler.O.LekeAt(merkez, new Color(0.79f, 0.55f, 1f) * 1.4f, 0.8f, 2.4f, 0.25f);
                     if (kaynak != null && kaynak.Ben) Ses.O.Cal("kalkan_dalgasi", 0.16f, 1.8f);
                     break;
-                case EfektTuru.KalkanSurukasyon:
+                case EfektTuru.KalkanSilindi:
                     if (kaynak != null) kaynak.KalkanParlat(2f);
                     Efektler.O.Kivilcimlar(merkez, Vector3.zero, new Color(0.35f, 0.6f, 1f), 30, 11f);
                     Efektler.O.Dalga(merkez, 3.4f * (kaynak != null ? kaynak.Boy : 1f), new Color(0.35f, 0.6f, 1f) * 2.4f, 0.4f, 0.1f);
@@ -1625,23 +1640,23 @@ namespace Miteria.Oyun
         {
             switch (h)
             {
-                case GirisHatasi.SurumEski:
+                case GirisHatasi.SurumUyumsuz:
                     if (Application.platform == RuntimePlatform.Android) return "Oyun sürümün eski. Google Play'den güncelle, sonra yeniden gir.";
                     if (Application.platform == RuntimePlatform.IPhonePlayer) return "Oyun sürümün eski. App Store'dan güncelle, sonra yeniden gir.";
                     return "Oyun sürümün eski. Yeni sürümü miteria.example adresinden indir.";
-                case GirisHatasi.AdGecersiz: return "Bu pilot adı kullanılamaz.";
-                case GirisHatasi.AdMesgul: return "Bu pilot adıyla şu an biri uçuyor. Başka bir ad dene.";
+                case GirisHatasi.GecersizAd: return "Bu pilot adı kullanılamaz.";
+                case GirisHatasi.AdKullaniliyor: return "Bu pilot adıyla şu an biri uçuyor. Başka bir ad dene.";
                 case GirisHatasi.SunucuDolu: return "Sunucu dolu. Biraz sonra tekrar dene.";
-                case GirisHatasi.TarafGecersiz: return "Geçersiz taraf seçimi.";
-                case GirisHatasi.ParolaYanlis: return "Parola yanlış. Pilotunu Google ya da Apple ile açtıysan o düğmeyle gir.";
-                case GirisHatasi.PilotYok: return "Bu adla bir pilot yok. Yeni pilot oluşturabilirsin.";
+                case GirisHatasi.GecersizTaraf: return "Geçersiz taraf seçimi.";
+                case GirisHatasi.YanlisParola: return "Parola yanlış. Pilotunu Google ya da Apple ile açtıysan o düğmeyle gir.";
+                case GirisHatasi.HesapYok: return "Bu adla bir pilot yok. Yeni pilot oluşturabilirsin.";
                 case GirisHatasi.AdAlinmis: return "Bu pilot adı alınmış. Başka bir ad dene.";
-                case GirisHatasi.ParolaKisa: return "Parola en az 6 karakter olmalı.";
+                case GirisHatasi.ZayifParola: return "Parola en az 6 karakter olmalı.";
                 case GirisHatasi.Yasakli: return "Bu hesap geçici olarak uzaklaştırıldı.";
-                case GirisHatasi.YogunDeneme: return "Çok fazla hatalı deneme. Birkaç dakika sonra tekrar dene.";
-                case GirisHatasi.Dahili: return "Sunucuda bir sorun oldu. Biraz sonra tekrar dene.";
-                case GirisHatasi.OturumBitti: return "Oturumun süresi doldu. Parolanla giriş yap.";
-                case GirisHatasi.BaskaYerden: return "Hesabına başka bir yerden giriş yapıldı.";
+                case GirisHatasi.CokDeneme: return "Çok fazla hatalı deneme. Birkaç dakika sonra tekrar dene.";
+                case GirisHatasi.SunucuHatasi: return "Sunucuda bir sorun oldu. Biraz sonra tekrar dene.";
+                case GirisHatasi.BelirtecGecersiz: return "Oturumun süresi doldu. Parolanla giriş yap.";
+                case GirisHatasi.BaskaYerdenGirildi: return "Hesabına başka bir yerden giriş yapıldı.";
                 case GirisHatasi.GecersizEposta: return "E-posta adresi geçersiz. Boş bırakabilir ya da düzeltebilirsin.";
                 default: return "Giriş reddedildi.";
             }
@@ -1686,7 +1701,7 @@ namespace Miteria.Oyun
 
         public void MuhimmatSec(ushort no)
         {
-            MuhimmatGonder(MuhimmatIslemTuru.Topla, no);
+            MuhimmatGonder(MuhimmatIslemTuru.Sec, no);
             Ses.O.Cal("tik", 0.4f, 1.2f);
         }
 
@@ -1737,7 +1752,7 @@ namespace Miteria.Oyun
         {
             Ayarlar.Oto = acik;
             PlayerPrefs.Save();
-            MuhimmatGonder(MuhimmatIslemTuru.OtoAyarla, (ushort)(acik ? 1 : 0));
+            MuhimmatGonder(MuhimmatIslemTuru.OtoRoket, (ushort)(acik ? 1 : 0));
             Ses.O.Cal("tik", 0.4f, acik ? 1.25f : 0.9f);
         }
 
@@ -1812,8 +1827,8 @@ namespace Miteria.Oyun
             var d = BekleyenDavet;
             if (d == null) return;
             BekleyenDavet = null;
-            if (d.DavetTuru == DavetTuru.Grup) GrupIslemi(kabul ? GrupIslemTuru.DavetKabul : GrupIslemTuru.DavetReddet, "");
-            else KlanIslemi(kabul ? KlanIslemTuru.DavetKabul : KlanIslemTuru.DavetReddet, "", "");
+            if (d.DavetTuru == DavetTuru.Grup) GrupIslemi(kabul ? GrupIslemTuru.Kabul : GrupIslemTuru.Reddet, "");
+            else KlanIslemi(kabul ? KlanIslemTuru.Kabul : KlanIslemTuru.Reddet, "", "");
         }
 
         public void SohbetGonder(Kanal kanal, string satir)
@@ -1826,10 +1841,10 @@ namespace Miteria.Oyun
                 var komut = p[0].ToLowerInvariant();
                 if ((komut == "/f" || komut == "/ö" || komut == "/ozel") && p.Length >= 3) { Ag.Gonder(new SohbetGonderMesaji { Kanal = Kanal.Ozel, Hedef = p[1], Metin = p[2] }); return; }
                 if (komut == "/davet" && p.Length >= 2) { GrupIslemi(GrupIslemTuru.Davet, p[1]); return; }
-                if (komut == "/kdavet" && p.Length >= 2) { KlanIslemi(KlanIslemTuru.Uyelik, p[1]); return; }
+                if (komut == "/kdavet" && p.Length >= 2) { KlanIslemi(KlanIslemTuru.Davet, p[1]); return; }
                 if (komut == "/ayril") { GrupIslemi(GrupIslemTuru.Ayril); return; }
-                if ((komut == "/arkadas" || komut == "/arkadaş") && p.Length >= 2) { ArkadasIslemi(ArkadasIslemTuru.Istek, p[1]); return; }
-                if (komut == "/engelle" && p.Length >= 2) { EngelIslemi(EngelIslemTuru.Koy, p[1]); return; }
+                if ((komut == "/arkadas" || komut == "/arkadaş") && p.Length >= 2) { ArkadasIslemi(ArkadasIslemTuru.Ekle, p[1]); return; }
+                if (komut == "/engelle" && p.Length >= 2) { EngelIslemi(EngelIslemTuru.Ekle, p[1]); return; }
                 if ((komut == "/engelkaldir" || komut == "/engelkaldır") && p.Length >= 2) { EngelIslemi(EngelIslemTuru.Kaldir, p[1]); return; }
                 if ((komut == "/sikayet" || komut == "/şikayet" || komut == "/şikâyet") && p.Length >= 2) { SikayetPenceresiAc(p[1]); return; }
                 SohbetGeldiYerel("Komutlar: /f ad mesaj · /davet ad · /kdavet ad · /arkadas ad · /ayril · /engelle ad · /engelkaldir ad · /sikayet ad");
@@ -1931,7 +1946,7 @@ namespace Miteria.Oyun
             if (k == null || Arayuz.YaziYaziliyor || Tuslar.Yakalaniyor) return;
 
             if (Tuslar.Basildi(Eylem.Hangar)) { PencereAc(ref HangarAcik); if (HangarAcik) HangarIste(); }
-            if (Tuslar.Basildi(Eylem.Klan)) { PencereAc(ref KlanAcik); if (KlanAcik) KlanIslemi(KlanIslemTuru.Liste, ""); }
+            if (Tuslar.Basildi(Eylem.Klan)) { PencereAc(ref KlanAcik); if (KlanAcik) KlanIslemi(KlanIslemTuru.Bilgi, ""); }
             if (Tuslar.Basildi(Eylem.Gorevler)) PencereAc(ref GorevAcik);
             if (Tuslar.Basildi(Eylem.Siralama)) PencereAc(ref SiralamaAcik);
             if (Tuslar.Basildi(Eylem.Magaza)) { PencereAc(ref MagazaAcik); if (MagazaAcik) HangarIste(); }   // fiyatlar canlı gelsin

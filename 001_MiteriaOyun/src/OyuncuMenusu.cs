@@ -66,7 +66,7 @@ namespace Miteria.Oyun
             _liste.Add(d);
         }
 
-        public void Ac(string ad, Vector2 konum, SohbetMesaji ileti)
+        public void Ac(string ad, Vector2 konum, SohbetMesaji ileti = null)
         {
             var o = OyunYoneticisi.O;
             // No menu for an empty name, outside gameplay, or for the pilot's own name, compared

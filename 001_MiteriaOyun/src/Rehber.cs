@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.UIElements;
 using Miteria.Ortak;
-using Ekn = Miteria.Ortak.Ekonomi;
 using G = Miteria.Oyun.Arayuz;
 
 namespace Miteria.Oyun

@@ -17,8 +17,8 @@ namespace Miteria.Oyun
         private string _imza;
 
         private static readonly SikayetNedeni[] Nedenler = {
-            SikayetNedeni.Hakaret, SikayetNedeni.Ciddilik, SikayetNedeni.Kufur,
-            SikayetNedeni.DolanduriciBaglanti, SikayetNedeni.DigerBaglanti,
+            SikayetNedeni.UygunsuzAd, SikayetNedeni.Hile, SikayetNedeni.Kufur,
+            SikayetNedeni.Spam, SikayetNedeni.Diger,
         };
 
         public SikayetPenceresi(VisualElement ust)

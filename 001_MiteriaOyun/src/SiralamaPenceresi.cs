@@ -112,7 +112,7 @@ namespace Miteria.Oyun
             // Truncated and clamped at zero. For example, 2.9 days left shows 2, and a season
             // already ended shows 0 rather than a negative number.
             int kalanGun = UnityEngine.Mathf.Max(0, (int)(Sezon.Bitis(s.SezonNo) - System.DateTime.UtcNow).TotalDays);
-            _ust.text = $"Sezon {s.SezonNo} · bitişe {kalanGun} gün · sezon ödülleri görünümdür, güç vermez{(s.SiralamaTuru == SiralamaTuru.Pilotlar && s.BenimSiram > 0 ? $"   ·   SENİN SIRAN: {s.BenimSiram}" : "")}";
+            _ust.text = $"Sezon {s.SezonNo} · bitişe {kalanGun} gün · sezon ödülleri görünümdür, güç vermez{(s.SiralamaTuru == SiralamaTuru.Pilot && s.BenimSiram > 0 ? $"   ·   SENİN SIRAN: {s.BenimSiram}" : "")}";
 
             _icerik.Clear();
             var kaydir = new ScrollView { style = { height = 520 } };
@@ -124,7 +124,7 @@ namespace Miteria.Oyun
                 satir.style.backgroundColor = new Color(1, 1, 1, i % 2 == 0 ? 0.03f : 0f);
 
                 // Your own row is matched by name and only on the pilots tab.
-                var benim = s.SiralamaTuru == SiralamaTuru.Pilotlar && r.Ad == o.PilotAdi;
+                var benim = s.SiralamaTuru == SiralamaTuru.Pilot && r.Ad == o.PilotAdi;
                 // Rank comes from list position (i+1), so rows are shown in the order received.
                 // The first three get gold, silver and bronze colours.
                 var sira = Arayuz.Yazi((i + 1).ToString(), "yazi-deger");
@@ -132,12 +132,12 @@ namespace Miteria.Oyun
                 sira.style.color = i == 0 ? new Color(1, 0.85f, 0.35f) : i == 1 ? new Color(0.85f, 0.88f, 0.92f) : i == 2 ? new Color(0.9f, 0.6f, 0.35f) : new Color(0.6f, 0.7f, 0.8f);
                 satir.Add(sira);
 
-                var isim = Arayuz.Yazi(s.SiralamaTuru == SiralamaTuru.Klanlar ? $"[{r.Ad}]" : (string.IsNullOrEmpty(r.Klan) ? "" : $"[{r.Klan}] ") + r.Ad, "yazi-orta");
+                var isim = Arayuz.Yazi(s.SiralamaTuru == SiralamaTuru.Klan ? $"[{r.Ad}]" : (string.IsNullOrEmpty(r.Klan) ? "" : $"[{r.Klan}] ") + r.Ad, "yazi-orta");
                 isim.style.width = 460;
-                isim.style.color = benim ? Color.white : s.SiralamaTuru == SiralamaTuru.Klanlar ? new Color(1, 0.85f, 0.45f) : Renkler.Taraf(r.Taraf);
+                isim.style.color = benim ? Color.white : s.SiralamaTuru == SiralamaTuru.Klan ? new Color(1, 0.85f, 0.45f) : Renkler.Taraf(r.Taraf);
                 satir.Add(isim);
 
-                if (s.SiralamaTuru == SiralamaTuru.Pilotlar)
+                if (s.SiralamaTuru == SiralamaTuru.Pilot)
                     satir.Add(Arayuz.Yazi($"Sv {r.Seviye}", "yazi-kucuk"));
                 satir.Add(Arayuz.Kutu("bosluk"));
                 satir.Add(Arayuz.Yazi(Arayuz.Sayi(r.Puan), "yazi-deger", "yazi-altin"));

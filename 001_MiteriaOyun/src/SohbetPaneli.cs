@@ -192,7 +192,7 @@ namespace Miteria.Oyun
             l.RegisterCallback<PointerMoveEvent>(e =>
             {
                 // Parmak kaydırmaya çevrilince uzun basma iptal.
-                if (zamanlayici != null && (e.position - basKonum).sqrMagnitude > 144f)
+                if (zamanlayici != null && ((Vector2)e.position - basKonum).sqrMagnitude > 144f)
                     zamanlayici.Pause();
             });
             l.RegisterCallback<PointerUpEvent>(_ => zamanlayici?.Pause());

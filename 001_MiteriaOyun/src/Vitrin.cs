@@ -35,7 +35,7 @@ namespace Miteria.Oyun
                 // Cycles sides 1..4 and formations 0..3 across the six ships, so each side and
                 // formation appears at least once.
                 var t = (byte)(i % 4 + 1);
-                var m = new NesneDogduMesaji { Id = 1000 + i, NesneTuru = NesneTuru.Gemi,
+                var m = new NesneDogduMesaji { Id = 1000 + i, NesneTuru = NesneTuru.Oyuncu,
                     Sinif = (ushort)(i + 1), Taraf = t, Seviye = 1, Ad = GemiSinifi.Bul(i + 1).Ad,
                     Govde = 1, MaxGovde = 1, Eslikci = GemiSinifi.Bul(i + 1).Eslikci, Dizilim = (byte)(i % 4) };
                 // Ships sit 900 apart; with i = 0..5 the x offsets run from -2250 to +2250 around
@@ -56,7 +56,7 @@ namespace Miteria.Oyun
             }
             for (int i = 0; i < 4; i++)
             {
-                var m = new NesneDogduMesaji { Id = 3000 + i, NesneTuru = i < 3 ? NesneTuru.MadenMesaji : NesneTuru.KutuMesaji,
+                var m = new NesneDogduMesaji { Id = 3000 + i, NesneTuru = i < 3 ? NesneTuru.Kaya : NesneTuru.Kutu,
                     Sinif = (ushort)(i < 3 ? i : 1), Ad = i < 3 ? Atolye.MadenAdi((Maden)i) : "Kargo kutusu", Govde = 1, MaxGovde = 1 };
                 m.Hareket = HareketDurumu.Duran(ox - 2600 + i * 500, oy - 900, 0);
                 l.Add(GemiGorunumu.Olustur(m, false, kok));
@@ -106,7 +106,7 @@ namespace Miteria.Oyun
                 Seviye = 30, Ad = ad, Govde = 1, MaxGovde = 1, Boya = boya, LazerRengi = lazer, IzRengi = iz };
             // Only ships get escorts and a fixed formation 2; other kinds leave these fields
             // unset.
-            if (tur == NesneTuru.Gemi) { m.Eslikci = GemiSinifi.Bul(sinif).Eslikci; m.Dizilim = 2; }
+            if (tur == NesneTuru.Oyuncu) { m.Eslikci = GemiSinifi.Bul(sinif).Eslikci; m.Dizilim = 2; }
             m.Hareket = HareketDurumu.Duran(x, y, 0);
             return GemiGorunumu.Olustur(m, false, kok);
         }
@@ -117,9 +117,9 @@ namespace Miteria.Oyun
             var o = OyunYoneticisi.O;
             _saldiranlar = new[]
             {
-                Koy(kok, 5001, NesneTuru.Gemi, 6, 1, "Simurg", ox, oy, 104, 203, 302),
-                Koy(kok, 5002, NesneTuru.Gemi, 4, 1, "Kartal", ox - 820, oy + 260, 0, 203, 0),
-                Koy(kok, 5003, NesneTuru.Gemi, 5, 1, "Toygar", ox + 420, oy + 520, 0, 203, 0),
+                Koy(kok, 5001, NesneTuru.Oyuncu, 6, 1, "Simurg", ox, oy, 104, 203, 302),
+                Koy(kok, 5002, NesneTuru.Oyuncu, 4, 1, "Kartal", ox - 820, oy + 260, 0, 203, 0),
+                Koy(kok, 5003, NesneTuru.Oyuncu, 5, 1, "Toygar", ox + 420, oy + 520, 0, 203, 0),
             };
             _dev = Koy(kok, 5100, NesneTuru.Npc, 106, 9, "Kara Rahim", ox + 2500, oy - 1500);
             _hedefler = new[] { _dev,

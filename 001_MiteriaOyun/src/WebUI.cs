@@ -94,7 +94,7 @@ namespace Miteria.Oyun
             _ozet.text = "Arkadaş: " + arkadas + " / " + 100 + "   ·   çevrimiçi: " + cevrimici;
 
             var liste = new ScrollView { style = { height = 470f } };
-            Bolum(liste, o, m, Miteria.Ortak.ArkadasDurum.GelenIstek, "GELEN İSTEKLER");
+            Bolum(liste, o, m, Miteria.Ortak.ArkadasDurum.Gelen, "GELEN İSTEKLER");
             Bolum(liste, o, m, Miteria.Ortak.ArkadasDurum.Arkadas, "ARKADAŞLAR");
             Bolum(liste, o, m, Miteria.Ortak.ArkadasDurum.Giden, "GÖNDERİLEN İSTEKLER");
             // The empty state appears only when there are no rows at all. Every section header is
@@ -119,7 +119,7 @@ namespace Miteria.Oyun
                 if (ilk)
                 {
                     var b = Arayuz.Yazi(baslik, "alan-baslik");
-                    if (durum == Miteria.Ortak.ArkadasDurum.GelenIstek) b.style.color = new Color(1f, .85f, .4f);
+                    if (durum == Miteria.Ortak.ArkadasDurum.Gelen) b.style.color = new Color(1f, .85f, .4f);
                     liste.Add(b);
                     ilk = false;
                 }
@@ -131,7 +131,7 @@ namespace Miteria.Oyun
         {
             var r = Arayuz.Kutu("satir");
             r.style.paddingTop = 4f; r.style.paddingBottom = 4f; r.style.alignItems = Align.Center;
-            r.style.backgroundColor = new Color(1f, 1f, 1f, a.Durum == Miteria.Ortak.ArkadasDurum.GelenIstek ? 0.06f : 0.025f);
+            r.style.backgroundColor = new Color(1f, 1f, 1f, a.Durum == Miteria.Ortak.ArkadasDurum.Gelen ? 0.06f : 0.025f);
             r.style.marginBottom = 3f;
             bool arkadas = a.Durum == Miteria.Ortak.ArkadasDurum.Arkadas;
             var nokta = Arayuz.Yazi(arkadas ? (a.Cevrimici ? "●" : "○") : "◆", "yazi-kucuk");
@@ -172,7 +172,7 @@ namespace Miteria.Oyun
             dahasi.tooltip = "Engelle, şikâyet et";
             switch (a.Durum)
             {
-                case Miteria.Ortak.ArkadasDurum.GelenIstek:
+                case Miteria.Ortak.ArkadasDurum.Gelen:
                     var kabul = Dugme("KABUL ET", () => o.ArkadasIslemi(Miteria.Ortak.ArkadasIslemTuru.Kabul, kim), 130f);
                     kabul.style.backgroundColor = new Color(.12f, .45f, .25f, .95f); kabul.style.color = Color.white;
                     r.Add(kabul);
@@ -183,7 +183,7 @@ namespace Miteria.Oyun
                     // typing goes straight to the whisper.
                     var fis = Dugme("FISILDA", () => { o.ArkadasAcik = false; o.Arayuz.SohbeteOdaklan("/f " + kim + " "); }, 110f);
                     fis.SetEnabled(a.Cevrimici); r.Add(fis);
-                    var davet = Dugme("GRUBA DAVET", () => o.GrupIslemi(Miteria.Ortak.GrupIslemTuru.Ekle, kim), 140f);
+                    var davet = Dugme("GRUBA DAVET", () => o.GrupIslemi(Miteria.Ortak.GrupIslemTuru.Davet, kim), 140f);
                     // A group invite needs the friend to be online and on the same side.
                     // Whispering needs only online.
                     davet.SetEnabled(a.Cevrimici && a.Taraf == o.BenimTaraf);
