@@ -17,7 +17,7 @@ namespace Miteria.Oyun
         /// </summary>
         private static readonly Kanal[] Sekmeler =
         {
-            Kanal.Genel, Kanal.Taraf, Kanal.Klan, Kanal.Grup, Kanal.Grupsuz,
+            Kanal.Genel, Kanal.Taraf, Kanal.Klan, Kanal.Grup, Kanal.Harita,
         };
 
         private readonly VisualElement _kok;
@@ -137,7 +137,7 @@ namespace Miteria.Oyun
                 case Kanal.Taraf:   return new Color(0.5f, 0.85f, 1f);
                 case Kanal.Klan:    return new Color(0.75f, 0.9f, 0.7f);
                 case Kanal.Grup:    return new Color(0.5f, 1f, 0.75f);
-                case Kanal.Grupsuz: return new Color(1f, 0.82f, 0.45f);
+                case Kanal.Harita: return new Color(1f, 0.82f, 0.45f);
                 case Kanal.Ozel:    return new Color(1f, 0.6f, 0.95f);
                 case Kanal.Sistem:  return new Color(1f, 0.7f, 0.5f);
                 default:            return new Color(0.85f, 0.9f, 0.95f);

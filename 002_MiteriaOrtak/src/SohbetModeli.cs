@@ -12,7 +12,6 @@ public enum Kanal : byte
     Klan = 4,
     Ozel = 5,
     Sistem = 6,
-    Grupsuz = 7,
 }
 
 public enum BildirimTuru : byte

@@ -2,8 +2,10 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using Miteria.Oynatici;
 using Miteria.Oyun;
+using Miteria.Sunucu;
 using UnityEngine;
 using Xunit;
 
@@ -15,6 +17,7 @@ namespace Miteria.Tests;
 public static class OyunOrtami
 {
     public static readonly Konsol Konsol = new Konsol();
+    static int _sayac;
 
     public static OyunYoneticisi Baslat(params string[] arg)
     {
@@ -27,6 +30,15 @@ public static class OyunOrtami
         return OyunYoneticisi.O;
     }
 
+    /// <summary>Registers a new pilot through the command line (-ad -parola -kayit) and waits until it is in game.</summary>
+    public static OyunYoneticisi Gir(SunucuUygulamasi s, string ad = null, params string[] ek)
+    {
+        ad ??= "Pilot" + ++_sayac;
+        var o = Baslat(new[] { "-sunucu", s.Adres, "-ad", ad, "-parola", "gizli123", "-kayit" }.Concat(ek).ToArray());
+        Assert.True(Bekle(() => o.Ekran == Ekran.Oyunda && o.Bilgi != null), "oyuna girilemedi: " + o.Hata);
+        return o;
+    }
+
     /// <summary>Runs frames until the condition holds, at most the given seconds.</summary>
     public static bool Bekle(Func<bool> kosul, float saniye = 10f)
     {
@@ -37,4 +49,27 @@ public static class OyunOrtami
         }
         return kosul();
     }
+
+    public static T Sunucuda<T>(SunucuUygulamasi s, Func<Miteria.Sunucu.Oyun, T> f) { lock (s.Oyun.Kilit) return f(s.Oyun); }
 }
+
+/// <summary>One server stand-in in this process for every test of the game.</summary>
+public sealed class SunucuOrtami : IAsyncLifetime
+{
+    public SunucuUygulamasi S { get; private set; }
+
+    public async Task InitializeAsync()
+    {
+        S = new SunucuUygulamasi(new SunucuAyarlari { Port = 0, Sessiz = true, Kuponlar = "HOSGELDIN=kredi:10000" });
+        await S.BaslatAsync();
+    }
+
+    public async Task DisposeAsync()
+    {
+        EngineHost.Reset();
+        await S.DurdurAsync();
+    }
+}
+
+[CollectionDefinition("Oyun")]
+public class OyunKoleksiyonu : ICollectionFixture<SunucuOrtami> { }
