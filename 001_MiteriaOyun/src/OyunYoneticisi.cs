@@ -741,7 +741,7 @@ namespace Miteria.Oyun
         void Update()
         {
             // Oyun dışındaki ekranlarda Esc ayarları açar/kapatır
-            if (Ekran != Ekran.Oyunda && Keyboard.current != null && Keyboard.current.escapeKey.wasPressedThisFrame && !Arayuz.YaziYaziliyor)
+            if (Ekran != Ekran.Oyunda && Keyboard.current != null && Keyboard.current.escapeKey.wasPressedThisFrame && !Arayuz.YaziYaziliyor && !Tuslar.Yakalaniyor)
             {
                 if (Application.isMobilePlatform)
                 {

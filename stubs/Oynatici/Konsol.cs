@@ -98,6 +98,7 @@ namespace Miteria.Oynatici
                 case RadioButtonGroup r:
                     var secenekler = r.choices?.ToList() ?? new List<string>();
                     int i = secenekler.FindIndex(x => Esit(x, secim));
+                    if (i < 0) i = Dugmeler(r).FindIndex(x => Esit(x, secim));
                     if (i < 0) return "yok: \"" + secim + "\" seçeneği (" + string.Join(", ", secenekler) + ")";
                     r.value = i;
                     return Sonra();
@@ -147,14 +148,21 @@ namespace Miteria.Oynatici
                     if (f.isPasswordField) v = new string('*', v.Length);
                     return (string.IsNullOrEmpty(f.label) ? "" : f.label + ": ") + "[" + Tek(v) + "_]" + kapali;
                 case Toggle t: return (t.value ? "[x] " : "[ ] ") + Tek(string.IsNullOrEmpty(t.text) ? t.label : t.text) + kapali;
-                case DropdownField d: return (string.IsNullOrEmpty(d.label) ? "" : d.label + ": ") + "<" + d.value + " ▾>" + kapali;
+                case DropdownField d: return (string.IsNullOrEmpty(d.label) ? "" : d.label + ": ") + "<" + Tek(d.Q<TextElement>(className: "unity-base-popup-field__text")?.text ?? d.value) + " ▾>" + kapali;
                 case RadioButtonGroup r:
-                    var c = r.choices?.ToList() ?? new List<string>();
-                    return r.label + ": " + string.Join(" ", c.Select((x, i) => (i == r.value ? "(•) " : "( ) ") + x)) + kapali;
+                    return r.label + ": " + string.Join(" ", Dugmeler(r).Select((x, i) => (i == r.value ? "(•) " : "( ) ") + x)) + kapali;
                 case Slider s: return (string.IsNullOrEmpty(s.label) ? "" : s.label + ": ") + s.value.ToString("0.00", CultureInfo.InvariantCulture) + kapali;
                 case TextElement t: return string.IsNullOrWhiteSpace(t.text) ? null : Tek(t.text);
             }
             return null;
+        }
+
+        /// <summary>The texts a radio group shows on its buttons (its choices as written on screen).</summary>
+        static List<string> Dugmeler(RadioButtonGroup r)
+        {
+            var l = new List<string>();
+            r.Query<RadioButton>().ForEach(b => l.Add(Tek(b.text)));
+            return l;
         }
 
         /// <summary>A button's own text, or the texts of the labels inside it (icon buttons, tabs).</summary>

@@ -123,7 +123,6 @@ namespace UnityEngine.UIElements
         public static readonly string inputUssClassName = "unity-base-field__input";
 
         private TValueType _value;
-        private string _label;
         internal readonly VisualElement visualInput;
 
         public Label labelElement { get; }
@@ -143,12 +142,12 @@ namespace UnityEngine.UIElements
             }
         }
 
+        /// <summary>As in Unity, the label element's own text: whoever rewrites that element (a translation) changes the label.</summary>
         public string label
         {
-            get => _label;
+            get => labelElement.text;
             set
             {
-                _label = value;
                 labelElement.text = value ?? "";
                 if (string.IsNullOrEmpty(value)) labelElement.RemoveFromHierarchy();
                 else if (labelElement.hierarchy.parent != this) hierarchy.Insert(0, labelElement);
@@ -178,7 +177,7 @@ namespace UnityEngine.UIElements
             MarkDirtyRepaint();
         }
 
-        public override string ToString() => base.ToString() + (string.IsNullOrEmpty(_label) ? "" : " \"" + _label + "\"") + " = " + _value;
+        public override string ToString() => base.ToString() + (string.IsNullOrEmpty(label) ? "" : " \"" + label + "\"") + " = " + _value;
     }
 
     public abstract class TextInputBaseField<TValueType> : BaseField<TValueType>
