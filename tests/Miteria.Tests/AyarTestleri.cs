@@ -73,8 +73,8 @@ public class AyarTestleri(SunucuOrtami ortam)
 
             K("tikla TUŞLAR");
             Assert.Contains("BİR TUŞA BAS…", K("tikla H"));
-            K("tus G");
-            Assert.Equal((Key.G, Key.H), (Tuslar.Al(Eylem.Hangar), Tuslar.Al(Eylem.Gorevler)));
+            K("tus Y");
+            Assert.Equal(Key.Y, Tuslar.Al(Eylem.Hangar));
 
             K("tikla KISAYOLLAR");
             K("tikla ›");
@@ -82,7 +82,9 @@ public class AyarTestleri(SunucuOrtami ortam)
 
             K("tus Escape");
             Assert.False(o.AyarlarAcik);
-            K("tus G");
+            K("tus H");
+            Assert.False(o.HangarAcik);
+            K("tus Y");
             Assert.True(o.HangarAcik);
             K("tus Escape");
             K("tus Digit1");
@@ -122,7 +124,7 @@ public class AyarTestleri(SunucuOrtami ortam)
     [Fact]
     public void KomutSatiriBetikliOyunEkranTuruVeVitrin()
     {
-        var o = OyunOrtami.Gir(ortam.S, "BetikPilotu", "-komut", "merhaba_filo", "-islem", "SatinAl:11", "-otomatik", "-davetkabul");
+        OyunOrtami.Gir(ortam.S, "BetikPilotu", "-komut", "merhaba_filo", "-islem", "SatinAl:11", "-otomatik", "-davetkabul");
         var davetci = new Baglanti(null, "deneme");
         try
         {
