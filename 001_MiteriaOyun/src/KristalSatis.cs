@@ -43,7 +43,7 @@ namespace Miteria.Oyun
 
         public static void Yanit(MakbuzYanitiMesaji m)
         {
-            // Only the Basari status counts as success; every other status is reported as a
+            // Only the Tamam status counts as success; every other status is reported as a
             // failure.
             Bildir(m.Metin, m.Durum == MakbuzDurumu.Tamam);
         }
