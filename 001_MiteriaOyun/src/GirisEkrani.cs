@@ -549,6 +549,10 @@ namespace Miteria.Oyun
             if (hosgeldin && _hosgeldinAd.text != o.KayitliAd)
                 _hosgeldinAd.text = o.KayitliAd;
 
+            // Girişten sonra parola bellekten silinir; alanlar da onu göstersin
+            if (_parola.value != o.Parola) _parola.SetValueWithoutNotify(o.Parola);
+            if (_parolaTekrar.value != o.ParolaTekrar) _parolaTekrar.SetValueWithoutNotify(o.ParolaTekrar);
+
             bool kayitKipi = o.KayitKipi;
             _parolaTekrarKutu.style.display = kayitKipi ? DisplayStyle.Flex : DisplayStyle.None;
             _unuttum.style.display = kayitKipi ? DisplayStyle.None : DisplayStyle.Flex;

@@ -299,9 +299,9 @@ namespace Miteria.Oyun
             {
                 _gosterilenBekleyen = o.SosyalBekleyen;
                 _ad.SetValueWithoutNotify(o.SosyalOnerilenAd ?? "");
-                // SeciliTaraf above 3 falls back to 0, the "pick for me" option, so a leftover
+                // SeciliTaraf above 4 falls back to 0, the "pick for me" option, so a leftover
                 // value never highlights an index that has no button.
-                Sec(o.SeciliTaraf <= 3 ? o.SeciliTaraf : (byte)0);
+                Sec(o.SeciliTaraf <= 4 ? o.SeciliTaraf : (byte)0);
                 _bilgi.text = o.SosyalBekleyenSaglayici == SosyalSaglayici.Apple
                     ? "Apple hesabın doğrulandı. Bu sunucuda henüz pilotun yok: pilot adını ve tarafını seç."
                     : "Google hesabın doğrulandı. Bu sunucuda henüz pilotun yok: pilot adını ve tarafını seç.";

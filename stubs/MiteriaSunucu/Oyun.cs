@@ -166,7 +166,7 @@ public sealed class Oyun
     public void PilotuSil(Pilot p)
     {
         var b = p.Baglanti;
-        if (b != null) { Cik(p); b.Pilot = null; b.Kapat(); }
+        if (b != null) { Cik(p); b.Gonder(new GirisYanitiMesaji { Hata = GirisHatasi.HesapYok, Ad = p.Ad }); b.Pilot = null; b.Kapat(); }
         SosyalIs.Unut(p);
         Pilotlar.Remove(p.Ad);
     }
