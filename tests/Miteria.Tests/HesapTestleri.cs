@@ -216,7 +216,7 @@ public class HesapTestleri(SunucuOrtami ortam)
         byte enAz = Sunucuda(s => Enumerable.Range(1, Taraflar.Sayi).OrderBy(t => s.Pilotlar.Values.Count(p => p.Taraf == t)).Select(t => (byte)t).First());
         K("tikla PİLOTU OLUŞTUR VE UÇ");
         Gor("SEVİYE 1");
-        Assert.Equal(enAz, Sunucuda(s => s.PilotBul("Secilen").Taraf));
+        Assert.Equal((enAz, "secilen@ornek.com"), Sunucuda(s => (s.PilotBul("Secilen").Taraf, s.PilotBul("Secilen").Eposta)));
     }
 
     [Fact]
@@ -245,11 +245,14 @@ public class HesapTestleri(SunucuOrtami ortam)
         Assert.DoesNotContain("TEKRAR HOŞ GELDİN", K("ekran"));
         Assert.Equal("", PlayerPrefs.GetString("zg.belirtec"));
 
-        // A reconnect whose session the server no longer knows ends at the login screen.
+        // Not remembered on this computer: no token is saved, but the session still reconnects
+        // with it; one the server no longer knows ends at the login screen.
         K("tikla GİRİŞ");
         K("yaz PAROLA gizli123");
+        K("sec \"Beni bu bilgisayarda hatırla\" kapalı");
         K("tikla GİRİŞ YAP");
         Gor("SEVİYE 1");
+        Assert.Equal("", PlayerPrefs.GetString("zg.belirtec"));
         Sunucuda(s => { var p = s.PilotBul("Oturumcu"); p.Belirtecler.Clear(); p.Baglanti.Kapat(); return 0; });
         Gor("Yeniden bağlanılıyor", 3);
         Gor("Oturumun süresi doldu. Parolanla giriş yap.", 5);
