@@ -108,6 +108,7 @@ public sealed class SosyalIsler
                     : h == p ? "Kendini davet edemezsin."
                     : !h.Cevrimici ? h.Ad + " çevrimiçi değil."
                     : h.Grup != null ? h.Ad + " zaten bir grupta."
+                    : h.Taraf != p.Taraf ? "Grup yalnız aynı taraftan pilotlarla kurulur."
                     : h.Engellenenler.Contains(p.Ad) ? h.Ad + " davetini almıyor."
                     : p.Grup != null && p.Grup.Lider != p ? "Yalnız grup lideri davet eder."
                     : p.Grup != null && p.Grup.Uyeler.Count >= Sosyal.GrupEnCok ? "Grup dolu (" + Sosyal.GrupEnCok + ")."
@@ -203,7 +204,7 @@ public sealed class SosyalIsler
                 string neden = k != null ? "Zaten bir klandasın."
                     : !Sosyal.KlanEtiketiGecerli(a) ? "Klan etiketi 2-4 harf ya da rakam olmalı."
                     : !Sosyal.KlanAdiGecerli(b) ? "Klan adı 3-24 karakter olmalı: harf, rakam, boşluk, - ya da _."
-                    : _o.Klanlar.Any(x => x.Etiket.Equals(a, StringComparison.OrdinalIgnoreCase)) ? "[" + a + "] etiketi alınmış."
+                    : _o.Klanlar.Any(x => x.Etiket == a.Buyuk()) ? "[" + a.Buyuk() + "] etiketi alınmış."
                     : _o.Klanlar.Any(x => x.Ad.Equals(b, StringComparison.OrdinalIgnoreCase)) ? b + " adı alınmış."
                     : p.Kredi < Sosyal.KlanBedeli ? "Klan kurmak " + Kultur.Sayi(Sosyal.KlanBedeli) + " kredi ister."
                     : null;
@@ -362,6 +363,8 @@ public sealed class SosyalIsler
                     : p.Engellenenler.Count >= Sosyal.EngelEnCok ? "Engel listen dolu (" + Sosyal.EngelEnCok + ")." : null;
                 if (neden != null) { _o.Gonder(p, d.EngelDurumu(p)); _o.Sonuc(p, false, neden); return; }
                 p.Engellenenler.Add(h.Ad);
+                // Blocking ends a friendship or a pending request, both ways.
+                if (p.Arkadaslar.Remove(h.Id) | h.Arkadaslar.Remove(p.Id)) { _o.Gonder(p, ArkadasDurumu(p)); _o.Gonder(h, ArkadasDurumu(h)); }
                 _o.Gonder(p, d.EngelDurumu(p));
                 _o.Sonuc(p, true, h.Ad + " engellendi; iletilerini ve davetlerini görmeyeceksin.");
                 return;
