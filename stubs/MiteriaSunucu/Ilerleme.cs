@@ -140,7 +140,9 @@ public sealed class Ilerleme
     {
         if (p.GorulenSektorler.Add(no)) Ayarla(p, Sayac.SektorSayisi, p.GorulenSektorler.Count);
         var a = Sefer.Adim(p.Hangar.SeferAdim);
-        if (a != null && a.Tur == SeferTuru.Sektor && Sefer.SektorUyar(no, p.Taraf, a.Hedef)) SeferIlerle(p, SeferTuru.Sektor, a.Hedef);
+        if (a == null || a.Tur != SeferTuru.Sektor || !Sefer.SektorUyar(no, p.Taraf, a.Hedef)) return;
+        SeferIlerle(p, SeferTuru.Sektor, a.Hedef);
+        _o.Gonder(p, _o.Durum.HangarDurumu(p));
     }
 
     // ---------- counters, quests, campaign ----------

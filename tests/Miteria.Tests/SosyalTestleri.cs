@@ -122,10 +122,10 @@ public class SosyalTestleri(SunucuOrtami ortam)
             Assert.Equal(1, p.Hangar.SeferAdim);
             Assert.Equal(kristal + adim1.Kristal, p.Hangar.Kristal);
             Assert.True(p.Kredi >= kredi + adim1.Kredi);
-            return 0;
         });
 
         // Daily quests: the finished one's reward is claimed once.
+        long puan = Sunucuda(s => s.PilotBul(ad).SezonPuani);
         e = Ekran("tikla GÜNLÜK GÖREVLER");
         Assert.Contains("Yeni görevlere kalan:", e);
         Ekran("tikla ÖDÜLÜ AL");
@@ -134,8 +134,7 @@ public class SosyalTestleri(SunucuOrtami ortam)
         {
             var p = s.PilotBul(ad);
             Assert.True(p.Hangar.Gorevler[0].Alindi);
-            Assert.Equal(Gorevler.GorevPuani, p.SezonPuani - adim1.Gereken * Gorevler.NpcPuani(NpcTuru.Bul(adim1.Hedef)));
-            return 0;
+            Assert.Equal(puan + Gorevler.GorevPuani, p.SezonPuani);
         });
 
         // Achievements follow the counters.
@@ -160,7 +159,6 @@ public class SosyalTestleri(SunucuOrtami ortam)
             s.PilotBul(ad).SezonPuani = enCok + 1000;
             iki.P.SezonPuani = 700;
             iki.P.Kredi = Sosyal.KlanBedeli;
-            return 0;
         });
         iki.Gonder(new KlanIslemiMesaji { Islem = KlanIslemTuru.Kur, A = etiket, B = "Sira Klani" });
 
@@ -661,6 +659,16 @@ public class SosyalTestleri(SunucuOrtami ortam)
         Islem(HangarIslemTuru.SeferOdulu);
         Assert.Equal(1, h.SeferAdim);
         Assert.Equal(0, h.SeferIlerleme);
+        // A sector step is done on entering the sector, and the pilot is told.
+        int sektorAdimi = Array.FindIndex(Sefer.Adimlar, x => x.Tur == SeferTuru.Sektor);
+        Sunucuda(s =>
+        {
+            h.SeferAdim = sektorAdimi;
+            var hedef = s.Dunya.HaritaAl(Enumerable.Range(1, 200).First(n => Sefer.SektorUyar(n, 1, Sefer.Adimlar[sektorAdimi].Hedef)));
+            s.Dunya.HaritayaGir(a.P, hedef, 1000, 1000);
+        });
+        var son = JsonUtility.FromJson<Hangar>(a.Gelen.OfType<HangarDurumuMesaji>().Last().Json);
+        Assert.Equal((sektorAdimi, 1), (son.SeferAdim, son.SeferIlerleme));
         Sunucuda(s => { h.SeferAdim = Sefer.Adimlar.Length; });
         Islem(HangarIslemTuru.SeferOdulu);
         Assert.Equal("Sefer tamamlandı.", a.SonSonuc);
