@@ -146,6 +146,7 @@ public class SosyalTestleri(SunucuOrtami ortam)
         Ekran("tus Escape");
         Assert.True(Gorunur("◆ SEFER · " + Sefer.Hedef(Sefer.Adimlar[1], o.BenimTaraf)), K.Ekran());
         Assert.Contains("✓ " + Sunucuda(s => Gorevler.Metin(s.PilotBul(ad).Hangar.Gorevler[0])), K.Ekran());
+        Assert.Contains("Görev Adamı I", Ekran("tus G"));
     }
 
     [Fact]
