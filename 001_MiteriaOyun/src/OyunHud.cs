@@ -32,6 +32,7 @@ namespace Miteria.Oyun
         // Kilitli hedef
         readonly VisualElement _hedef;
         readonly Label _hedefAd, _hedefSeviye, _hedefDurum;
+        readonly Button _arkadasEkle;
         readonly Arayuz.Cubuk _hedefGovde, _hedefKalkan;
         // Üst orta durum satırları
         readonly VisualElement _yarik, _afis;
@@ -128,6 +129,16 @@ namespace Miteria.Oyun
             _hedefDurum = Arayuz.Yazi("", "yazi-mini", "ortala");
             _hedefDurum.style.marginTop = 3;
             _hedef.Add(_hedefDurum);
+            // Arkadaş penceresinin tarif ettiği yol: uzayda seçilen pilota arkadaşlık isteği.
+            _arkadasEkle = Gorsel.Dugme("+ ARKADAŞ", () =>
+            {
+                var o = OyunYoneticisi.O;
+                GemiGorunumu h = o != null && o.KilitHedef != 0 ? o.Bul(o.KilitHedef) : null;
+                if (h != null) o.ArkadasIslemi(ArkadasIslemTuru.Ekle, h.Ad);
+            }, Gorsel.Olumlu, false, 28f, 13f);
+            _arkadasEkle.name = "hud-arkadas-ekle";
+            _arkadasEkle.style.marginTop = 4;
+            _hedef.Add(_arkadasEkle);
             _ust.Add(_hedef);
 
             _yarik = Arayuz.Kutu("panel");
@@ -549,6 +560,7 @@ namespace Miteria.Oyun
                 Goster(_hedefKalkan.Dis, true);
                 _hedefKalkan.Ayarla(0.45f, "KALKAN 27.000 / 60.000");
                 Yaz(_hedefDurum, "KİLİTLİ");
+                Goster(_arkadasEkle, false);
                 return;
             }
             Yaz(_hedefAd, (h.KlanEtiketi.Length > 0 ? "[" + h.KlanEtiketi + "] " : "") + h.Ad);
@@ -560,6 +572,8 @@ namespace Miteria.Oyun
             _hedefKalkan.Ayarla(h.MaxKalkan > 0 ? (float)h.Kalkan / h.MaxKalkan : 0f, "KALKAN " + Arayuz.Sayi(h.Kalkan) + " / " + Arayuz.Sayi(h.MaxKalkan));
             Yaz(_hedefDurum, o.Saldiriyor ? "SALDIRIYORSUN" : "KİLİTLİ");
             _hedefDurum.style.color = o.Saldiriyor ? Gorsel.Tehlike : Gorsel.Soluk;
+            Goster(_arkadasEkle, h.Tur == NesneTuru.Oyuncu && !h.Ben
+                && (o.Arkadaslar == null || !o.Arkadaslar.Satirlar.Exists(a => a.Ad == h.Ad)));
         }
 
         void DurumSatirlari(OyunYoneticisi o, long simdi, bool yavas)
@@ -633,6 +647,10 @@ namespace Miteria.Oyun
                     d.tooltip = (int)t >= 0 && tuslu ? d.text + " (" + Tuslar.Ad(t) + ")" : "";
             _yuvalarKirli = false;
             _nisan.Ayarla(o.KilitHedef != 0, o.Saldiriyor);
+            // Gelen arkadaşlık istekleri ARKADAŞLAR düğmesinde sayılır.
+            int gelen = o.GelenIstek;
+            string arkadaslar = gelen > 0 ? "ARKADAŞLAR (" + gelen + ")" : "ARKADAŞLAR";
+            if (_pencereDugmeleri[4].dugme.text != arkadaslar) _pencereDugmeleri[4].dugme.text = arkadaslar;
         }
 
         void MuhimmatiYenile(OyunYoneticisi o)

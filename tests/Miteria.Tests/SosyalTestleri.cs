@@ -254,6 +254,21 @@ public class SosyalTestleri(SunucuOrtami ortam)
     }
 
     [Fact]
+    public void HudHedeftekiPilotuArkadasEklerVeGelenIstegiSayar()
+    {
+        var o = IkiPilot("Gozcu", "Secilen", out string ad, out var iki);
+        int ikiId = iki.P.Id;
+        Assert.True(OyunOrtami.Bekle(() => o.Bul(ikiId) != null));
+        o.HedefSec(ikiId);
+        Assert.True(Gorunur("[+ ARKADAŞ]"), K.Ekran());
+        Ekran("tikla + ARKADAŞ");
+        Assert.True(OyunOrtami.Bekle(() => Sunucuda(s => s.PilotBul(ad).Arkadaslar.TryGetValue(ikiId, out var d) && d == ArkadasDurum.Giden)));
+        Assert.True(OyunOrtami.Bekle(() => !K.Ekran().Contains("[+ ARKADAŞ]")), K.Ekran());
+        new IkinciPilot(ortam.S, Ad("Isteyen"), o.BenimTaraf).Gonder(new ArkadasIslemiMesaji { Islem = ArkadasIslemTuru.Ekle, Ad = ad });
+        Assert.True(Gorunur("[ARKADAŞLAR (1)]"), K.Ekran());
+    }
+
+    [Fact]
     public void ArkadaslarIstekKabulFisildaCikar()
     {
         var o = IkiPilot("Dost", "Eski", out string ad, out var iki);
