@@ -49,7 +49,7 @@ namespace Miteria.Oyun
         readonly VisualElement _dizilimDugmesi, _dizilimSimgeYeri;
         readonly Label _dizilimSecili;
         readonly KucukHarita _harita;
-        readonly Label _haritaAdi;
+        readonly Label _haritaAdi, _rota;
         readonly OdulAkisi _odul;
         readonly SeviyeAfisi _seviyeAfisi;
         readonly List<(Button dugme, Eylem tus)> _pencereDugmeleri = new List<(Button, Eylem)>();
@@ -180,6 +180,11 @@ namespace Miteria.Oyun
             _haritaAdi = Arayuz.Yazi("", "alan-baslik");
             _haritaAdi.style.marginTop = 4;
             SagSutun.Add(_haritaAdi);
+            // Galaksi haritasında kurulan rota: her sektörde sıradaki geçit.
+            _rota = Arayuz.Yazi("", "yazi-mini");
+            _rota.name = "hud-rota";
+            _rota.style.color = Gorsel.AltinAcik;
+            SagSutun.Add(_rota);
             _harita = new KucukHarita();
             _harita.style.width = 360; _harita.style.height = 223; _harita.style.flexShrink = 0;
             SagSutun.Add(_harita);
@@ -484,6 +489,7 @@ namespace Miteria.Oyun
                 Yaz(_haritaAdi, o.Harita == null ? "" : Metin.Buyuk(o.Harita.Ad) + (o.Harita.PvP ? " · PvP" : ""));
             }
             _harita.MarkDirtyRepaint();
+            if (yavas) RotayiYenile(o);
 
             // Ölüm kartı: sunucunun yeniden doğuş anına geri sayım.
             Goster(_olum, o.Olu);
@@ -658,6 +664,14 @@ namespace Miteria.Oyun
                 _dizilimSecili.RemoveFromClassList("ceviri-yok");
                 Yaz(_dizilimSecili, Metin.Buyuk(Atolye.DizilimAdi((Dizilim)dizilim)));
             }
+        }
+
+        void RotayiYenile(OyunYoneticisi o)
+        {
+            KapiTanimi? k = o.SonrakiKapi;
+            HaritaTanimi hedef = k != null ? HaritaTanimi.Bul(o.RotaHedef) : null, sonraki = k != null ? HaritaTanimi.Bul(k.Value.HedefHarita) : null;
+            Goster(_rota, hedef != null && sonraki != null);
+            if (hedef != null && sonraki != null) Yaz(_rota, "ROTA · " + Metin.Buyuk(hedef.Ad) + " · SONRAKİ GEÇİT: " + Metin.Buyuk(sonraki.Ad));
         }
 
         /// <summary>Gelen ödül sayaca akar; seviye atlayınca seviye afişi açılır.</summary>

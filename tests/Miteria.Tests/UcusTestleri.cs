@@ -269,10 +269,12 @@ public class UcusTestleri(SunucuOrtami ortam)
         OyunOrtami.Konsol.Calistir("tikla " + komsu.Kod);
         Gor(ev.Ad + "  →  " + komsu.Ad);
         Assert.Contains("ROTA · 1 atlama", Ekran);
+        Assert.Contains("Pilot ", Ekran);       // the sector's pilot count from the server's galaxy state
         OyunOrtami.Konsol.Calistir("tikla GEÇİDE UÇ");
         Assert.False(o.HaritaAcik);
         Assert.Equal(komsu.No, o.RotaHedef);
         Assert.True(SunucudaBekle("UcusGecit", p => p.Gemi.Hareket.HedefX == kapi.X && p.Gemi.Hareket.HedefY == kapi.Y));
+        Gor("ROTA · " + Metin.Buyuk(komsu.Ad) + " · SONRAKİ GEÇİT: " + Metin.Buyuk(komsu.Ad));
         Tus("J");
         Gor("Yakında geçit yok; geçide yaklaş.");
 
@@ -289,6 +291,11 @@ public class UcusTestleri(SunucuOrtami ortam)
         Assert.True(OyunOrtami.Bekle(() => o.Harita.No == komsu.No));
         Gor(Metin.Buyuk(komsu.Ad));
         Assert.Equal(komsu.No, Sunucuda("UcusGecit", (p, _) => p.HaritaNo));
+        Assert.True(OyunOrtami.Bekle(() => !Ekran.Contains("SONRAKİ GEÇİT")));   // the route's end
+        Tus("M");
+        OyunOrtami.Konsol.Calistir("tikla ROTAYI KALDIR");
+        Assert.Equal(0, o.RotaHedef);
+        Assert.DoesNotContain("ROTAYI KALDIR", Ekran);
     }
 
 }
