@@ -156,9 +156,13 @@ public class UcusTestleri(SunucuOrtami ortam)
         Gor("KALKAN 0" + kalkan);
         Tus("Tab");                             // the salvo needs a target
         Assert.True(OyunOrtami.Bekle(() => o.KilitHedef != 0));
-        foreach (var k in new[] { "Digit1", "Digit2", "Digit3", "Digit4", "Digit5" }) Tus(k);
         var yetenekler = new[] { Yetenek.Itki, Yetenek.KalkanDalgasi, Yetenek.OnarimSurusu, Yetenek.FuzeSalvosu, Yetenek.Emp };
-        Assert.True(SunucudaBekle("UcusYetenek", p => yetenekler.All(y => p.YetenekHazirMs[(int)y] > 0)));
+        for (int i = 0; i < yetenekler.Length; i++)            // key n runs slot n's skill, and only that one
+        {
+            Tus("Digit" + (i + 1));
+            Assert.True(SunucudaBekle("UcusYetenek", p => p.YetenekHazirMs[(int)yetenekler[i]] > 0));
+            Assert.True(Sunucuda("UcusYetenek", (p, _) => yetenekler.Skip(i + 1).All(y => p.YetenekHazirMs[(int)y] == 0)));
+        }
         Assert.True(OyunOrtami.Bekle(() => yetenekler.All(y => o.YetenekHazirMs[(int)y] > o.SunucuMs)));
         Gor("KALKAN " + Arayuz.Sayi((int)Math.Round(o.Benim.MaxKalkan * Dunya.KalkanDalgasiOrani)) + kalkan);   // the shield wave
         Assert.Equal(Icerik.Simdi.MuhimmatAyar.BaslangicSapan - 3, Sunucuda("UcusYetenek", (p, _) => Cephane.Adet(p.Hangar, 23)));
@@ -411,6 +415,13 @@ public class UcusKurallariTestleri
 
         l = Atisa(s, p, b, AtisTuru.Lazer);                      // nothing left: the backup beam at a quarter
         Assert.Equal((int)Math.Round(hasar * Icerik.Simdi.Tempo.YedekIsinCarpani), l.OfType<AtisMesaji>().Single(a => a.Saldiran == p.Id).Hasar);
+
+        // A member fires at half the interval.
+        long son = s.Saat;
+        p.Hangar.UyelikBitisMs = s.Saat + 3_600_000;
+        Atisa(s, p, b, AtisTuru.Lazer);
+        Assert.Equal(Icerik.Simdi.Tempo.AralikMs(true, p.Degerler.AtisAralikCarpani), s.Saat - son);
+        Assert.True(s.Saat - son < Icerik.Simdi.Tempo.AralikMs(false, p.Degerler.AtisAralikCarpani));
     }
 
     [Fact]
