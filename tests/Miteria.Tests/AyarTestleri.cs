@@ -124,13 +124,13 @@ public class AyarTestleri(SunucuOrtami ortam)
     [Fact]
     public void KomutSatiriBetikliOyunEkranTuruVeVitrin()
     {
-        OyunOrtami.Gir(ortam.S, "BetikPilotu", "-komut", "merhaba_filo", "-islem", "SatinAl:11", "-otomatik", "-davetkabul");
+        var o = OyunOrtami.Gir(ortam.S, "BetikPilotu", "-komut", "merhaba_filo", "-islem", "SatinAl:11", "-otomatik", "-davetkabul");
         var davetci = new Baglanti(null, "deneme");
         try
         {
             OyunOrtami.Sunucuda(ortam.S, s =>
             {
-                s.Isle(davetci, new KayitMesaji { Surum = Protokol.Surum, Ad = "Davetci", Parola = "gizli123" });
+                s.Isle(davetci, new KayitMesaji { Surum = Protokol.Surum, Ad = "Davetci", Parola = "gizli123", Taraf = o.BenimTaraf });
                 s.Isle(davetci, new GrupIslemiMesaji { Islem = GrupIslemTuru.Davet, Ad = "BetikPilotu" });
                 return 0;
             });

@@ -25,6 +25,11 @@ public static class OyunOrtami
         typeof(Komut).GetField("_arg", BindingFlags.NonPublic | BindingFlags.Static)
             .SetValue(null, new[] { "oyun", "-dil", "tr" }.Concat(arg).ToArray());
         Environment.SetEnvironmentVariable("MITERIA_PLAYERPREFS", Path.Combine(Path.GetTempPath(), "miteria-test-" + Guid.NewGuid().ToString("N") + ".json"));
+        // The game keeps these in statics that outlive the engine's reset: another test's key or
+        // shortcut rebinding, or a menu closing time on the previous clock, must not leak in.
+        Tuslar.Sifirla();
+        Kisayollar.Sifirla();
+        AcilirMenu.KapanisZamani = -10f;
         EngineHost.RunStartup(typeof(OyunYoneticisi).Assembly);
         Konsol.Ilerlet(0.3f);
         return OyunYoneticisi.O;

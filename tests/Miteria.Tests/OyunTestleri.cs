@@ -27,7 +27,7 @@ public class HudTestleri(SunucuOrtami ortam)
     [Fact]
     public void HudPilotunDurumunuGosterirVeYetenekDugmesiGonderir()
     {
-        var o = OyunOrtami.Gir(ortam.S, "HudPilotu");
+        var o = OyunOrtami.Gir(ortam.S, "HudPilotu", "-taraf", "1");
         Assert.True(OyunOrtami.Bekle(() => OyunOrtami.Konsol.Ekran().Contains("GÖVDE 4.000 / 4.000")));
         Assert.Contains("SEVİYE 1", OyunOrtami.Konsol.Ekran());
         Assert.Contains("[İTKİ]", OyunOrtami.Konsol.Calistir("tikla İTKİ"));

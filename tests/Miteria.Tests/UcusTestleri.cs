@@ -21,12 +21,7 @@ public class UcusTestleri(SunucuOrtami ortam)
     OyunYoneticisi Gir(string ad)
     {
         // A side of its own, so the server's least-crowded pick for other tests' pilots stays where it was.
-        var o = OyunOrtami.Gir(ortam.S, ad, "-taraf", "4");
-        // Key and shortcut bindings are kept in static caches; another test's rebinding must not leak in.
-        Tuslar.Sifirla();
-        Kisayollar.Sifirla();
-        AcilirMenu.KapanisZamani = -10f;        // a static time from the previous test's clock would hold back the pointer
-        return o;
+        return OyunOrtami.Gir(ortam.S, ad, "-taraf", "4");
     }
 
     T Sunucuda<T>(string ad, Func<Pilot, Miteria.Sunucu.Oyun, T> f) => OyunOrtami.Sunucuda(ortam.S, s => f(s.PilotBul(ad), s));
