@@ -53,6 +53,7 @@ namespace Miteria.Oyun
         readonly Label _haritaAdi;
         readonly OdulAkisi _odul;
         readonly SeviyeAfisi _seviyeAfisi;
+        readonly DunyaEtiketleri _dunya;
         readonly List<(Button dugme, Eylem tus)> _pencereDugmeleri = new List<(Button, Eylem)>();
         readonly Dictionary<string, Eylem> _muhimmatTuslari = new Dictionary<string, Eylem>();
         readonly List<(Label yazi, float bitis)> _bildirimler = new List<(Label, float)>();
@@ -71,6 +72,7 @@ namespace Miteria.Oyun
             _kok = Tam(Arayuz.Kutu());
             _kok.name = "oyun-hud";
             arayuz.HudKatmani.Add(_kok);
+            _dunya = new DunyaEtiketleri(arayuz);
 
             // --- Sol üst: kendi durumun -----------------------------------------------------
             VisualElement durum = Arayuz.Kutu("panel");
@@ -433,6 +435,8 @@ namespace Miteria.Oyun
             if (_bagli == o) return;
             _bagli = o;
             o.BildirimGeldi += b => Bildir(b.Metin, b.BildirimTuru);
+            o.HasarAldi += _dunya.HasarGeldi;
+            o.SohbetGeldi += _dunya.SohbetGeldi;
             o.UlcaOlayiOldu += (olay, kredi) =>
             {
                 // Kesinleşen ulça kredisi sayaca akar; kaybedilince ulça satırı bir kez nefes alır.
@@ -462,6 +466,7 @@ namespace Miteria.Oyun
 
         public void Guncelle(OyunYoneticisi o, bool oyunda)
         {
+            _dunya.Guncelle(o, oyunda && !o.PencereAcik);
             if (!oyunda)
             {
                 // Oyundan çıkınca izlenen değerler sıfırlanır: yeniden girişte afiş ve akış yanlış tetiklenmesin.
@@ -701,13 +706,13 @@ namespace Miteria.Oyun
             return _kok.worldBound.center;
         }
 
-        static void Goster(VisualElement e, bool gorun)
+        internal static void Goster(VisualElement e, bool gorun)
         {
             DisplayStyle d = gorun ? DisplayStyle.Flex : DisplayStyle.None;
             if (e.style.display != d) e.style.display = d;
         }
 
-        static void Yaz(Label l, string metin)
+        internal static void Yaz(Label l, string metin)
         {
             if (l.text != metin) l.text = metin;
         }

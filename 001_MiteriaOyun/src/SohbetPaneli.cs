@@ -130,7 +130,7 @@ namespace Miteria.Oyun
             }
         }
 
-        private static Color KanalRengi(Kanal k)
+        internal static Color KanalRengi(Kanal k)
         {
             switch (k)
             {
