@@ -116,7 +116,7 @@ namespace Miteria.Oyun
                 if (!g.Gemi || !adlar) continue;
                 if (!_adlar.TryGetValue(g.Id, out Label l))
                     _adlar[g.Id] = l = Etiket("yazi-mini", g.Ben ? Renkler.Ben : g.Npc ? Renkler.Karanlik : o.DusmanMi(g) ? Renkler.Uyari : Renkler.Taraf(g.Taraf), AdGenislik);
-                OyunHud.Yaz(l, (g.KlanEtiketi.Length > 0 ? "[" + g.KlanEtiketi + "] " : "") + g.Ad);
+                HangarEkrani.Yaz(l, (g.KlanEtiketi.Length > 0 ? "[" + g.KlanEtiketi + "] " : "") + g.Ad);
                 Koy(l, g.transform.position + yukari * (1.4f * g.Boy), kamera, AdGenislik, 20f);
             }
             _gidenler.Clear();
@@ -141,7 +141,7 @@ namespace Miteria.Oyun
             if (kapi != null)
             {
                 HaritaTanimi hedef = HaritaTanimi.Bul(kapi.Value.HedefHarita);
-                OyunHud.Yaz(_kapi, "GEÇİT" + (hedef != null ? " → " + Metin.Buyuk(hedef.Ad) : "")
+                HangarEkrani.Yaz(_kapi, "GEÇİT" + (hedef != null ? " → " + Metin.Buyuk(hedef.Ad) : "")
                     + (DokunmatikPanel.Acik ? "" : " · " + Tuslar.Ad(Eylem.KapiAtla)));
                 Koy(_kapi, Donusum.Dunyaya(kapi.Value.X, kapi.Value.Y) + yukari * 3f, kamera, AdGenislik, 20f);
             }

@@ -233,7 +233,7 @@ namespace Miteria.Oyun
             if (_kirli && o.Hangar != null) { _kirli = false; Ciz(o); }
         }
 
-        private static void Yaz(Label l, string s)
+        internal static void Yaz(Label l, string s)
         {
             if (l.text != s) l.text = s;
         }

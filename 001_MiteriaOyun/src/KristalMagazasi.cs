@@ -290,8 +290,8 @@ namespace Miteria.Oyun
             _onizleme.Goster(onizle ? _seciliGemi : o.AktifGemi, o.BenimTaraf, onizle, o.Hangar?.Boya ?? 0);
             if (!acik) return;
 
-            if (o.Hangar != null) Yaz(_kristal, Arayuz.Sayi(o.Hangar.Kristal));
-            if (o.Bilgi != null) Yaz(_kredi, Arayuz.Sayi(o.Bilgi.Kredi));
+            if (o.Hangar != null) HangarEkrani.Yaz(_kristal, Arayuz.Sayi(o.Hangar.Kristal));
+            if (o.Bilgi != null) HangarEkrani.Yaz(_kredi, Arayuz.Sayi(o.Bilgi.Kredi));
             foreach (var kvp in _sekmeler) Gorsel.SekmeBoya(kvp.Value, kvp.Key == _sekme, Vurgu);
 
             // Credits, level and the active ship feed the catalogue's prices and reasons.
@@ -328,11 +328,6 @@ namespace Miteria.Oyun
             }
             _bekliyor = false;
             if (_kirli) { _kirli = false; Ciz(o); }
-        }
-
-        private static void Yaz(Label l, string s)
-        {
-            if (l.text != s) l.text = s;
         }
 
         private static void Durum(Label l, string metin, bool basarili)

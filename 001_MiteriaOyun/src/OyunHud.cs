@@ -502,7 +502,7 @@ namespace Miteria.Oyun
             {
                 _cizilenHarita = o.Harita;
                 if (o.Harita != null) _harita.style.height = 360f * o.Harita.Yukseklik / Mathf.Max(1, o.Harita.Genislik);
-                Yaz(_haritaAdi, o.Harita == null ? "" : Metin.Buyuk(o.Harita.Ad) + (o.Harita.PvP ? " · PvP" : ""));
+                HangarEkrani.Yaz(_haritaAdi, o.Harita == null ? "" : Metin.Buyuk(o.Harita.Ad) + (o.Harita.PvP ? " · PvP" : ""));
             }
             _harita.MarkDirtyRepaint();
             if (yavas) RotayiYenile(o);
@@ -512,7 +512,7 @@ namespace Miteria.Oyun
             if (o.Olu)
             {
                 long kalan = System.Math.Max(0, (o.DogusMs - simdi + 999) / 1000);
-                Yaz(_olumSure, kalan > 0 ? "Yeniden doğuşa " + (kalan >= 60 ? kalan / 60 + ":" + (kalan % 60).ToString("00") : kalan + " sn") : "YENİDEN DOĞUYORSUN…");
+                HangarEkrani.Yaz(_olumSure, kalan > 0 ? "Yeniden doğuşa " + (kalan >= 60 ? kalan / 60 + ":" + (kalan % 60).ToString("00") : kalan + " sn") : "YENİDEN DOĞUYORSUN…");
             }
 
             // Süresi dolan duyurular düşer; deneme afişi ekranda kalır.
@@ -534,9 +534,9 @@ namespace Miteria.Oyun
             OyuncuBilgisiMesaji b = o.Bilgi;
             GemiGorunumu ben = o.Benim;
             _arma.Ayarla(o.BenimTaraf);
-            Yaz(_pilot, (o.Klan != null ? "[" + o.Klan.Etiket + "] " : "") + o.PilotAdi);
+            HangarEkrani.Yaz(_pilot, (o.Klan != null ? "[" + o.Klan.Etiket + "] " : "") + o.PilotAdi);
             int seviye = b != null ? b.Seviye : ben != null ? ben.Seviye : 0;
-            Yaz(_seviye, seviye > 0 ? "SEVİYE " + seviye : "");
+            HangarEkrani.Yaz(_seviye, seviye > 0 ? "SEVİYE " + seviye : "");
             if (ben != null)
             {
                 _govde.Ayarla(ben.MaxGovde > 0 ? (float)ben.Govde / ben.MaxGovde : 0f, "GÖVDE " + Arayuz.Sayi(ben.Govde) + " / " + Arayuz.Sayi(ben.MaxGovde));
@@ -548,10 +548,10 @@ namespace Miteria.Oyun
                 SeviyeEgrisi.Seviye(b.Deneyim, out long ic, out long sonraki);
                 _deneyim.Ayarla(sonraki > 0 ? (float)ic / sonraki : 1f,
                     sonraki > 0 ? "DENEYİM " + Arayuz.Sayi(ic) + " / " + Arayuz.Sayi(sonraki) : "DENEYİM " + Arayuz.Sayi(b.Deneyim));
-                Yaz(_kredi, Arayuz.Sayi(b.Kredi));
-                Yaz(_onur, Arayuz.Sayi(b.Onur));
+                HangarEkrani.Yaz(_kredi, Arayuz.Sayi(b.Kredi));
+                HangarEkrani.Yaz(_onur, Arayuz.Sayi(b.Onur));
             }
-            Yaz(_ping, o.PingMs >= 0 ? "PING " + o.PingMs + " ms" : "");
+            HangarEkrani.Yaz(_ping, o.PingMs >= 0 ? "PING " + o.PingMs + " ms" : "");
             _ping.style.color = o.PingMs < 120 ? Gorsel.Olumlu : o.PingMs < 300 ? Gorsel.Altin : Gorsel.Tehlike;
         }
 
@@ -565,23 +565,23 @@ namespace Miteria.Oyun
             if (ornek)
             {
                 // Deneme ekranı: görüşte hedef yoksa örnek bir pilot gösterilir.
-                Yaz(_hedefAd, "Avcı Pilot Bir");
-                Yaz(_hedefSeviye, "Sv 24");
+                HangarEkrani.Yaz(_hedefAd, "Avcı Pilot Bir");
+                HangarEkrani.Yaz(_hedefSeviye, "Sv 24");
                 _hedefGovde.Ayarla(0.7f, "GÖVDE 84.000 / 120.000");
                 Goster(_hedefKalkan.Dis, true);
                 _hedefKalkan.Ayarla(0.45f, "KALKAN 27.000 / 60.000");
-                Yaz(_hedefDurum, "KİLİTLİ");
+                HangarEkrani.Yaz(_hedefDurum, "KİLİTLİ");
                 Goster(_arkadasEkle, false);
                 return;
             }
-            Yaz(_hedefAd, (h.KlanEtiketi.Length > 0 ? "[" + h.KlanEtiketi + "] " : "") + h.Ad);
+            HangarEkrani.Yaz(_hedefAd, (h.KlanEtiketi.Length > 0 ? "[" + h.KlanEtiketi + "] " : "") + h.Ad);
             _hedefAd.style.color = h.Npc ? Renkler.Karanlik : o.DusmanMi(h) ? Renkler.Uyari : Renkler.Taraf(h.Taraf);
-            Yaz(_hedefSeviye, h.Gemi ? "Sv " + h.Seviye : "");
+            HangarEkrani.Yaz(_hedefSeviye, h.Gemi ? "Sv " + h.Seviye : "");
             _hedefSeviye.style.color = Renkler.Zorluk(h.Seviye, benimSeviye);
             _hedefGovde.Ayarla(h.MaxGovde > 0 ? (float)h.Govde / h.MaxGovde : 0f, "GÖVDE " + Arayuz.Sayi(h.Govde) + " / " + Arayuz.Sayi(h.MaxGovde));
             Goster(_hedefKalkan.Dis, h.MaxKalkan > 0);
             _hedefKalkan.Ayarla(h.MaxKalkan > 0 ? (float)h.Kalkan / h.MaxKalkan : 0f, "KALKAN " + Arayuz.Sayi(h.Kalkan) + " / " + Arayuz.Sayi(h.MaxKalkan));
-            Yaz(_hedefDurum, o.Saldiriyor ? "SALDIRIYORSUN" : "KİLİTLİ");
+            HangarEkrani.Yaz(_hedefDurum, o.Saldiriyor ? "SALDIRIYORSUN" : "KİLİTLİ");
             _hedefDurum.style.color = o.Saldiriyor ? Gorsel.Tehlike : Gorsel.Soluk;
             Goster(_arkadasEkle, h.Tur == NesneTuru.Oyuncu && !h.Ben
                 && (o.Arkadaslar == null || !o.Arkadaslar.Satirlar.Exists(a => a.Ad == h.Ad)));
@@ -593,24 +593,24 @@ namespace Miteria.Oyun
             Goster(_yarik, y != null);
             if (y != null)
             {
-                Yaz(_yarikBaslik, "YARIK · KADEME " + y.Kademe);
-                Yaz(_yarikDalga, y.Sonuc == YarikSonucu.Kazanildi ? "YARIK TEMİZLENDİ" : y.Sonuc == YarikSonucu.Kaybedildi ? "YARIK KAYBEDİLDİ"
+                HangarEkrani.Yaz(_yarikBaslik, "YARIK · KADEME " + y.Kademe);
+                HangarEkrani.Yaz(_yarikDalga, y.Sonuc == YarikSonucu.Kazanildi ? "YARIK TEMİZLENDİ" : y.Sonuc == YarikSonucu.Kaybedildi ? "YARIK KAYBEDİLDİ"
                     : "DALGA " + y.Dalga + " / " + y.ToplamDalga + " · KALAN " + y.Kalan);
                 long sonraki = (y.SonrakiDalgaMs - simdi + 999) / 1000;
-                Yaz(_yarikAlt, "CAN " + y.Can + (y.Sonuc == YarikSonucu.Suruyor && sonraki > 0 ? " · SONRAKİ DALGA " + sonraki + " sn" : ""));
+                HangarEkrani.Yaz(_yarikAlt, "CAN " + y.Can + (y.Sonuc == YarikSonucu.Suruyor && sonraki > 0 ? " · SONRAKİ DALGA " + sonraki + " sn" : ""));
             }
             SiraDurumuMesaji s = o.Sira;
             Goster(_sira, s != null);
             if (s != null)
             {
                 HaritaTanimi h = HaritaTanimi.Bul(s.HaritaNo);
-                Yaz(_sira, "SIRA · " + (h != null ? Metin.Buyuk(h.Ad) : "#" + s.HaritaNo) + " · " + s.Sira + " / " + s.Toplam);
+                HangarEkrani.Yaz(_sira, "SIRA · " + (h != null ? Metin.Buyuk(h.Ad) : "#" + s.HaritaNo) + " · " + s.Sira + " / " + s.Toplam);
             }
             UlcaDurumuMesaji u = o.Ulca;
             bool ulca = u != null && (u.Kredi > 0 || u.Zegronit > 0 || u.Kuvarsit > 0 || u.Plazmit > 0);
             Goster(_ulca, ulca);
             if (ulca)
-                Yaz(_ulca, "ULÇA · " + Arayuz.Sayi(u.Kredi) + " KREDİ · ZEGRONİT " + Arayuz.Sayi(u.Zegronit)
+                HangarEkrani.Yaz(_ulca, "ULÇA · " + Arayuz.Sayi(u.Kredi) + " KREDİ · ZEGRONİT " + Arayuz.Sayi(u.Zegronit)
                     + " · KUVARSİT " + Arayuz.Sayi(u.Kuvarsit) + " · PLAZMİT " + Arayuz.Sayi(u.Plazmit));
             if (!yavas) return;
             // Dakikalık sayaçlar ve etkinlik satırı saniyede bir yenilenir.
@@ -619,11 +619,11 @@ namespace Miteria.Oyun
             if (kut)
             {
                 long dk = System.Math.Max(0, (o.Galaksi.KutBitisUnixMs - System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds()) / 60000);
-                Yaz(_kut, "KUT BİZDE · DENEYİM VE KREDİ +%" + o.Galaksi.KutYuzde + " · " + dk + " dk");
+                HangarEkrani.Yaz(_kut, "KUT BİZDE · DENEYİM VE KREDİ +%" + o.Galaksi.KutYuzde + " · " + dk + " dk");
             }
             string etkinlik = o.EtkinlikRozeti();
             Goster(_etkinlik, etkinlik != null);
-            if (etkinlik != null) Yaz(_etkinlik, etkinlik);
+            if (etkinlik != null) HangarEkrani.Yaz(_etkinlik, etkinlik);
         }
 
         void YuvalariYenile(OyunYoneticisi o, long simdi)
@@ -642,16 +642,16 @@ namespace Miteria.Oyun
                     _eylemSimgeleri[i].Tur = e == KisayolEylemi.Roket ? SimgeTuru.Roket : e == KisayolEylemi.Mayin ? SimgeTuru.Mayin
                         : e == KisayolEylemi.LazerDegistir ? SimgeTuru.LazerMuhimmati : e == KisayolEylemi.EnYakin ? SimgeTuru.Hedefleme : SimgeTuru.Yok;
                     Goster(_eylemSimgeleri[i], y == null && e != KisayolEylemi.Bos);
-                    Yaz(_tusYazilari[i], tuslu ? Tuslar.Ad(Kisayollar.Tus(i)) : "");
+                    HangarEkrani.Yaz(_tusYazilari[i], tuslu ? Tuslar.Ad(Kisayollar.Tus(i)) : "");
                 }
-                if (y == null) { Yaz(_beklemeYazilari[i], ""); continue; }
+                if (y == null) { HangarEkrani.Yaz(_beklemeYazilari[i], ""); continue; }
                 // Bekleme: sunucunun bildirdiği hazır anına kalan süre, yeteneğin tam beklemesine oranla.
                 long kalan = o.YetenekHazirMs[(int)y.Value] - simdi;
                 YetenekTanimi t = YetenekTanimi.Bul(y.Value);
                 float oran = kalan > 0 && t != null && t.BeklemeMs > 0 ? (float)kalan / t.BeklemeMs : 0f;
                 _yetenekSimgeleri[i].Bekleme(oran);
                 _yetenekSimgeleri[i].Soluk = o.Olu;
-                Yaz(_beklemeYazilari[i], kalan > 0 ? ((kalan + 999) / 1000).ToString() : "");
+                HangarEkrani.Yaz(_beklemeYazilari[i], kalan > 0 ? ((kalan + 999) / 1000).ToString() : "");
             }
             if (_yuvalarKirli)
                 foreach (var (d, t) in _pencereDugmeleri)
@@ -670,8 +670,8 @@ namespace Miteria.Oyun
             {
                 MuhimmatTuru tur = cift.Key == "roket" ? MuhimmatTuru.Roket : cift.Key == "mayin" ? MuhimmatTuru.Mayin : MuhimmatTuru.Lazer;
                 MuhimmatTanimi m = MuhimmatTanimi.Bul(o.SeciliMuhimmat(tur));
-                Yaz(_muhimmatAdlari[cift.Key], m != null ? Metin.Buyuk(m.Ad) : Metin.Buyuk(MuhimmatTanimi.TurAdi(tur)));
-                Yaz(_muhimmatAdetleri[cift.Key], m != null ? Arayuz.Sayi(o.MuhimmatAdet(m.No)) : "—");
+                HangarEkrani.Yaz(_muhimmatAdlari[cift.Key], m != null ? Metin.Buyuk(m.Ad) : Metin.Buyuk(MuhimmatTanimi.TurAdi(tur)));
+                HangarEkrani.Yaz(_muhimmatAdetleri[cift.Key], m != null ? Arayuz.Sayi(o.MuhimmatAdet(m.No)) : "—");
                 cift.Value.tooltip = DokunmatikPanel.Acik ? "" : Metin.Buyuk(MuhimmatTanimi.TurAdi(tur)) + " (" + Tuslar.Ad(_muhimmatTuslari[cift.Key]) + ")";
             }
             // Son roket atışında roket düğmesi bir kez nefes alır.
@@ -685,7 +685,7 @@ namespace Miteria.Oyun
                 _dizilimSimgeYeri.Clear();
                 _dizilimSimgeYeri.Add(new DizilimSimgesi((Dizilim)dizilim, Gorsel.Altin, 30f));
                 _dizilimSecili.RemoveFromClassList("ceviri-yok");
-                Yaz(_dizilimSecili, Metin.Buyuk(Atolye.DizilimAdi((Dizilim)dizilim)));
+                HangarEkrani.Yaz(_dizilimSecili, Metin.Buyuk(Atolye.DizilimAdi((Dizilim)dizilim)));
             }
         }
 
@@ -694,7 +694,7 @@ namespace Miteria.Oyun
             KapiTanimi? k = o.SonrakiKapi;
             HaritaTanimi hedef = k != null ? HaritaTanimi.Bul(o.RotaHedef) : null, sonraki = k != null ? HaritaTanimi.Bul(k.Value.HedefHarita) : null;
             Goster(_rota, hedef != null && sonraki != null);
-            if (hedef != null && sonraki != null) Yaz(_rota, "ROTA · " + Metin.Buyuk(hedef.Ad) + " · SONRAKİ GEÇİT: " + Metin.Buyuk(sonraki.Ad));
+            if (hedef != null && sonraki != null) HangarEkrani.Yaz(_rota, "ROTA · " + Metin.Buyuk(hedef.Ad) + " · SONRAKİ GEÇİT: " + Metin.Buyuk(sonraki.Ad));
         }
 
         /// <summary>Gelen ödül sayaca akar; seviye atlayınca seviye afişi açılır.</summary>
@@ -724,11 +724,6 @@ namespace Miteria.Oyun
         {
             DisplayStyle d = gorun ? DisplayStyle.Flex : DisplayStyle.None;
             if (e.style.display != d) e.style.display = d;
-        }
-
-        internal static void Yaz(Label l, string metin)
-        {
-            if (l.text != metin) l.text = metin;
         }
 
         // --- denemeler (komut satırı ve ekran görüntüsü) ---------------------------------------

@@ -261,7 +261,7 @@ namespace Miteria.Oyun
         public void SikayetEt(string ad, SikayetNedeni neden, string aciklama, SohbetMesaji ileti)
         {
             ad = (ad ?? "").Trim();
-            if (Ag == null || ad.Length == 0 || !Sosyal.SikayetNedeniGecerli(neden) || !EngelDestegiVar()) return;
+            if (Ag == null || ad.Length == 0 || !EngelDestegiVar()) return;
             // The server's IslemSonucuMesaji is then shown in the chat, as for blocking.
             _sosyalSonucBekleniyor = true;
             Ag.Gonder(new SikayetMesaji

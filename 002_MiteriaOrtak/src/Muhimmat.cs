@@ -61,12 +61,7 @@ namespace Miteria.Ortak
         public static MuhimmatTanimi[] Hepsi => Icerik.Simdi.Muhimmatlar;
 
         /// <summary>First match by number, or null for an unknown number.</summary>
-        public static MuhimmatTanimi Bul(int no)
-        {
-            foreach (var m in Hepsi)
-                if (m.No == no) return m;
-            return null;
-        }
+        public static MuhimmatTanimi Bul(int no) => Icerik.Simdi.Muhimmat(no);
 
         /// <summary>The ammunition of that type drawn with that visual index; null for 0 or unknown.</summary>
         public static MuhimmatTanimi Gorselden(MuhimmatTuru tur, int gorsel)
@@ -197,10 +192,13 @@ namespace Miteria.Ortak
             h.SeciliMayin = 41;
         }
 
-        public static int Adet(Hangar h, int no)
+        public static int Adet(Hangar h, int no) => Adet(h?.Muhimmatlar, no);
+
+        /// <summary>Count of one ammunition in a stock list; 0 when it has no row.</summary>
+        internal static int Adet(List<MuhimmatStogu> stok, int no)
         {
-            if (h?.Muhimmatlar == null) return 0;
-            foreach (var s in h.Muhimmatlar)
+            if (stok == null) return 0;
+            foreach (var s in stok)
                 if (s.No == no) return s.Adet;
             return 0;
         }

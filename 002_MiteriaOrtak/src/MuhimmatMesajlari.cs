@@ -29,12 +29,7 @@ public sealed class MuhimmatDurumuMesaji : Mesaj
     public override MesajTuru Tur => MesajTuru.MuhimmatDurumu;
 
     /// <summary>Count of one ammunition; 0 when it has no row.</summary>
-    public int Adet(int no)
-    {
-        foreach (var s in Stok)
-            if (s.No == no) return s.Adet;
-        return 0;
-    }
+    public int Adet(int no) => Cephane.Adet(Stok, no);
 
     protected override void Alanlar(PaketYazici y)
     {
