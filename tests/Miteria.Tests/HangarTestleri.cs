@@ -37,8 +37,6 @@ public class HangarTestleri(SunucuOrtami ortam)
         return 0;
     });
 
-    static long SeviyeDeneyimi(int seviye) => Enumerable.Range(1, seviye - 1).Sum(SeviyeEgrisi.Gerekli);
-
     [Fact]
     public void HangarinHerSekmesiSunucudaIslenir()
     {
@@ -46,7 +44,7 @@ public class HangarTestleri(SunucuOrtami ortam)
         OyunOrtami.Gir(ortam.S, ad);
         Ver(ad, p =>
         {
-            p.Deneyim = SeviyeDeneyimi(5);
+            p.Deneyim = OyunOrtami.SeviyeDeneyimi(5);
             p.Hangar.Madenler[0] = 100;
             p.Hangar.Anahtarlar[0] = 1;
             p.Hangar.Eslikciler.Add(new EslikciYuvasi());

@@ -16,13 +16,6 @@ public class HesapTestleri(SunucuOrtami ortam)
 {
     static string K(string komut) => OyunOrtami.Konsol.Calistir(komut);
 
-    /// <summary>Runs frames until the screen shows the text; fails with the screen.</summary>
-    static void Gor(string metin, float saniye = 5f)
-    {
-        bool var = OyunOrtami.Bekle(() => OyunOrtami.Konsol.Ekran().Contains(metin), saniye);
-        Assert.True(var, "ekranda yok: " + metin + "\n" + OyunOrtami.Konsol.Ekran());
-    }
-
     /// <summary>Quits and starts the game again with the same command line and PlayerPrefs file.</summary>
     static OyunYoneticisi YenidenAc()
     {
@@ -65,40 +58,40 @@ public class HesapTestleri(SunucuOrtami ortam)
         Kaydol("Demirci");
         K("tikla DEMİRKAPI");
         K("tikla PİLOTU OLUŞTUR VE UÇ");
-        Gor("SEVİYE 1");
+        OyunOrtami.Gor("SEVİYE 1");
         Assert.Equal(2, Sunucuda(s => s.PilotBul("Demirci").Taraf));
         Assert.NotEqual("", PlayerPrefs.GetString("zg.belirtec"));
 
         // The server drops the link: the client reconnects with its session token.
         Sunucuda(s => { s.PilotBul("Demirci").Baglanti.Kapat(); return 0; });
-        Gor("Bağlantı koptu. Yeniden bağlanılıyor… (1/6)", 3);
-        Gor("Yeniden bağlandın", 5);
+        OyunOrtami.Gor("Bağlantı koptu. Yeniden bağlanılıyor… (1/6)", 3);
+        OyunOrtami.Gor("Yeniden bağlandın", 5);
 
         // Log out, then log in with name and password.
         K("tikla AYARLAR");
         K("tikla PİLOT DEĞİŞTİR");
-        Gor("PİLOTU OLUŞTUR VE UÇ");
+        OyunOrtami.Gor("PİLOTU OLUŞTUR VE UÇ");
         Assert.False(Sunucuda(s => s.PilotBul("Demirci").Cevrimici));
         K("tikla GİRİŞ");
         K("yaz PAROLA gizli123");
         K("tikla GİRİŞ YAP");
-        Gor("SEVİYE 1");
+        OyunOrtami.Gor("SEVİYE 1");
 
         // Quit; the next start remembers the session.
         K("tikla AYARLAR");
         K("tikla OYUNDAN ÇIK");
         Assert.True(EngineHost.QuitRequested);
         YenidenAc();
-        Gor("TEKRAR HOŞ GELDİN");
+        OyunOrtami.Gor("TEKRAR HOŞ GELDİN");
         Assert.Contains("Demirci", K("ekran"));
         K("tikla UÇUŞA BAŞLA");
-        Gor("SEVİYE 1");
+        OyunOrtami.Gor("SEVİYE 1");
         Assert.True(Sunucuda(s => s.PilotBul("Demirci").Cevrimici));
 
         // "Başka pilotla gir" forgets the remembered session.
         YenidenAc();
         K("tikla Başka pilotla gir");
-        Gor("GİRİŞ YAP");
+        OyunOrtami.Gor("GİRİŞ YAP");
         Assert.Equal("", PlayerPrefs.GetString("zg.belirtec"));
         YenidenAc();
         Assert.DoesNotContain("TEKRAR HOŞ GELDİN", K("ekran"));
@@ -111,18 +104,18 @@ public class HesapTestleri(SunucuOrtami ortam)
         {
             var o = OyunOrtami.Baslat("-sunucu", ortam.S.Adres);
             K("tikla Google ile devam et");
-            Gor("Google hesabın doğrulandı");
+            OyunOrtami.Gor("Google hesabın doğrulandı");
             K("yaz 3 GokKartal");          // the window's name field, after the login form's two
             K("tikla AYÇINAR");
             K("tikla PİLOTU OLUŞTUR VE UÇ");
-            Gor("SEVİYE 1");
+            OyunOrtami.Gor("SEVİYE 1");
             Assert.Equal(("gokhan.kartal@ornek.com", (byte)3), Sunucuda(s => (s.PilotBul("GokKartal").GoogleKimlik, s.PilotBul("GokKartal").Taraf)));
 
             // The same Google account again: straight in as its pilot.
             K("tikla AYARLAR");
             K("tikla PİLOT DEĞİŞTİR");
             K("tikla Google ile devam et");
-            Gor("SEVİYE 1");
+            OyunOrtami.Gor("SEVİYE 1");
             Assert.Equal("GokKartal", o.PilotAdi);
         });
 
@@ -133,10 +126,10 @@ public class HesapTestleri(SunucuOrtami ortam)
             K("tikla AYARLAR");
             K("tikla HESAP");
             K("tikla GOOGLE'A BAĞLA");
-            Gor("Google · bagli.hesap@ornek.com");
+            OyunOrtami.Gor("Google · bagli.hesap@ornek.com");
             Assert.Equal("bagli.hesap@ornek.com", Sunucuda(s => s.PilotBul("Baglayan").GoogleKimlik));
             K("tikla BAĞI KALDIR");
-            Gor("Google · bağlı değil");
+            OyunOrtami.Gor("Google · bağlı değil");
             Assert.Null(Sunucuda(s => s.PilotBul("Baglayan").GoogleKimlik));
         });
     }
@@ -149,22 +142,22 @@ public class HesapTestleri(SunucuOrtami ortam)
         K("tikla HESAP");
         K("yaz eklenmemiş hesapci@ornek.com");
         K("tikla E-POSTA EKLE");
-        Gor("hesapci@ornek.com  ·  doğrulanmadı");
+        OyunOrtami.Gor("hesapci@ornek.com  ·  doğrulanmadı");
         Assert.Equal("hesapci@ornek.com", Sunucuda(s => s.PilotBul("Hesapci").Eposta));
 
         K("yaz \"Şu anki parola\" gizli123");
         K("yaz \"Yeni parola\" yenisi456");
         K("tikla PAROLAYI DEĞİŞTİR");
-        Gor("Parolan değişti.");
+        OyunOrtami.Gor("Parolan değişti.");
         Assert.True(Sunucuda(s => Miteria.Sunucu.Hesaplar.ParolaDogru(s.PilotBul("Hesapci"), "yenisi456")));
 
         K("yaz 5 yenisi456");            // HESABI SİL's password field
         K("sec \"Hesabımın kalıcı\" açık");
         K("tikla HESABIMI KALICI OLARAK SİL");
-        Gor("Hesabın ve Hesapci pilotu silindi.");
+        OyunOrtami.Gor("Hesabın ve Hesapci pilotu silindi.");
         Assert.Null(Sunucuda(s => s.PilotBul("Hesapci")));
         K("tikla KAPAT");
-        Gor("Bu adla bir pilot yok.");
+        OyunOrtami.Gor("Bu adla bir pilot yok.");
         Assert.False(o.YenidenBaglaniyor);
     }
 
@@ -176,38 +169,38 @@ public class HesapTestleri(SunucuOrtami ortam)
 
         // Checked by the client: nothing is sent.
         K("tikla GİRİŞ YAP");
-        Gor("Pilot adı 3-16 karakter olmalı");
+        OyunOrtami.Gor("Pilot adı 3-16 karakter olmalı");
         K("yaz \"PİLOT ADI\" Kimsesiz");
         K("yaz PAROLA kisa");
         K("tikla GİRİŞ YAP");
-        Gor("Parola en az 6 karakter olmalı.");
+        OyunOrtami.Gor("Parola en az 6 karakter olmalı.");
         Assert.Null(o.Ag);
 
         // Answered by the server.
         K("yaz PAROLA gizli123");
         K("tikla GİRİŞ YAP");
-        Gor("Bu adla bir pilot yok.");
+        OyunOrtami.Gor("Bu adla bir pilot yok.");
         K("yaz \"PİLOT ADI\" Sahipli");
         K("yaz PAROLA yanlis123");
         for (int i = 0; i < Miteria.Sunucu.Hesaplar.DenemeSiniri; i++)
         {
             K("tikla GİRİŞ YAP");
-            Gor("Parola yanlış.");
+            OyunOrtami.Gor("Parola yanlış.");
         }
         K("tikla GİRİŞ YAP");
-        Gor("Çok fazla hatalı deneme.");
+        OyunOrtami.Gor("Çok fazla hatalı deneme.");
 
         K("tikla YENİ PİLOT");            // name and password are still typed in
         K("yaz \"PAROLA (TEKRAR)\" baska123");
         K("tikla PİLOTU OLUŞTUR VE UÇ");
-        Gor("Parolalar aynı değil.");
+        OyunOrtami.Gor("Parolalar aynı değil.");
         K("yaz \"PAROLA (TEKRAR)\" yanlis123");
         K("tikla PİLOTU OLUŞTUR VE UÇ");
-        Gor("Bu pilot adı alınmış.");
+        OyunOrtami.Gor("Bu pilot adı alınmış.");
         K("yaz \"PİLOT ADI\" Secilen");
         K("yaz E-POSTA yanlis@");
         K("tikla PİLOTU OLUŞTUR VE UÇ");
-        Gor("E-posta adresi geçersiz.");
+        OyunOrtami.Gor("E-posta adresi geçersiz.");
 
         // "Bana sen seç": the server puts the pilot on the side with the fewest pilots.
         K("yaz E-POSTA secilen@ornek.com");
@@ -215,7 +208,7 @@ public class HesapTestleri(SunucuOrtami ortam)
         K("tikla Bana sen seç");
         byte enAz = Sunucuda(s => Enumerable.Range(1, Taraflar.Sayi).OrderBy(t => s.Pilotlar.Values.Count(p => p.Taraf == t)).Select(t => (byte)t).First());
         K("tikla PİLOTU OLUŞTUR VE UÇ");
-        Gor("SEVİYE 1");
+        OyunOrtami.Gor("SEVİYE 1");
         Assert.Equal((enAz, "secilen@ornek.com"), Sunucuda(s => (s.PilotBul("Secilen").Taraf, s.PilotBul("Secilen").Eposta)));
     }
 
@@ -225,7 +218,7 @@ public class HesapTestleri(SunucuOrtami ortam)
         var o = OyunOrtami.Baslat("-sunucu", ortam.S.Adres);
         Kaydol("Oturumcu");
         K("tikla PİLOTU OLUŞTUR VE UÇ");
-        Gor("SEVİYE 1");
+        OyunOrtami.Gor("SEVİYE 1");
 
         // The same pilot signs in elsewhere: this client is told why and does not reconnect.
         using (var baska = new ClientWebSocket())
@@ -233,15 +226,15 @@ public class HesapTestleri(SunucuOrtami ortam)
             baska.ConnectAsync(new Uri(ortam.S.Adres), CancellationToken.None).Wait(5000);
             var giris = new GirisMesaji { Surum = Protokol.Surum, Ad = "Oturumcu", Parola = "gizli123" }.Paketle();
             baska.SendAsync(giris, WebSocketMessageType.Binary, true, CancellationToken.None).Wait(5000);
-            Gor("Hesabına başka bir yerden giriş yapıldı.");
+            OyunOrtami.Gor("Hesabına başka bir yerden giriş yapıldı.");
             Assert.False(o.YenidenBaglaniyor);
         }
 
         // The remembered session has expired on the server: the token is forgotten.
         Sunucuda(s => { s.PilotBul("Oturumcu").Belirtecler.Clear(); return 0; });
-        Gor("TEKRAR HOŞ GELDİN");
+        OyunOrtami.Gor("TEKRAR HOŞ GELDİN");
         K("tikla UÇUŞA BAŞLA");
-        Gor("Oturumun süresi doldu. Parolanla giriş yap.");
+        OyunOrtami.Gor("Oturumun süresi doldu. Parolanla giriş yap.");
         Assert.DoesNotContain("TEKRAR HOŞ GELDİN", K("ekran"));
         Assert.Equal("", PlayerPrefs.GetString("zg.belirtec"));
 
@@ -251,11 +244,11 @@ public class HesapTestleri(SunucuOrtami ortam)
         K("yaz PAROLA gizli123");
         K("sec \"Beni bu bilgisayarda hatırla\" kapalı");
         K("tikla GİRİŞ YAP");
-        Gor("SEVİYE 1");
+        OyunOrtami.Gor("SEVİYE 1");
         Assert.Equal("", PlayerPrefs.GetString("zg.belirtec"));
         Sunucuda(s => { var p = s.PilotBul("Oturumcu"); p.Belirtecler.Clear(); p.Baglanti.Kapat(); return 0; });
-        Gor("Yeniden bağlanılıyor", 3);
-        Gor("Oturumun süresi doldu. Parolanla giriş yap.", 5);
+        OyunOrtami.Gor("Yeniden bağlanılıyor", 3);
+        OyunOrtami.Gor("Oturumun süresi doldu. Parolanla giriş yap.", 5);
         Assert.Equal(Ekran.Koptu, o.Ekran);
         Assert.False(o.YenidenBaglaniyor);
     }
@@ -268,7 +261,7 @@ public class HesapTestleri(SunucuOrtami ortam)
 
         // No answer from the browser: the player gives up waiting.
         K("tikla Google ile devam et");
-        Gor("Tarayıcıda Google girişi bekleniyor…");
+        OyunOrtami.Gor("Tarayıcıda Google girişi bekleniyor…");
         K("tikla Vazgeç");
         Assert.DoesNotContain("bekleniyor", K("ekran"));
         Assert.DoesNotContain("[Google ile devam et] (kapalı)", K("ekran"));
@@ -279,31 +272,31 @@ public class HesapTestleri(SunucuOrtami ortam)
             K("tikla BENGÜTAŞ");              // the side picked on the form carries over to the window
             K("tikla GİRİŞ");
             K("tikla Google ile devam et");
-            Gor("Google hesabın doğrulandı");
+            OyunOrtami.Gor("Google hesabın doğrulandı");
             K("yaz 3 SosyalSahip");
             K("tikla PİLOTU OLUŞTUR VE UÇ");
-            Gor("Bu pilot adı alınmış.");
+            OyunOrtami.Gor("Bu pilot adı alınmış.");
             Assert.Contains("Google hesabın doğrulandı", K("ekran"));
             K("yaz 3 TekYollu");
             K("tikla PİLOTU OLUŞTUR VE UÇ");
-            Gor("SEVİYE 1");
+            OyunOrtami.Gor("SEVİYE 1");
             Assert.Equal(4, Sunucuda(s => s.PilotBul("TekYollu").Taraf));
 
             // Without a password the only sign-in path cannot be removed.
             K("tikla AYARLAR");
             K("tikla HESAP");
-            Gor("PAROLA BELİRLE");
+            OyunOrtami.Gor("PAROLA BELİRLE");
             K("tikla BAĞI KALDIR");
-            Gor("Son giriş yolunu kaldıramazsın; önce bir parola belirle.");
+            OyunOrtami.Gor("Son giriş yolunu kaldıramazsın; önce bir parola belirle.");
             Assert.Equal("tek.yol@ornek.com", Sunucuda(s => s.PilotBul("TekYollu").GoogleKimlik));
 
             // Another pilot cannot link a Google account that is already someone's.
             OyunOrtami.Baslat("-sunucu", ortam.S.Adres, "-ad", "SosyalSahip", "-parola", "gizli123");
-            Gor("SEVİYE 1");
+            OyunOrtami.Gor("SEVİYE 1");
             K("tikla AYARLAR");
             K("tikla HESAP");
             K("tikla GOOGLE'A BAĞLA");
-            Gor("Bu Google hesabı başka bir pilota bağlı.");
+            OyunOrtami.Gor("Bu Google hesabı başka bir pilota bağlı.");
             Assert.Null(Sunucuda(s => s.PilotBul("SosyalSahip").GoogleKimlik));
         });
     }
@@ -316,24 +309,24 @@ public class HesapTestleri(SunucuOrtami ortam)
         K("tikla HESAP");
         K("yaz eklenmemiş yanlis-adres");
         K("tikla E-POSTA EKLE");
-        Gor("E-posta adresi geçersiz.");
+        OyunOrtami.Gor("E-posta adresi geçersiz.");
 
         K("yaz \"Şu anki parola\" yanlis123");
         K("yaz \"Yeni parola\" yenisi456");
         K("tikla PAROLAYI DEĞİŞTİR");
-        Gor("Şu anki parola yanlış.");
+        OyunOrtami.Gor("Şu anki parola yanlış.");
         K("yaz \"Şu anki parola\" gizli123");
         K("yaz \"Yeni parola\" kisa");
         K("tikla PAROLAYI DEĞİŞTİR");
-        Gor("Yeni parola 6-64 karakter olmalı.");
+        OyunOrtami.Gor("Yeni parola 6-64 karakter olmalı.");
 
         K("yaz 5 gizli123");
         K("tikla HESABIMI KALICI OLARAK SİL");
-        Gor("Önce onay kutusunu işaretle.");
+        OyunOrtami.Gor("Önce onay kutusunu işaretle.");
         K("yaz 5 yanlis123");
         K("sec \"Hesabımın kalıcı\" açık");
         K("tikla HESABIMI KALICI OLARAK SİL");
-        Gor("Parola yanlış.");
+        OyunOrtami.Gor("Parola yanlış.");
         Assert.True(Sunucuda(s => Miteria.Sunucu.Hesaplar.ParolaDogru(s.PilotBul("Hatalici"), "gizli123") && s.PilotBul("Hatalici").Eposta == ""));
     }
 }

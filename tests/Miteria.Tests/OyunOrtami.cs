@@ -55,6 +55,15 @@ public static class OyunOrtami
         return kosul();
     }
 
+    /// <summary>Runs frames until the screen shows the text.</summary>
+    public static bool Gorunur(string metin, float saniye = 5f) => Bekle(() => Konsol.Ekran().Contains(metin), saniye);
+
+    /// <summary>Runs frames until the screen shows the text; fails with the screen.</summary>
+    public static void Gor(string metin, float saniye = 5f) => Assert.True(Gorunur(metin, saniye), "ekranda yok: " + metin + "\n" + Konsol.Ekran());
+
+    /// <summary>Total experience at the start of a level.</summary>
+    public static long SeviyeDeneyimi(int seviye) => Enumerable.Range(1, seviye - 1).Sum(Miteria.Ortak.SeviyeEgrisi.Gerekli);
+
     public static T Sunucuda<T>(SunucuUygulamasi s, Func<Miteria.Sunucu.Oyun, T> f) { lock (s.Oyun.Kilit) return f(s.Oyun); }
 }
 

@@ -41,7 +41,6 @@ public class SosyalTestleri(SunucuOrtami ortam)
     static int _sayac;
     static string Ad(string on) => on + ++_sayac;
 
-    static bool Gorunur(string metin, float sn = 5f) => OyunOrtami.Bekle(() => K.Ekran().Contains(metin), sn);
     static string Ekran(string komut) => K.Calistir(komut);
     /// <summary>Types a chat line the way a player does: Enter focuses the box, type, Enter sends.</summary>
     static void Sohbet(string satir) { K.Calistir("tus Enter"); K.Calistir("yaz 1 " + satir); K.Calistir("tus Enter"); }
@@ -86,7 +85,7 @@ public class SosyalTestleri(SunucuOrtami ortam)
     static void Soyle(IkinciPilot iki, string metin)
     {
         iki.Gonder(new SohbetGonderMesaji { Kanal = Kanal.Genel, Metin = metin });
-        Assert.True(Gorunur(metin), K.Ekran());
+        Assert.True(OyunOrtami.Gorunur(metin), K.Ekran());
     }
 
     T Sunucuda<T>(Func<Miteria.Sunucu.Oyun, T> f) => OyunOrtami.Sunucuda(ortam.S, f);
@@ -98,7 +97,7 @@ public class SosyalTestleri(SunucuOrtami ortam)
         string ad = Ad("Gorevci");
         var o = OyunOrtami.Gir(ortam.S, ad);
         var adim1 = Sefer.Adimlar[0];
-        Assert.True(Gorunur("◆ SEFER · " + Sefer.Hedef(adim1, o.BenimTaraf)), K.Ekran());
+        Assert.True(OyunOrtami.Gorunur("◆ SEFER · " + Sefer.Hedef(adim1, o.BenimTaraf)), K.Ekran());
         // Five kills of the step's target and the first daily quest done; the kill event sends the hangar.
         Sunucuda(s =>
         {
@@ -106,7 +105,7 @@ public class SosyalTestleri(SunucuOrtami ortam)
             p.Hangar.Gorevler[0].Ilerleme = p.Hangar.Gorevler[0].Gereken;
             for (int i = 0; i < adim1.Gereken; i++) s.Ilerleme.NpcDusuruldu(p, NpcTuru.Bul(adim1.Hedef), p.Harita);
         });
-        Assert.True(Gorunur("★ SEFER · "), K.Ekran());
+        Assert.True(OyunOrtami.Gorunur("★ SEFER · "), K.Ekran());
         long kredi = Sunucuda(s => s.PilotBul(ad).Kredi);
         long kristal = Sunucuda(s => s.PilotBul(ad).Hangar.Kristal);
 
@@ -115,7 +114,7 @@ public class SosyalTestleri(SunucuOrtami ortam)
         Assert.Contains("ADIM 1 / " + Sefer.Adimlar.Length, e);
         Assert.Contains(adim1.Gereken + " / " + adim1.Gereken, e);
         Ekran("tikla ÖDÜLÜ AL");
-        Assert.True(Gorunur("ADIM 2 / " + Sefer.Adimlar.Length), K.Ekran());
+        Assert.True(OyunOrtami.Gorunur("ADIM 2 / " + Sefer.Adimlar.Length), K.Ekran());
         Sunucuda(s =>
         {
             var p = s.PilotBul(ad);
@@ -129,7 +128,7 @@ public class SosyalTestleri(SunucuOrtami ortam)
         e = Ekran("tikla GÜNLÜK GÖREVLER");
         Assert.Contains("Yeni görevlere kalan:", e);
         Ekran("tikla ÖDÜLÜ AL");
-        Assert.True(Gorunur("[ALINDI] (kapalı)"), K.Ekran());
+        Assert.True(OyunOrtami.Gorunur("[ALINDI] (kapalı)"), K.Ekran());
         Sunucuda(s =>
         {
             var p = s.PilotBul(ad);
@@ -144,7 +143,7 @@ public class SosyalTestleri(SunucuOrtami ortam)
 
         // Closing the window leaves the tracker with the next step and the claimed quest.
         Ekran("tus Escape");
-        Assert.True(Gorunur("◆ SEFER · " + Sefer.Hedef(Sefer.Adimlar[1], o.BenimTaraf)), K.Ekran());
+        Assert.True(OyunOrtami.Gorunur("◆ SEFER · " + Sefer.Hedef(Sefer.Adimlar[1], o.BenimTaraf)), K.Ekran());
         Assert.Contains("✓ " + Sunucuda(s => Gorevler.Metin(s.PilotBul(ad).Hangar.Gorevler[0])), K.Ekran());
         Assert.Contains("Görev Adamı I", Ekran("tus G"));
     }
@@ -165,26 +164,26 @@ public class SosyalTestleri(SunucuOrtami ortam)
 
         // The clan window's KLANLARA BAK opens the ranking on the clan tab.
         Ekran("tus K");
-        Assert.True(Gorunur("[KLANLARA BAK]"), K.Ekran());
+        Assert.True(OyunOrtami.Gorunur("[KLANLARA BAK]"), K.Ekran());
         Ekran("tikla KLANLARA BAK");
-        Assert.True(Gorunur("[" + etiket + "]"), K.Ekran());
+        Assert.True(OyunOrtami.Gorunur("[" + etiket + "]"), K.Ekran());
         int gun = (int)(Sezon.Bitis(Sezon.No(DateTime.UtcNow)) - DateTime.UtcNow).TotalDays;
         Assert.Contains("Sezon " + Sezon.No(DateTime.UtcNow) + " · bitişe " + gun + " gün", K.Ekran());
         Assert.DoesNotContain("SENİN SIRAN", K.Ekran());
 
         Ekran("tikla PİLOTLAR");
-        Assert.True(Gorunur("SENİN SIRAN: 1"), K.Ekran());
+        Assert.True(OyunOrtami.Gorunur("SENİN SIRAN: 1"), K.Ekran());
         Assert.Matches(@"\n\s*1\s*\n\s*" + ad + @"\s*\n\s*Sv 1", K.Ekran());
 
         Ekran("tikla TARAFLAR");
-        Assert.True(Gorunur(Taraflar.Ad(o.BenimTaraf)), K.Ekran());
+        Assert.True(OyunOrtami.Gorunur(Taraflar.Ad(o.BenimTaraf)), K.Ekran());
         Assert.DoesNotContain(ad, K.Ekran());
 
         // L closes it and opens it again.
         Ekran("tus L");
         Assert.False(o.SiralamaAcik);
         Ekran("tus L");
-        Assert.True(Gorunur("SEZON SIRALAMASI"), K.Ekran());
+        Assert.True(OyunOrtami.Gorunur("SEZON SIRALAMASI"), K.Ekran());
     }
 
     [Fact]
@@ -194,34 +193,34 @@ public class SosyalTestleri(SunucuOrtami ortam)
         iki.Gelen.Clear();
 
         Sohbet("herkese merhaba");
-        Assert.True(Gorunur("[Genel] " + ad + ": herkese merhaba"), K.Ekran());
+        Assert.True(OyunOrtami.Gorunur("[Genel] " + ad + ": herkese merhaba"), K.Ekran());
         Assert.Contains(iki.Gelen.OfType<SohbetMesaji>(), m => m.Kanal == Kanal.Genel && m.Gonderen == ad && m.Metin == "herkese merhaba");
         iki.Gonder(new SohbetGonderMesaji { Kanal = Kanal.Genel, Metin = "selam " + ad });
-        Assert.True(Gorunur("[Genel] " + iki.Ad + ": selam " + ad), K.Ekran());
+        Assert.True(OyunOrtami.Gorunur("[Genel] " + iki.Ad + ": selam " + ad), K.Ekran());
 
         // Each tab sends on its own channel and shows only it (plus private and system lines).
         Ekran("tikla TARAF");
         Assert.DoesNotContain("herkese merhaba", K.Ekran());
         Sohbet("taraf icin");
-        Assert.True(Gorunur("[Taraf] " + ad + ": taraf icin"), K.Ekran());
+        Assert.True(OyunOrtami.Gorunur("[Taraf] " + ad + ": taraf icin"), K.Ekran());
         Ekran("tikla SEKTÖR");
         Sohbet("sektor icin");
-        Assert.True(Gorunur("[Sektör] " + ad + ": sektor icin"), K.Ekran());
+        Assert.True(OyunOrtami.Gorunur("[Sektör] " + ad + ": sektor icin"), K.Ekran());
         Assert.Contains(iki.Gelen.OfType<SohbetMesaji>(), m => m.Kanal == Kanal.Taraf && m.Metin == "taraf icin");
         Assert.Contains(iki.Gelen.OfType<SohbetMesaji>(), m => m.Kanal == Kanal.Harita && m.Metin == "sektor icin");
         Ekran("tikla GRUP");
         Sohbet("grup icin");
-        Assert.True(Gorunur("• Bir grupta değilsin."), K.Ekran());
+        Assert.True(OyunOrtami.Gorunur("• Bir grupta değilsin."), K.Ekran());
 
         // Slash commands: a whisper, /gm handed to the server, an unknown one answered locally.
         Ekran("tikla GENEL");
         Sohbet("/f " + iki.Ad + " yalniz sana");
-        Assert.True(Gorunur("[Özel] " + ad + " → " + iki.Ad + ": yalniz sana"), K.Ekran());
+        Assert.True(OyunOrtami.Gorunur("[Özel] " + ad + " → " + iki.Ad + ": yalniz sana"), K.Ekran());
         Assert.Contains(iki.Gelen.OfType<SohbetMesaji>(), m => m.Kanal == Kanal.Ozel && m.Alici == iki.Ad && m.Metin == "yalniz sana");
         Sohbet("/gm yardim");
-        Assert.True(Gorunur("• Bu sunucuda GM komutu yok."), K.Ekran());
+        Assert.True(OyunOrtami.Gorunur("• Bu sunucuda GM komutu yok."), K.Ekran());
         Sohbet("/bilinmeyen");
-        Assert.True(Gorunur("• Komutlar: /f ad mesaj"), K.Ekran());
+        Assert.True(OyunOrtami.Gorunur("• Komutlar: /f ad mesaj"), K.Ekran());
 
         // Clicking a name starts a whisper to it.
         Ekran("tikla selam " + ad);
@@ -249,7 +248,7 @@ public class SosyalTestleri(SunucuOrtami ortam)
 
         Ekran("tikla ENGELLE");
         Assert.True(OyunOrtami.Bekle(() => Sunucuda(s => s.PilotBul(ad).Engellenenler.Contains(iki.Ad))));
-        Assert.True(Gorunur("• " + iki.Ad + " engellendi"), K.Ekran());
+        Assert.True(OyunOrtami.Gorunur("• " + iki.Ad + " engellendi"), K.Ekran());
         Assert.DoesNotContain("menu icin bir satir", K.Ekran());
     }
 
@@ -260,12 +259,12 @@ public class SosyalTestleri(SunucuOrtami ortam)
         int ikiId = iki.P.Id;
         Assert.True(OyunOrtami.Bekle(() => o.Bul(ikiId) != null));
         o.HedefSec(ikiId);
-        Assert.True(Gorunur("[+ ARKADAŞ]"), K.Ekran());
+        Assert.True(OyunOrtami.Gorunur("[+ ARKADAŞ]"), K.Ekran());
         Ekran("tikla + ARKADAŞ");
         Assert.True(OyunOrtami.Bekle(() => Sunucuda(s => s.PilotBul(ad).Arkadaslar.TryGetValue(ikiId, out var d) && d == ArkadasDurum.Giden)));
         Assert.True(OyunOrtami.Bekle(() => !K.Ekran().Contains("[+ ARKADAŞ]")), K.Ekran());
         new IkinciPilot(ortam.S, Ad("Isteyen"), o.BenimTaraf).Gonder(new ArkadasIslemiMesaji { Islem = ArkadasIslemTuru.Ekle, Ad = ad });
-        Assert.True(Gorunur("[ARKADAŞLAR (1)]"), K.Ekran());
+        Assert.True(OyunOrtami.Gorunur("[ARKADAŞLAR (1)]"), K.Ekran());
     }
 
     [Fact]
@@ -276,16 +275,16 @@ public class SosyalTestleri(SunucuOrtami ortam)
         ArkadasDurum? Durum() => Sunucuda(s => s.PilotBul(ad).Arkadaslar.TryGetValue(ikiId, out var d) ? d : (ArkadasDurum?)null);
 
         Ekran("tus F");
-        Assert.True(Gorunur("HENÜZ ARKADAŞIN YOK"), K.Ekran());
+        Assert.True(OyunOrtami.Gorunur("HENÜZ ARKADAŞIN YOK"), K.Ekran());
         Ekran("yaz 2 " + iki.Ad);
         Ekran("tikla İSTEK GÖNDER");
-        Assert.True(Gorunur("GÖNDERİLEN İSTEKLER"), K.Ekran());
+        Assert.True(OyunOrtami.Gorunur("GÖNDERİLEN İSTEKLER"), K.Ekran());
         Assert.Contains("yanıt bekleniyor", K.Ekran());
         Assert.Equal(ArkadasDurum.Giden, Durum());
 
         iki.Gonder(new ArkadasIslemiMesaji { Islem = ArkadasIslemTuru.Kabul, Ad = ad });
         string harita = Sunucuda(s => HaritaTanimi.Bul(iki.P.Harita.No).Ad);
-        Assert.True(Gorunur("Sv 1 · " + Taraflar.Ad(o.BenimTaraf) + " · " + harita), K.Ekran());
+        Assert.True(OyunOrtami.Gorunur("Sv 1 · " + Taraflar.Ad(o.BenimTaraf) + " · " + harita), K.Ekran());
         Assert.Contains("Arkadaş: 1 / 100   ·   çevrimiçi: 1", K.Ekran());
         Assert.Equal(ArkadasDurum.Arkadas, Durum());
 
@@ -299,14 +298,14 @@ public class SosyalTestleri(SunucuOrtami ortam)
         Ekran("tikla ÇIKAR");
         Assert.Equal(ArkadasDurum.Arkadas, Durum());
         Ekran("tikla EMİN MİSİN?");
-        Assert.True(Gorunur("HENÜZ ARKADAŞIN YOK"), K.Ekran());
+        Assert.True(OyunOrtami.Gorunur("HENÜZ ARKADAŞIN YOK"), K.Ekran());
         Assert.Null(Durum());
 
         // A request from the other side is accepted in the window.
         iki.Gonder(new ArkadasIslemiMesaji { Islem = ArkadasIslemTuru.Ekle, Ad = ad });
-        Assert.True(Gorunur("GELEN İSTEKLER"), K.Ekran());
+        Assert.True(OyunOrtami.Gorunur("GELEN İSTEKLER"), K.Ekran());
         Ekran("tikla KABUL ET");
-        Assert.True(Gorunur("çevrimiçi: 1"), K.Ekran());
+        Assert.True(OyunOrtami.Gorunur("çevrimiçi: 1"), K.Ekran());
         Assert.Equal(ArkadasDurum.Arkadas, Durum());
         Ekran("tikla GRUBA DAVET");
         Assert.True(OyunOrtami.Bekle(() => iki.Gelen.OfType<DavetMesaji>().Any(d => d.DavetTuru == DavetTuru.Grup && d.Gonderen == ad)));
@@ -319,9 +318,9 @@ public class SosyalTestleri(SunucuOrtami ortam)
         bool Grupta() => Sunucuda(s => s.PilotBul(ad).Grup != null);
 
         iki.Gonder(new GrupIslemiMesaji { Islem = GrupIslemTuru.Davet, Ad = ad });
-        Assert.True(Gorunur(iki.Ad + " seni grubuna davet ediyor."), K.Ekran());
+        Assert.True(OyunOrtami.Gorunur(iki.Ad + " seni grubuna davet ediyor."), K.Ekran());
         Ekran("tikla KABUL ET");
-        Assert.True(Gorunur("★ " + iki.Ad), K.Ekran());
+        Assert.True(OyunOrtami.Gorunur("★ " + iki.Ad), K.Ekran());
         Assert.Matches(@"GRUP\s+\[AYRIL\]\s+★ " + iki.Ad + @"\s+\S+  Sv 1\s+" + ad, K.Ekran());
         Assert.DoesNotContain("seni grubuna davet ediyor", K.Ekran());
         Assert.True(Sunucuda(s => s.PilotBul(ad).Grup == iki.P.Grup));
@@ -338,7 +337,7 @@ public class SosyalTestleri(SunucuOrtami ortam)
         Sohbet("/davet " + iki.Ad);
         Assert.True(OyunOrtami.Bekle(() => iki.Gelen.OfType<DavetMesaji>().Any(d => d.Gonderen == ad)));
         iki.Gonder(new GrupIslemiMesaji { Islem = GrupIslemTuru.Kabul });
-        Assert.True(Gorunur("★ " + ad), K.Ekran());
+        Assert.True(OyunOrtami.Gorunur("★ " + ad), K.Ekran());
         Sohbet("/ayril");
         Assert.True(OyunOrtami.Bekle(() => !Grupta() && o.Grup == null));
     }
@@ -352,12 +351,12 @@ public class SosyalTestleri(SunucuOrtami ortam)
         Klan Klani(Pilot p) => Sunucuda(s => p.Klan);
 
         Ekran("tus K");
-        Assert.True(Gorunur("BİR KLANDA DEĞİLSİN"), K.Ekran());
+        Assert.True(OyunOrtami.Gorunur("BİR KLANDA DEĞİLSİN"), K.Ekran());
         Ekran("tikla KLAN KUR");
         Ekran("yaz \"KLAN ETİKETİ\" " + etiket.ToLowerInvariant());
         Ekran("yaz \"KLAN ADI\" Deneme Filosu");
         Ekran("tikla KLANI KUR");
-        Assert.True(Gorunur("[" + etiket + "]  Deneme Filosu"), K.Ekran());
+        Assert.True(OyunOrtami.Gorunur("[" + etiket + "]  Deneme Filosu"), K.Ekran());
         Assert.Contains("Rolün: Lider   ·   Üye: 1 / 50", K.Ekran());
         var ben = Sunucuda(s => s.PilotBul(ad));
         Assert.Equal(500, Sunucuda(s => ben.Kredi));
@@ -366,31 +365,31 @@ public class SosyalTestleri(SunucuOrtami ortam)
         Ekran("tikla DAVET ET");
         Assert.True(OyunOrtami.Bekle(() => iki.Gelen.OfType<DavetMesaji>().Any(d => d.DavetTuru == DavetTuru.Klan && d.Ek == etiket)));
         iki.Gonder(new KlanIslemiMesaji { Islem = KlanIslemTuru.Kabul });
-        Assert.True(Gorunur("Üye: 2 / 50"), K.Ekran());
+        Assert.True(OyunOrtami.Gorunur("Üye: 2 / 50"), K.Ekran());
         Assert.Contains("[KLANDAN AYRIL]", K.Ekran());
 
         Ekran("tikla SUBAY YAP");
-        Assert.True(Gorunur("[ÜYE YAP]"), K.Ekran());
+        Assert.True(OyunOrtami.Gorunur("[ÜYE YAP]"), K.Ekran());
         Assert.Equal(KlanRolu.Subay, Sunucuda(s => iki.P.KlanRolu));
         Ekran("tikla ÇIKAR");
-        Assert.True(Gorunur("[KLANI DAĞIT]"), K.Ekran());
+        Assert.True(OyunOrtami.Gorunur("[KLANI DAĞIT]"), K.Ekran());
         Assert.Null(Klani(iki.P));
 
         Ekran("tikla KLANI DAĞIT");
-        Assert.True(Gorunur("BİR KLANDA DEĞİLSİN"), K.Ekran());
+        Assert.True(OyunOrtami.Gorunur("BİR KLANDA DEĞİLSİN"), K.Ekran());
         Assert.Null(Klani(ben));
         Assert.DoesNotContain(Sunucuda(s => s.Klanlar.ToList()), k => k.Etiket == etiket);
 
         // Another pilot's clan invitation, accepted at the prompt.
         iki.Gonder(new KlanIslemiMesaji { Islem = KlanIslemTuru.Kur, A = etiket2, B = "Oteki Filo" });
         iki.Gonder(new KlanIslemiMesaji { Islem = KlanIslemTuru.Davet, A = ad });
-        Assert.True(Gorunur(iki.Ad + " seni " + etiket2 + " klanına davet ediyor."), K.Ekran());
+        Assert.True(OyunOrtami.Gorunur(iki.Ad + " seni " + etiket2 + " klanına davet ediyor."), K.Ekran());
         Ekran("tikla KABUL ET");
-        Assert.True(Gorunur("[" + etiket2 + "]  Oteki Filo"), K.Ekran());
+        Assert.True(OyunOrtami.Gorunur("[" + etiket2 + "]  Oteki Filo"), K.Ekran());
         Assert.Contains("Rolün: Üye", K.Ekran());
         Assert.DoesNotContain("[DAVET ET]", K.Ekran());
         Ekran("tikla KLANDAN AYRIL");
-        Assert.True(Gorunur("BİR KLANDA DEĞİLSİN"), K.Ekran());
+        Assert.True(OyunOrtami.Gorunur("BİR KLANDA DEĞİLSİN"), K.Ekran());
         Assert.Null(Klani(ben));
     }
 
@@ -403,10 +402,10 @@ public class SosyalTestleri(SunucuOrtami ortam)
 
         Ekran("tus Escape");
         Ekran("tikla ENGELLENENLER");
-        Assert.True(Gorunur("Engellediğin pilot yok."), K.Ekran());
+        Assert.True(OyunOrtami.Gorunur("Engellediğin pilot yok."), K.Ekran());
         Ekran("yaz 2 " + iki.Ad);
         Ekran("tikla ENGELLE");
-        Assert.True(Gorunur("ENGELLENEN PİLOTLAR  ·  1 / 200"), K.Ekran());
+        Assert.True(OyunOrtami.Gorunur("ENGELLENEN PİLOTLAR  ·  1 / 200"), K.Ekran());
         Assert.Matches(iki.Ad + @"\s+\[ENGELİ KALDIR\]", K.Ekran());
         Assert.Contains(iki.Ad + " engellendi; iletilerini ve davetlerini görmeyeceksin.", K.Ekran());
         Assert.True(Engelli());
@@ -417,16 +416,16 @@ public class SosyalTestleri(SunucuOrtami ortam)
 
         Ekran("tus Escape");
         Ekran("tikla ENGELİ KALDIR");
-        Assert.True(Gorunur("Engellediğin pilot yok."), K.Ekran());
+        Assert.True(OyunOrtami.Gorunur("Engellediğin pilot yok."), K.Ekran());
         Assert.False(Engelli());
         Ekran("tus Escape");
-        Assert.True(Gorunur("ilk satir"), K.Ekran());
+        Assert.True(OyunOrtami.Gorunur("ilk satir"), K.Ekran());
 
         Sohbet("/engelle " + iki.Ad);
-        Assert.True(Gorunur("• " + iki.Ad + " engellendi"), K.Ekran());
+        Assert.True(OyunOrtami.Gorunur("• " + iki.Ad + " engellendi"), K.Ekran());
         Assert.True(Engelli());
         Sohbet("/engelkaldir " + iki.Ad);
-        Assert.True(Gorunur("• " + iki.Ad + " engeli kaldırıldı."), K.Ekran());
+        Assert.True(OyunOrtami.Gorunur("• " + iki.Ad + " engeli kaldırıldı."), K.Ekran());
         Assert.False(Engelli());
     }
 
@@ -446,7 +445,7 @@ public class SosyalTestleri(SunucuOrtami ortam)
         Assert.Contains("18 / 300", K.Ekran());
         Ekran("tikla ŞİKÂYETİ GÖNDER");
         Assert.False(o.SikayetAcik);
-        Assert.True(Gorunur("• " + iki.Ad + " hakkındaki şikâyetin alındı. Teşekkürler."), K.Ekran());
+        Assert.True(OyunOrtami.Gorunur("• " + iki.Ad + " hakkındaki şikâyetin alındı. Teşekkürler."), K.Ekran());
         string satir = Sunucuda(s => s.Sikayetler.Last());
         Assert.StartsWith("[şikâyet] " + ad + " → " + iki.Ad + " · Spam · surekli ayni ileti · ileti (", satir);
         Assert.EndsWith("): ucuz kredi burada", satir);

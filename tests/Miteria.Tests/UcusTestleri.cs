@@ -16,7 +16,6 @@ public class UcusTestleri(SunucuOrtami ortam)
     static string Ekran => OyunOrtami.Konsol.Ekran();
     static string Tus(string tus) => OyunOrtami.Konsol.Calistir("tus " + tus);
     static void Bekle(float saniye) => OyunOrtami.Konsol.Ilerlet(saniye);
-    static void Gor(string metin, float saniye = 5f) => Assert.True(OyunOrtami.Bekle(() => Ekran.Contains(metin), saniye), "ekranda yok: " + metin + "\n" + Ekran);
 
     OyunYoneticisi Gir(string ad)
     {
@@ -108,14 +107,14 @@ public class UcusTestleri(SunucuOrtami ortam)
         int npc = Yaklastir("UcusHedef", NesneTuru.Npc, 500, -300);
         Bekle(0.3f);
         Tikla(o, npc);
-        Gor("KİLİTLİ");
+        OyunOrtami.Gor("KİLİTLİ");
         Assert.Equal(npc, o.KilitHedef);
         Assert.Contains(o.Bul(npc).Ad, Ekran);
         Tikla(o, npc);                          // the locked target again: attack
-        Gor("SALDIRIYORSUN");
+        OyunOrtami.Gor("SALDIRIYORSUN");
         Assert.True(OyunOrtami.Bekle(() => o.Bul(npc).Govde + o.Bul(npc).Kalkan < o.Bul(npc).MaxGovde + o.Bul(npc).MaxKalkan));
         Tus("Space");
-        Gor("KİLİTLİ");
+        OyunOrtami.Gor("KİLİTLİ");
         Assert.False(Sunucuda("UcusHedef", (p, _) => p.Gemi.Saldiriyor));
         Tus("Escape");
         Assert.True(OyunOrtami.Bekle(() => o.KilitHedef == 0));
@@ -132,7 +131,7 @@ public class UcusTestleri(SunucuOrtami ortam)
         Sunucuda("UcusHedef", (p, s) => { p.Hangar.UyelikBitisMs = s.Simdi + 3_600_000; s.Gonder(p, s.Durum.HangarDurumu(p)); return 0; });
         Assert.True(OyunOrtami.Bekle(() => o.Uye && o.KilitHedef == 0));
         Tus("Tab");
-        Gor("SALDIRIYORSUN");
+        OyunOrtami.Gor("SALDIRIYORSUN");
         Assert.True(SunucudaBekle("UcusHedef", p => Cephane.Adet(p.Hangar, 23) < Icerik.Simdi.MuhimmatAyar.BaslangicSapan));
 
         // The settings switch turns OTO (and the server's auto rockets) off.
@@ -148,7 +147,7 @@ public class UcusTestleri(SunucuOrtami ortam)
         Yaklastir("UcusYetenek", NesneTuru.Npc, 700, 400);
         Sunucuda("UcusYetenek", (p, s) => { p.Gemi.Kalkan = 0; p.Gemi.SonHasarMs = s.Simdi; p.Gemi.Kirli = true; return 0; });
         string kalkan = " / " + Arayuz.Sayi(o.Benim.MaxKalkan);
-        Gor("KALKAN 0" + kalkan);
+        OyunOrtami.Gor("KALKAN 0" + kalkan);
         Tus("Tab");                             // the salvo needs a target
         Assert.True(OyunOrtami.Bekle(() => o.KilitHedef != 0));
         var yetenekler = new[] { Yetenek.Itki, Yetenek.KalkanDalgasi, Yetenek.OnarimSurusu, Yetenek.FuzeSalvosu, Yetenek.Emp };
@@ -159,7 +158,7 @@ public class UcusTestleri(SunucuOrtami ortam)
             Assert.True(Sunucuda("UcusYetenek", (p, _) => yetenekler.Skip(i + 1).All(y => p.YetenekHazirMs[(int)y] == 0)));
         }
         Assert.True(OyunOrtami.Bekle(() => yetenekler.All(y => o.YetenekHazirMs[(int)y] > o.SunucuMs)));
-        Gor("KALKAN " + Arayuz.Sayi((int)Math.Round(o.Benim.MaxKalkan * Dunya.KalkanDalgasiOrani)) + kalkan);   // the shield wave
+        OyunOrtami.Gor("KALKAN " + Arayuz.Sayi((int)Math.Round(o.Benim.MaxKalkan * Dunya.KalkanDalgasiOrani)) + kalkan);   // the shield wave
         Assert.Equal(Icerik.Simdi.MuhimmatAyar.BaslangicSapan - 3, Sunucuda("UcusYetenek", (p, _) => Cephane.Adet(p.Hangar, 23)));
     }
 
@@ -170,9 +169,9 @@ public class UcusTestleri(SunucuOrtami ortam)
         int sapan = Icerik.Simdi.MuhimmatAyar.BaslangicSapan, kapan = Icerik.Simdi.MuhimmatAyar.BaslangicKapan;
         Tus("Q");                               // Çakmak → Yıldırım (the next laser ammunition in stock)
         Assert.True(SunucudaBekle("UcusMuhimmat", p => p.Hangar.SeciliLazer == 5));
-        Gor("YILDIRIM");
+        OyunOrtami.Gor("YILDIRIM");
         Tus("W");                               // no target
-        Gor("Roket için saldırılabilir bir hedefe kilitlen.");
+        OyunOrtami.Gor("Roket için saldırılabilir bir hedefe kilitlen.");
         Yaklastir("UcusMuhimmat", NesneTuru.Npc, -700, 400);
         Tus("Tab");
         Assert.True(OyunOrtami.Bekle(() => o.KilitHedef != 0));
@@ -182,10 +181,10 @@ public class UcusTestleri(SunucuOrtami ortam)
         Sunucuda("UcusMuhimmat", (p, s) => { Cephane.Ayarla(p.Hangar, 24, 50); s.Gonder(p, s.Durum.MuhimmatDurumu(p)); return 0; });
         Assert.True(OyunOrtami.Bekle(() => o.MuhimmatAdet(24) == 50));
         Tus("R");                               // Temren in stock but above the level
-        Gor("Temren için 6. seviye gerekir.");
+        OyunOrtami.Gor("Temren için 6. seviye gerekir.");
         Assert.Equal(23, o.SeciliMuhimmat(MuhimmatTuru.Roket));
         Tus("E");                               // at the station
-        Gor("Güvenli bölgeye mayın bırakılmaz.");
+        OyunOrtami.Gor("Güvenli bölgeye mayın bırakılmaz.");
 
         // A long press on the laser strip opens its list; key 1 picks the first row (Çakmak).
         var serit = UIHost.Roots.Select(r => r.Q("hud-lazer")).First(e => e != null);
@@ -219,14 +218,14 @@ public class UcusTestleri(SunucuOrtami ortam)
         Assert.True(OyunOrtami.Bekle(() => o.Bul(kaya) == null, 5));
         int adet = Sunucuda("UcusMaden", (p, _) => p.Hangar.Madenler[(int)Maden.Zegronit]);
         Assert.True(adet > 0);
-        Gor("+" + adet + " Zegronit");
+        OyunOrtami.Gor("+" + adet + " Zegronit");
 
         long kredi = o.Bilgi.Kredi;
         int kutu = Yaklastir("UcusMaden", NesneTuru.Kutu, -700, -500);
         Bekle(0.2f);
         Tikla(o, kutu);                         // flies onto the box
         Assert.True(OyunOrtami.Bekle(() => o.Bul(kutu) == null, 4));
-        Gor("Kargo kutusu: +");
+        OyunOrtami.Gor("Kargo kutusu: +");
         Assert.True(OyunOrtami.Bekle(() => o.Bilgi.Kredi > kredi));
     }
 
@@ -244,14 +243,14 @@ public class UcusTestleri(SunucuOrtami ortam)
             p.DogusMs = s.Simdi + 1500;         // the server's 5 s, shortened
             return npc.Ad;
         });
-        Gor("GEMİN DÜŞTÜ");
+        OyunOrtami.Gor("GEMİN DÜŞTÜ");
         Assert.Contains("Yeniden doğuşa", Ekran);
         Assert.Contains(katil + " seni düşürdü.", Ekran);
         Assert.True(o.Olu);
         Tus("Digit2");                          // skills do nothing while dead
         Assert.True(OyunOrtami.Bekle(() => !o.Olu && o.Benim != null, 4));
         Assert.DoesNotContain("GEMİN DÜŞTÜ", Ekran);
-        Gor("GÖVDE " + Arayuz.Sayi(o.Benim.MaxGovde) + " / " + Arayuz.Sayi(o.Benim.MaxGovde));
+        OyunOrtami.Gor("GÖVDE " + Arayuz.Sayi(o.Benim.MaxGovde) + " / " + Arayuz.Sayi(o.Benim.MaxGovde));
         Assert.Equal(0, o.YetenekHazirMs[(int)Yetenek.KalkanDalgasi]);
         Assert.Equal(Sunucuda("UcusOlum", (p, s) => (p.Harita.Tanim.IstasyonX + 300.0, (double)p.Harita.Tanim.IstasyonY)), Sunucuda("UcusOlum", Konum));
     }
@@ -264,18 +263,18 @@ public class UcusTestleri(SunucuOrtami ortam)
         var kapi = ev.Kapilar.Single();          // the home sector's one gate
         var komsu = HaritaTanimi.Bul(kapi.HedefHarita);
         Tus("M");
-        Gor("GALAKSİ HARİTASI");
+        OyunOrtami.Gor("GALAKSİ HARİTASI");
         OyunOrtami.Konsol.Calistir("tikla " + komsu.Kod);
-        Gor(ev.Ad + "  →  " + komsu.Ad);
+        OyunOrtami.Gor(ev.Ad + "  →  " + komsu.Ad);
         Assert.Contains("ROTA · 1 atlama", Ekran);
         Assert.Contains("Pilot ", Ekran);       // the sector's pilot count from the server's galaxy state
         OyunOrtami.Konsol.Calistir("tikla GEÇİDE UÇ");
         Assert.False(o.HaritaAcik);
         Assert.Equal(komsu.No, o.RotaHedef);
         Assert.True(SunucudaBekle("UcusGecit", p => p.Gemi.Hareket.HedefX == kapi.X && p.Gemi.Hareket.HedefY == kapi.Y));
-        Gor("ROTA · " + Metin.Buyuk(komsu.Ad) + " · SONRAKİ GEÇİT: " + Metin.Buyuk(komsu.Ad));
+        OyunOrtami.Gor("ROTA · " + Metin.Buyuk(komsu.Ad) + " · SONRAKİ GEÇİT: " + Metin.Buyuk(komsu.Ad));
         Tus("J");
-        Gor("Yakında geçit yok; geçide yaklaş.");
+        OyunOrtami.Gor("Yakında geçit yok; geçide yaklaş.");
 
         // At the neighbour's level and at the gate (placed there instead of a 35 s flight): J jumps.
         Sunucuda("UcusGecit", (p, s) =>
@@ -288,7 +287,7 @@ public class UcusTestleri(SunucuOrtami ortam)
         Assert.True(OyunOrtami.Bekle(() => o.Bilgi.Seviye == komsu.MinSeviye && o.Benim != null && o.Benim.transform.position.x > kapi.X / 100f - 3));
         Tus("J");
         Assert.True(OyunOrtami.Bekle(() => o.Harita.No == komsu.No));
-        Gor(Metin.Buyuk(komsu.Ad));
+        OyunOrtami.Gor(Metin.Buyuk(komsu.Ad));
         Assert.Equal(komsu.No, Sunucuda("UcusGecit", (p, _) => p.HaritaNo));
         Assert.True(OyunOrtami.Bekle(() => !Ekran.Contains("SONRAKİ GEÇİT")));   // the route's end
         Tus("M");
@@ -343,7 +342,6 @@ public class UcusKurallariTestleri
         return l;
     }
 
-    static long Deneyim(int seviye) => Enumerable.Range(1, seviye - 1).Sum(n => SeviyeEgrisi.Gerekli(n));
 
     [Fact]
     public void GecitUzaktaSeviyeAltindaVeYabanciSektordeGeriCevirir()
@@ -362,7 +360,7 @@ public class UcusKurallariTestleri
         s.O.Isle(b, new KapiAtlaMesaji());                       // level 1, Bozkır Akıntısı needs 4
         Assert.Equal("Bozkır Akıntısı için 4. seviye gerekir.", Bildirim(b.Al()));
         Assert.Equal(1, p.HaritaNo);
-        p.Deneyim = Deneyim(4);
+        p.Deneyim = OyunOrtami.SeviyeDeneyimi(4);
         s.O.Isle(b, new KapiAtlaMesaji());
         var l = b.Al();
         Assert.Equal(2, l.OfType<HaritaYukleMesaji>().Single().HaritaNo);
@@ -370,7 +368,7 @@ public class UcusKurallariTestleri
 
         // A pilot of another side, in Kurt Geçidi (a war zone of side 1): Bozkır Akıntısı is side 1's inner sector.
         var (d, db) = s.Pilot("Yabanci", 2);
-        d.Deneyim = Deneyim(10);
+        d.Deneyim = OyunOrtami.SeviyeDeneyimi(10);
         var kurt = s.O.Dunya.HaritaAl(3);
         var donus = kurt.Tanim.Kapilar.Single(k => k.HedefHarita == 2);
         s.O.Dunya.HaritayaGir(d, kurt, donus.X + 100, donus.Y);
