@@ -1,5 +1,7 @@
 // Does the host's part in Unity's place: runs the game's frames, shows its visible UI as text and
-// acts on it from typed commands (ekran, tikla, yaz, sec, tus, bekle, cik).
+// acts on it from typed commands (ekran, tikla, sagtikla, bastut, yaz, sec, tus, fare, bas, birak,
+// tekerlek, bekle, cik). It also stands in for Unity's view of the scene: the screen's text lists
+// what of the world a click can reach, at its screen point.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -59,6 +61,43 @@ namespace Miteria.Oynatici
                     UIHost.Click(e);
                     return Sonra();
                 }
+                case "sagtikla":
+                case "bastut":
+                {
+                    // bastut: the last word may be the seconds to hold (default 1).
+                    float sure = 1f;
+                    if (komut == "bastut" && p.Count > 2 && float.TryParse(p[p.Count - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out float t)) { sure = t; p.RemoveAt(p.Count - 1); }
+                    string metin = string.Join(" ", p.Skip(1));
+                    var e = Bul(metin);
+                    if (e == null) return "yok: \"" + metin + "\" ekranda tıklanabilir değil";
+                    if (komut == "sagtikla") { UIHost.Click(e, 1); return Sonra(); }
+                    UIHost.Press(e);
+                    Ilerlet(sure);
+                    UIHost.Release(e);
+                    return Sonra();
+                }
+                case "fare":
+                case "bas":
+                {
+                    if (!(p.Count == 3 && float.TryParse(a1, NumberStyles.Float, CultureInfo.InvariantCulture, out float x)
+                        && float.TryParse(p[2], NumberStyles.Float, CultureInfo.InvariantCulture, out float y))) return komut + ": x y gerekir";
+                    EngineHost.SetPointerPosition(new Vector2(x, y));
+                    EngineHost.SetMouseButton(0, true);
+                    if (komut == "bas") return Sonra();
+                    Ilerlet(KareSuresi);
+                    EngineHost.SetMouseButton(0, false);
+                    return Sonra();
+                }
+                case "birak":
+                    EngineHost.SetMouseButton(0, false);
+                    return Sonra();
+                case "tekerlek":
+                {
+                    if (!int.TryParse(a1, out int n) || n == 0) return "tekerlek: adım sayısı gerekir (+ yaklaşır, - uzaklaşır)";
+                    // One step a frame, as a wheel turns.
+                    for (int i = 0; i < Math.Abs(n); i++) { EngineHost.Scroll(new Vector2(0, Math.Sign(n))); Ilerlet(KareSuresi); }
+                    return Sonra();
+                }
                 case "yaz":
                 {
                     if (!(Alan(a1, x => x is TextField) is TextField f)) return "yok: \"" + a1 + "\" adlı metin alanı";
@@ -70,14 +109,19 @@ namespace Miteria.Oynatici
                 case "tus":
                 {
                     if (!Enum.TryParse(a1, true, out Key k) || k == Key.None) return "yok: \"" + a1 + "\" diye bir tuş";
+                    // As in the engine, the game's Update sees the key first, while the element that
+                    // had focus when it was pressed still has it; then that element gets the UI event.
+                    var hedef = UIHost.Focused ?? UIHost.Roots.FirstOrDefault();
                     EngineHost.PressKey(k);
+                    Ilerlet(KareSuresi);
                     var kod = k == Key.Enter ? KeyCode.Return : k == Key.NumpadEnter ? KeyCode.KeypadEnter
                         : Enum.TryParse(a1, true, out KeyCode c) ? c : (KeyCode?)null;
-                    if (kod.HasValue) UIHost.KeyDown(kod.Value);
+                    if (kod.HasValue) UIHost.KeyDown(kod.Value, hedef);
                     return Sonra();
                 }
                 default:
-                    return "komutlar: ekran | tikla <yazı> | yaz <alan> <yazı> | sec <alan> <seçim> | tus <Tuş> | bekle <sn> | cik";
+                    return "komutlar: ekran | tikla <yazı> | sagtikla <yazı> | bastut <yazı> [sn] | yaz <alan> <yazı> | sec <alan> <seçim> | tus <Tuş>"
+                        + " | fare <x> <y> | bas <x> <y> | birak | tekerlek <adım> | bekle <sn> | cik";
             }
         }
 
@@ -192,8 +236,26 @@ namespace Miteria.Oynatici
             var l = Satirlar();
             int en = l.Count == 0 ? 0 : l.Min(x => x.Derinlik);
             foreach (var s in l) sb.Append(' ', 2 * Math.Min(12, s.Derinlik - en)).AppendLine(s.Metin);
+            foreach (var d in Dunya()) sb.AppendLine(d);
             sb.Append("----");
             return sb.ToString();
+        }
+
+        /// <summary>
+        /// Unity's view of the scene, as text: each object a click can reach (an enabled collider in
+        /// front of the camera and on screen) by its name, at its screen point (pixels, origin
+        /// bottom-left, as `fare x y` takes it).
+        /// </summary>
+        static IEnumerable<string> Dunya()
+        {
+            var kamera = Camera.main;
+            if (kamera == null) yield break;
+            foreach (var c in UnityEngine.Object.FindObjectsByType<Collider>(FindObjectsSortMode.None))
+            {
+                Vector3 n = kamera.WorldToScreenPoint(c.transform.position);
+                if (!c.enabled || n.z <= 0 || n.x < 0 || n.y < 0 || n.x > Screen.width || n.y > Screen.height) continue;
+                yield return "~ " + c.name + " @ " + (int)n.x + " " + (int)n.y;
+            }
         }
 
         // ---- finding what a command names ----
@@ -204,11 +266,28 @@ namespace Miteria.Oynatici
 
         VisualElement Bul(string metin)
         {
-            var l = Satirlar().Where(s => s.Oge.enabledInHierarchy && Yazi(s.Oge) != null).ToList();
-            return (l.FirstOrDefault(s => s.Oge is Button && Esit(Yazi(s.Oge), metin))
-                ?? l.FirstOrDefault(s => Esit(Yazi(s.Oge), metin))
-                ?? l.FirstOrDefault(s => s.Oge is Button && Icerir(Yazi(s.Oge), metin))
-                ?? l.FirstOrDefault(s => Icerir(Yazi(s.Oge), metin)))?.Oge;
+            var l = Satirlar().Where(s => s.Oge.enabledInHierarchy && Yazi(s.Oge) != null).Select(s => s.Oge).ToList();
+            return Ustteki(l.Where(e => e is Button && Esit(Yazi(e), metin)))
+                ?? Ustteki(l.Where(e => Esit(Yazi(e), metin)))
+                ?? Ustteki(l.Where(e => e is Button && Icerir(Yazi(e), metin)))
+                ?? Ustteki(l.Where(e => Icerir(Yazi(e), metin)));
+        }
+
+        /// <summary>
+        /// Of several elements, the one drawn on top: a later one covers an earlier one when, below
+        /// where their branches part, it lies inside a box that catches the pointer (a window's
+        /// backdrop, a form laid over another); otherwise the first on screen.
+        /// </summary>
+        static VisualElement Ustteki(IEnumerable<VisualElement> adaylar)
+        {
+            VisualElement en = null;
+            foreach (var e in adaylar)
+            {
+                if (en == null) { en = e; continue; }
+                for (var a = e.hierarchy.parent; a != null && !a.Contains(en); a = a.hierarchy.parent)
+                    if (a.pickingMode == PickingMode.Position) { en = e; break; }
+            }
+            return en;
         }
 
         /// <summary>
@@ -220,16 +299,15 @@ namespace Miteria.Oynatici
             var l = Satirlar();
             var alanlar = l.Where(s => tur(s.Oge) && s.Oge.enabledInHierarchy).ToList();
             if (int.TryParse(ad, out int n)) return n >= 1 && n <= alanlar.Count ? alanlar[n - 1].Oge : null;
-            foreach (var s in alanlar)
+            return Ustteki(alanlar.Where(s =>
             {
                 string kendi = s.Oge is BaseField<string> bs ? bs.label : s.Oge is Toggle t ? t.text ?? t.label
                     : s.Oge is BaseField<int> bi ? bi.label : s.Oge is BaseField<float> bf ? bf.label : null;
-                if (!string.IsNullOrEmpty(kendi) && (Esit(kendi, ad) || Icerir(kendi, ad))) return s.Oge;
+                if (!string.IsNullOrEmpty(kendi) && (Esit(kendi, ad) || Icerir(kendi, ad))) return true;
                 int i = l.IndexOf(s);
                 var once = i > 0 ? l[i - 1] : null;
-                if (once != null && Yazi(once.Oge) != null && Icerir(Yazi(once.Oge), ad)) return s.Oge;
-            }
-            return null;
+                return once != null && Yazi(once.Oge) != null && Icerir(Yazi(once.Oge), ad);
+            }).Select(s => s.Oge));
         }
 
         static List<string> Parcala(string satir)

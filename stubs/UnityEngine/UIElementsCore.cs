@@ -171,7 +171,7 @@ namespace UnityEngine.UIElements
             {
                 if (child == null) throw new ArgumentException("Cannot insert null child");
                 if (index < 0 || index > _owner._children.Count) throw new ArgumentOutOfRangeException(nameof(index));
-                if (child == _owner || child.IsAncestorOf(_owner)) throw new InvalidOperationException("Cannot insert an element into its own subtree");
+                if (child == _owner || child.Contains(_owner)) throw new InvalidOperationException("Cannot insert an element into its own subtree");
                 if (child._hierarchyParent == _owner)
                 {
                     int at = _owner._children.IndexOf(child);
@@ -306,7 +306,7 @@ namespace UnityEngine.UIElements
             return null;
         }
 
-        internal bool IsAncestorOf(VisualElement e)
+        public bool Contains(VisualElement e)
         {
             for (VisualElement a = e?._hierarchyParent; a != null; a = a._hierarchyParent)
                 if (a == this) return true;

@@ -345,7 +345,7 @@ namespace UnityEngine.UIElements
         internal static void ReleaseAllOf(VisualElement subtree)
         {
             foreach (var kv in new List<KeyValuePair<int, IEventHandler>>(_captures))
-                if (kv.Value is VisualElement v && (v == subtree || subtree.IsAncestorOf(v))) _captures.Remove(kv.Key);
+                if (kv.Value is VisualElement v && (v == subtree || subtree.Contains(v))) _captures.Remove(kv.Key);
         }
     }
 

@@ -109,7 +109,7 @@ namespace UnityEngine.UIElements
         /// capture. Its scheduled items are parked at the next tick.</summary>
         internal static void OnDetached(IPanel p, VisualElement e)
         {
-            if (p.focusController.focusedElement is VisualElement f && (f == e || e.IsAncestorOf(f)))
+            if (p.focusController.focusedElement is VisualElement f && (f == e || e.Contains(f)))
                 p.focusController.Drop();
             PointerCaptureHelper.ReleaseAllOf(e);
         }
@@ -184,12 +184,18 @@ namespace UnityEngine.UIElements
         /// <summary>Sends what a real click sends: PointerDownEvent (focus then moves to the
         /// nearest focusable element, or away), PointerUpEvent, then ClickEvent, each with
         /// dispatch. A Button fires <c>clicked</c>, a Toggle flips.</summary>
-        public static void Click(VisualElement e)
+        public static void Click(VisualElement e, int button = 0)
+        {
+            Press(e, button);
+            Release(e, button);
+        }
+
+        /// <summary>The button goes down on the element: PointerDownEvent, then focus moves to the
+        /// nearest focusable element, or away.</summary>
+        public static void Press(VisualElement e, int button = 0)
         {
             if (e == null || e.panel == null) return;
-            Vector2 at = e.worldBound.center;
-
-            using (PointerDownEvent down = PointerDownEvent.Make(at, 0, 1)) { down.target = e; e.SendEvent(down); }
+            using (PointerDownEvent down = PointerDownEvent.Make(e.worldBound.center, button, 1 << button)) { down.target = e; e.SendEvent(down); }
             if (e.panel == null) return;
 
             Focusable f = null;
@@ -197,9 +203,16 @@ namespace UnityEngine.UIElements
                 if (a.canGrabFocus) { f = a; break; }
             if (f != null) f.Focus();
             else e.focusController?.SwitchFocus(null);
+        }
 
-            using (PointerUpEvent up = PointerUpEvent.Make(at, 0, 0)) { up.target = e; e.SendEvent(up); }
-            if (e.panel == null) return;
+        /// <summary>The button comes up on the element: PointerUpEvent, then for the left button
+        /// ClickEvent.</summary>
+        public static void Release(VisualElement e, int button = 0)
+        {
+            if (e == null || e.panel == null) return;
+            Vector2 at = e.worldBound.center;
+            using (PointerUpEvent up = PointerUpEvent.Make(at, button, 0)) { up.target = e; e.SendEvent(up); }
+            if (e.panel == null || button != 0) return;
             using (ClickEvent click = ClickEvent.Make(at, 0, 0)) { click.target = e; e.SendEvent(click); }
         }
 
@@ -226,10 +239,11 @@ namespace UnityEngine.UIElements
             d.value = choice;
         }
 
-        /// <summary>Sends a KeyDownEvent to the focused element, or to the first root.</summary>
-        public static void KeyDown(KeyCode key)
+        /// <summary>Sends a KeyDownEvent to the given element if it is still in a panel, else to
+        /// the focused element, or to the first root.</summary>
+        public static void KeyDown(KeyCode key, VisualElement to = null)
         {
-            VisualElement target = Focused;
+            VisualElement target = to?.panel != null ? to : Focused;
             if (target == null) { if (Roots.Count == 0) return; target = Roots[0]; }
             using KeyDownEvent e = KeyDownEvent.GetPooled(CharOf(key), key, EventModifiers.None);
             e.target = target;

@@ -155,7 +155,7 @@ public class AyarTestleri(SunucuOrtami ortam)
 
             string video = Path.Combine(kok, "video");
             OyunOrtami.Baslat("-vitrin", "-bak", "kapak", "-video", video, "-videosure", "0.1", "-shotdir", kok, "-shotsure", "1");
-            Assert.Equal("----", OyunOrtami.Konsol.Ekran());
+            Assert.All(OyunOrtami.Konsol.Ekran().Split('\n')[..^1], l => Assert.StartsWith("~ ", l));   // no UI, only the ships on show
             Assert.True(OyunOrtami.Bekle(() => EngineHost.QuitRequested));
             Assert.Equal(3, Directory.GetFiles(video, "v*.png").Length);
             Assert.True(File.Exists(Path.Combine(kok, "kare-01.png")));

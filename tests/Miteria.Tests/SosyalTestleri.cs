@@ -177,7 +177,7 @@ public class SosyalTestleri(SunucuOrtami ortam)
 
         Ekran("tikla TARAFLAR");
         Assert.True(OyunOrtami.Gorunur(Taraflar.Ad(o.BenimTaraf)), K.Ekran());
-        Assert.DoesNotContain(ad, K.Ekran());
+        Assert.DoesNotContain(ad, K.Ekran().Split("\n~ ")[0]);   // the UI, not the ship in the scene below it
 
         // L closes it and opens it again.
         Ekran("tus L");
