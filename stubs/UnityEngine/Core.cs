@@ -12,15 +12,13 @@ namespace UnityEngine
     [Flags]
     public enum HideFlags
     {
-        None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8,
-        DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61
+        HideAndDontSave = 61
     }
 
     public enum FindObjectsInactive { Exclude = 0, Include = 1 }
     public enum FindObjectsSortMode { None = 0, InstanceID = 1 }
     public enum Space { World = 0, Self = 1 }
     public enum PrimitiveType { Sphere = 0, Capsule = 1, Cylinder = 2, Cube = 3, Plane = 4, Quad = 5 }
-    public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
 
     public class Object
     {
@@ -34,7 +32,6 @@ namespace UnityEngine
         internal virtual string GetName() => _name;
         internal virtual void SetName(string v) => _name = v ?? "";
         public HideFlags hideFlags { get; set; }
-        public int GetInstanceID() => _id;
         public override string ToString() => name + " (" + GetType().FullName + ")";
 
         static bool Alive(Object o) => !ReferenceEquals(o, null) && !o._destroyed;
@@ -57,12 +54,6 @@ namespace UnityEngine
             if (obj is Transform) { Debug.LogError("Destroying the Transform component is not allowed; destroy the GameObject instead."); return; }
             World.QueueDestroy(obj, Time.time + MathF.Max(0f, t));
         }
-        public static void DestroyImmediate(Object obj) => DestroyImmediate(obj, false);
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
-        {
-            if (!Alive(obj)) return;
-            World.DestroyNow(obj);
-        }
         public static void DontDestroyOnLoad(Object target)
         {
             // There are no scenes to load, so everything survives anyway; only remember the wish.
@@ -73,8 +64,6 @@ namespace UnityEngine
         public static T FindAnyObjectByType<T>() where T : Object => FindAnyObjectByType<T>(FindObjectsInactive.Exclude);
         public static T FindAnyObjectByType<T>(FindObjectsInactive inactive) where T : Object
             => World.Find(typeof(T), inactive == FindObjectsInactive.Include).FirstOrDefault() as T;
-        public static T FindFirstObjectByType<T>() where T : Object => FindAnyObjectByType<T>();
-        public static T FindFirstObjectByType<T>(FindObjectsInactive inactive) where T : Object => FindAnyObjectByType<T>(inactive);
         public static T[] FindObjectsByType<T>(FindObjectsInactive inactive) where T : Object
             => World.Find(typeof(T), inactive == FindObjectsInactive.Include).Cast<T>().ToArray();
         public static T[] FindObjectsByType<T>(FindObjectsSortMode sort) where T : Object => FindObjectsByType<T>(FindObjectsInactive.Exclude, sort);
@@ -84,8 +73,6 @@ namespace UnityEngine
             if (sort == FindObjectsSortMode.InstanceID) Array.Sort(r, (a, b) => a._id.CompareTo(b._id));
             return r;
         }
-        public static Object FindAnyObjectByType(Type t) => World.Find(t, false).FirstOrDefault();
-        public static Object[] FindObjectsByType(Type t, FindObjectsInactive inactive, FindObjectsSortMode sort) => World.Find(t, inactive == FindObjectsInactive.Include).ToArray();
 
         // Called by Scene when the object is really destroyed; subclasses free what they hold.
         internal virtual void OnDestroyed() { }
@@ -100,7 +87,6 @@ namespace UnityEngine
         internal bool _dontDestroyOnLoad;
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
-        public bool isStatic { get; set; }
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, Type.EmptyTypes) { }
@@ -115,10 +101,8 @@ namespace UnityEngine
         }
 
         public Transform transform => _transform;
-        public GameObject gameObject => this;
         public bool activeSelf => _activeSelf;
         public bool activeInHierarchy => !_destroyed && _activeSelf && (_transform.parent == null || _transform.parent.gameObject.activeInHierarchy);
-        public UnityEngine.SceneManagement.Scene scene => default;
 
         public void SetActive(bool value)
         {
@@ -141,35 +125,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() { foreach (var c in _components) if (!c._destroyed && c is T t) return t; return default; }
-        public Component GetComponent(Type type) { foreach (var c in _components) if (!c._destroyed && type.IsInstanceOfType(c)) return c; return null; }
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
-        public T[] GetComponents<T>() => _components.Where(c => !c._destroyed).OfType<T>().ToArray();
-        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
-        public T GetComponentInChildren<T>(bool includeInactive)
-        {
-            if (!includeInactive && !activeInHierarchy) return default;
-            var r = GetComponent<T>();
-            if (r != null) return r;
-            foreach (var ch in _transform._children.ToArray())
-            {
-                r = ch.gameObject.GetComponentInChildren<T>(includeInactive);
-                if (r != null) return r;
-            }
-            return default;
-        }
-        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
-        public T[] GetComponentsInChildren<T>(bool includeInactive)
-        {
-            var list = new List<T>();
-            void Walk(GameObject g)
-            {
-                if (!includeInactive && !g.activeInHierarchy) return;
-                list.AddRange(g.GetComponents<T>());
-                foreach (var ch in g._transform._children) Walk(ch.gameObject);
-            }
-            Walk(this);
-            return list.ToArray();
-        }
         public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
         public T GetComponentInParent<T>(bool includeInactive)
         {
@@ -202,13 +157,6 @@ namespace UnityEngine
             foreach (var g in World.LiveGameObjects()) if (g.name == name && g.activeInHierarchy) return g;
             return null;
         }
-        public static GameObject FindWithTag(string tag)
-        {
-            foreach (var g in World.LiveGameObjects()) if (g.tag == tag && g.activeInHierarchy) return g;
-            return null;
-        }
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-            => World.LiveGameObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
 
         public static GameObject CreatePrimitive(PrimitiveType type)
         {
@@ -235,21 +183,12 @@ namespace UnityEngine
         internal GameObject _gameObject;
         public GameObject gameObject => _gameObject;
         public Transform transform => _gameObject?.transform;
-        public string tag { get => _gameObject.tag; set => _gameObject.tag = value; }
         internal override string GetName() => _gameObject != null ? _gameObject.name : base.GetName();
         internal override void SetName(string v) { if (_gameObject != null) _gameObject.name = v; else base.SetName(v); }
         internal virtual void OnAdded() { }
 
         public T GetComponent<T>() => _gameObject.GetComponent<T>();
-        public Component GetComponent(Type t) => _gameObject.GetComponent(t);
-        public bool TryGetComponent<T>(out T c) => _gameObject.TryGetComponent(out c);
-        public T[] GetComponents<T>() => _gameObject.GetComponents<T>();
-        public T GetComponentInChildren<T>() => _gameObject.GetComponentInChildren<T>();
-        public T GetComponentInChildren<T>(bool includeInactive) => _gameObject.GetComponentInChildren<T>(includeInactive);
-        public T[] GetComponentsInChildren<T>() => _gameObject.GetComponentsInChildren<T>();
-        public T[] GetComponentsInChildren<T>(bool includeInactive) => _gameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => _gameObject.GetComponentInParent<T>();
-        public T GetComponentInParent<T>(bool includeInactive) => _gameObject.GetComponentInParent<T>(includeInactive);
         public bool CompareTag(string t) => _gameObject.CompareTag(t);
     }
 
@@ -265,15 +204,11 @@ namespace UnityEngine
         internal Transform() { }
 
         public Transform parent { get => _parent; set => SetParent(value, true); }
-        public Transform root { get { var t = this; while (t._parent != null) t = t._parent; return t; } }
-        public int childCount => _children.Count;
-        public Transform GetChild(int i) => _children[i];
         public IEnumerator GetEnumerator() => _children.ToList().GetEnumerator();
 
         public Vector3 localPosition { get => _localPosition; set { _localPosition = value; hasChanged = true; } }
         public Quaternion localRotation { get => _localRotation; set { _localRotation = value.normalized; hasChanged = true; } }
         public Vector3 localScale { get => _localScale; set { _localScale = value; hasChanged = true; } }
-        public Vector3 localEulerAngles { get => _localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
 
         public Vector3 position
         {
@@ -285,7 +220,6 @@ namespace UnityEngine
             get => _parent != null ? _parent.rotation * _localRotation : _localRotation;
             set => localRotation = _parent != null ? Quaternion.Inverse(_parent.rotation) * value : value;
         }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         // Product of the scales up the chain (exact when rotations don't skew).
         public Vector3 lossyScale => _parent != null ? Vector3.Scale(_parent.lossyScale, _localScale) : _localScale;
 
@@ -293,17 +227,11 @@ namespace UnityEngine
         public Vector3 right { get => rotation * Vector3.right; set => rotation = Quaternion.FromToRotation(Vector3.right, value); }
         public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
 
-        public Matrix4x4 localToWorldMatrix => _parent != null
-            ? _parent.localToWorldMatrix * Matrix4x4.TRS(_localPosition, _localRotation, _localScale)
-            : Matrix4x4.TRS(_localPosition, _localRotation, _localScale);
-        public Matrix4x4 worldToLocalMatrix => localToWorldMatrix.inverse;
-
         public Vector3 TransformPoint(Vector3 p)
         {
             Vector3 l = _localPosition + _localRotation * Vector3.Scale(_localScale, p);
             return _parent != null ? _parent.TransformPoint(l) : l;
         }
-        public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             Vector3 l = _parent != null ? _parent.InverseTransformPoint(p) : p;
@@ -312,46 +240,19 @@ namespace UnityEngine
         }
         static float Div(float a, float b) => b == 0f ? 0f : a / b;
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-        public Vector3 TransformVector(Vector3 v) => TransformPoint(v) - TransformPoint(Vector3.zero);
-        public Vector3 InverseTransformVector(Vector3 v) => InverseTransformPoint(v) - InverseTransformPoint(Vector3.zero);
 
-        public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }
-        public void SetLocalPositionAndRotation(Vector3 p, Quaternion r) { localPosition = p; localRotation = r; }
-        public void Translate(Vector3 t) => Translate(t, Space.Self);
-        public void Translate(Vector3 t, Space relativeTo) => position += relativeTo == Space.World ? t : TransformDirection(t);
-        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z), Space.Self);
-        public void Rotate(Vector3 eulers) => Rotate(eulers, Space.Self);
         public void Rotate(Vector3 eulers, Space relativeTo)
         {
             Quaternion e = Quaternion.Euler(eulers);
             if (relativeTo == Space.Self) localRotation = _localRotation * e;
             else rotation = e * rotation;
         }
-        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z), Space.Self);
-        public void Rotate(float x, float y, float z, Space relativeTo) => Rotate(new Vector3(x, y, z), relativeTo);
-        public void Rotate(Vector3 axis, float angle) => Rotate(axis, angle, Space.Self);
         public void Rotate(Vector3 axis, float angle, Space relativeTo)
         {
             Vector3 worldAxis = relativeTo == Space.Self ? TransformDirection(axis) : axis;
             rotation = Quaternion.AngleAxis(angle, worldAxis) * rotation;
         }
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
-        }
-        public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
-        public void LookAt(Transform target, Vector3 worldUp) => LookAt(target.position, worldUp);
-        public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
-        {
-            Vector3 d = worldPosition - position;
-            if (d.sqrMagnitude > 1e-12f) rotation = Quaternion.LookRotation(d, worldUp);
-        }
 
-        public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (p == _parent) return;
@@ -372,17 +273,6 @@ namespace UnityEngine
             hasChanged = true;
             World.RefreshActivation(gameObject);
         }
-        public void DetachChildren() { foreach (var c in _children.ToArray()) c.SetParent(null, true); }
-        public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t._parent) if (t == p) return true; return false; }
-        public int GetSiblingIndex() => _parent != null ? _parent._children.IndexOf(this) : World.RootIndex(this);
-        public void SetSiblingIndex(int i)
-        {
-            if (_parent == null) return;
-            _parent._children.Remove(this);
-            _parent._children.Insert(Math.Clamp(i, 0, _parent._children.Count), this);
-        }
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
         public Transform Find(string n)
         {
             if (string.IsNullOrEmpty(n)) return this;
@@ -407,15 +297,12 @@ namespace UnityEngine
             get => _enabled;
             set { if (_enabled == value) return; _enabled = value; if (this is MonoBehaviour mb) World.RefreshBehaviour(mb); }
         }
-        public bool isActiveAndEnabled => _enabled && _gameObject != null && _gameObject.activeInHierarchy
-                                          && (!(this is MonoBehaviour mb) || mb._awoken);
     }
 
     public class MonoBehaviour : Behaviour
     {
         internal long _seq;
         internal bool _awoken, _started, _enabledState;
-        public bool useGUILayout { get; set; } = true;
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
@@ -427,23 +314,8 @@ namespace UnityEngine
             }
             return World.StartCoroutine(this, routine);
         }
-        public Coroutine StartCoroutine(string methodName)
-        {
-            var m = World.FindMethod(GetType(), methodName);
-            return m != null && m.Invoke(this, null) is IEnumerator e ? StartCoroutine(e) : null;
-        }
-        public void StopCoroutine(Coroutine c) => c?.Stop();
-        public void StopCoroutine(IEnumerator routine) => World.StopCoroutine(this, routine);
-        public void StopAllCoroutines() => World.StopAllCoroutines(this);
 
         public void Invoke(string methodName, float time) => World.AddInvoke(this, methodName, time, -1f);
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => World.AddInvoke(this, methodName, time, repeatRate);
-        public void CancelInvoke() => World.CancelInvoke(this, null);
-        public void CancelInvoke(string methodName) => World.CancelInvoke(this, methodName);
-        public bool IsInvoking() => World.IsInvoking(this, null);
-        public bool IsInvoking(string methodName) => World.IsInvoking(this, methodName);
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class ScriptableObject : Object
@@ -475,37 +347,11 @@ namespace UnityEngine
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public virtual void Reset() { }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> _p;
-        public WaitUntil(Func<bool> predicate) { _p = predicate; }
-        public override bool keepWaiting => !_p();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> _p;
-        public WaitWhile(Func<bool> predicate) { _p = predicate; }
-        public override bool keepWaiting => _p();
-    }
 
     public class AsyncOperation : YieldInstruction
     {
         volatile bool _done;
         public bool isDone => _done;
-        public virtual float progress => _done ? 1f : 0f;
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         public event Action<AsyncOperation> completed;
         // Completion is recorded from any thread; the 'completed' event is raised on the frame loop.
         internal void MarkDone() { _done = true; World.PostToMainThread(() => completed?.Invoke(this)); }
@@ -537,7 +383,6 @@ namespace UnityEngine
     {
         public RuntimeInitializeLoadType loadType { get; set; }
         public RuntimeInitializeOnLoadMethodAttribute() { loadType = RuntimeInitializeLoadType.AfterSceneLoad; }
-        public RuntimeInitializeOnLoadMethodAttribute(RuntimeInitializeLoadType loadType) { this.loadType = loadType; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -546,16 +391,6 @@ namespace UnityEngine
         public int order { get; }
         public DefaultExecutionOrder(int order) { this.order = order; }
     }
-
-    [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string h) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string t) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public sealed class RequireComponent : Attribute { public RequireComponent(Type t) { } }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteAlways : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string m) { } }
 
     // ---------------- Time ----------------
 
@@ -567,26 +402,14 @@ namespace UnityEngine
         internal static int _frameCount;
 
         public static float time => (float)_time;
-        public static double timeAsDouble => _time;
         public static float deltaTime => _deltaTime;
         public static float unscaledTime => (float)_unscaledTime;
         public static double unscaledTimeAsDouble => _unscaledTime;
         public static float unscaledDeltaTime => _unscaledDeltaTime;
         public static float realtimeSinceStartup => (float)_realtime;
-        public static double realtimeSinceStartupAsDouble => _realtime;
-        public static float timeSinceLevelLoad => (float)_time;
-        public static float smoothDeltaTime => _deltaTime;
         public static int frameCount => _frameCount;
         public static float timeScale { get; set; } = 1f;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime => (float)_time;
-        public static float maximumDeltaTime { get; set; } = 1f / 3f;
         public static int captureFramerate { get; set; }
-        public static float captureDeltaTime
-        {
-            get => captureFramerate > 0 ? 1f / captureFramerate : 0f;
-            set => captureFramerate = value > 0f ? (int)MathF.Round(1f / value) : 0;
-        }
 
         internal static void Advance(float dt)
         {
@@ -616,21 +439,9 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static bool isDebugBuild => false;
-        public static bool developerConsoleVisible { get; set; }
-
         public static void Log(object message) => Write(LogType.Log, message);
-        public static void Log(object message, Object context) => Write(LogType.Log, message);
-        public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
         public static void LogWarning(object message) => Write(LogType.Warning, message);
-        public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
-        public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args));
         public static void LogError(object message) => Write(LogType.Error, message);
-        public static void LogError(object message, Object context) => Write(LogType.Error, message);
-        public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
-        public static void LogAssertion(object message) => Write(LogType.Assert, message);
-        public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }
         public static void LogException(Exception e) => LogException(e, null);
         public static void LogException(Exception e, Object context)
         {
@@ -640,13 +451,6 @@ namespace UnityEngine
             Console.Error.WriteLine("Exception: " + e);
             Application.RaiseLog(condition, stack, LogType.Exception);
         }
-        public static void DrawLine(Vector3 a, Vector3 b) { }
-        public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
-        public static void DrawLine(Vector3 a, Vector3 b, Color c, float duration) { }
-        public static void DrawRay(Vector3 a, Vector3 d) { }
-        public static void DrawRay(Vector3 a, Vector3 d, Color c) { }
-        public static void DrawRay(Vector3 a, Vector3 d, Color c, float duration) { }
-        public static void Break() { }
 
         static void Write(LogType type, object message)
         {
@@ -662,10 +466,6 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    // Imported by the game but not used; a scene handle is enough.
-    public struct Scene
-    {
-        public string name => "Miteria";
-        public bool isLoaded => true;
-    }
+    // Imported by the game but not used: the namespace only has to exist.
+    internal struct Scene { }
 }

@@ -79,19 +79,12 @@ namespace UnityEngine
 
         /// <summary>The key is down during the next frame only (wasPressedThisFrame in that frame).</summary>
         public static void PressKey(Key key) => HostInput.Press(key);
-        /// <summary>Holds the key down from the next frame on (down=true) or lets it go (down=false).</summary>
-        public static void HoldKey(Key key, bool down) => HostInput.Hold(key, down);
-        public static void SetScreenSize(int w, int h) => Screen.SetSize(w, h);
 
-        // Pointer helpers beyond the brief (extra, public so a host can drive the mouse).
+        // The mouse, for the host's pointer commands: move it, press and release a button, turn the wheel.
         /// <summary>Pointer position in screen pixels, origin bottom-left as in Unity.</summary>
         public static void SetPointerPosition(Vector2 position) => HostInput.SetPointer(position);
         public static void SetMouseButton(int button, bool down) => HostInput.SetMouseButton(button, down);
         public static void Scroll(Vector2 delta) => HostInput.Scroll(delta);
-        /// <summary>Makes Touchscreen.current exist (as on a touch device) or vanish.</summary>
-        public static void EnableTouchscreen(bool on) => HostInput.EnableTouchscreen(on);
-        /// <summary>Sets one touch (0-based index); pressed=false lifts it.</summary>
-        public static void SetTouch(int index, Vector2 position, bool pressed) => HostInput.SetTouch(index, position, pressed);
 
         /// <summary>Destroys every object (OnDisable/OnDestroy), drops coroutines and invokes, resets the clock, the quit flag, input and screen.</summary>
         public static void Reset()
@@ -108,10 +101,6 @@ namespace UnityEngine
         }
 
         // ---- internal hooks ----
-        internal static long UnscaledTimeMs => (long)(Time._unscaledTime * 1000.0);
-        internal static long TimeMs => (long)(Time._time * 1000.0);
-        internal static int FrameCount => Time._frameCount;
-
         internal static void RaiseUrlOpened(string url) => UrlOpened?.Invoke(url);
 
         // The flag is set at once; OnApplicationQuit runs at the end of the current frame (at
@@ -157,17 +146,6 @@ namespace UnityEngine
         internal static void Register(GameObject g) => _gameObjects.Add(g);
         internal static List<GameObject> LiveGameObjects() => _gameObjects.Where(g => !g._destroyed).ToList();
         internal static List<MonoBehaviour> BehavioursSnapshot() => _behaviours.ToList();
-        internal static int RootIndex(Transform t)
-        {
-            int i = 0;
-            foreach (var g in _gameObjects)
-            {
-                if (g._destroyed || g.transform.parent != null) continue;
-                if (g.transform == t) return i;
-                i++;
-            }
-            return -1;
-        }
 
         internal static IEnumerable<Object> Find(Type t, bool includeInactive)
         {
@@ -347,10 +325,6 @@ namespace UnityEngine
             _coroutines.RemoveAll(c => c._done);
         }
 
-        internal static void StopCoroutine(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (var co in _coroutines) if (co._owner == owner && ReferenceEquals(co._root, routine)) co.Stop();
-        }
         internal static void StopAllCoroutines(MonoBehaviour owner)
         {
             foreach (var co in _coroutines) if (ReferenceEquals(co._owner, owner)) co.Stop();
@@ -363,8 +337,6 @@ namespace UnityEngine
         {
             foreach (var e in _invokes) if (ReferenceEquals(e.Owner, owner) && (method == null || e.Method == method)) e.Dead = true;
         }
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-            => _invokes.Any(e => !e.Dead && ReferenceEquals(e.Owner, owner) && (method == null || e.Method == method));
 
         internal static void RunInvokes()
         {

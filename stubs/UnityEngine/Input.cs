@@ -1,8 +1,8 @@
 // Part of the stand-in for the Unity engine: the Input System (UnityEngine.InputSystem) as the
 // game reads it — Keyboard, Mouse, Pointer, Touchscreen and their controls. Nothing is read
-// from real hardware: the host sets the state through EngineHost (PressKey, HoldKey,
-// SetPointerPosition, SetMouseButton, Scroll, EnableTouchscreen, SetTouch), and the changes
-// take effect at the start of the next frame, so "this frame" flags are exact.
+// from real hardware: the host sets the state through EngineHost (PressKey, SetPointerPosition,
+// SetMouseButton, Scroll), and the changes take effect at the start of the next frame, so "this
+// frame" flags are exact.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -19,8 +19,6 @@ namespace UnityEngine.InputSystem.Utilities
         public ReadOnlyArray(TValue[] array) { _a = array ?? Array.Empty<TValue>(); }
         public int Count => _a?.Length ?? 0;
         public TValue this[int index] => _a[index];
-        public TValue[] ToArray() => (TValue[])(_a ?? Array.Empty<TValue>()).Clone();
-        public int IndexOf(Predicate<TValue> p) { for (int i = 0; i < Count; i++) if (p(_a[i])) return i; return -1; }
         public IEnumerator<TValue> GetEnumerator() => ((IEnumerable<TValue>)(_a ?? Array.Empty<TValue>())).GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
@@ -49,26 +47,16 @@ namespace UnityEngine.InputSystem
         public string shortDisplayName { get; internal set; }
         public InputDevice device { get; internal set; }
         public string path => device != null && !ReferenceEquals(device, this) ? "/" + device.name + "/" + name : "/" + name;
-        public abstract object ReadValueAsObject();
-        public virtual float magnitude => 0f;
         public override string ToString() => GetType().Name + ":" + path;
     }
 
     public abstract class InputControl<TValue> : InputControl where TValue : struct
     {
         public abstract TValue ReadValue();
-        public override object ReadValueAsObject() => ReadValue();
     }
 
     public abstract class InputDevice : InputControl
     {
-        public bool added => true;
-        public bool enabled => true;
-        public double lastUpdateTime => Time.realtimeSinceStartupAsDouble;
-        public int deviceId { get; } = ++_ids;
-        static int _ids;
-        public override object ReadValueAsObject() => null;
-        public void MakeCurrent() { }
     }
 
     public class Keyboard : InputDevice
@@ -101,33 +89,11 @@ namespace UnityEngine.InputSystem
             }
         }
         public ReadOnlyArray<KeyControl> allKeys => new ReadOnlyArray<KeyControl>(_all);
-        public ButtonControl anyKey => new AnyKeyControl(this);
-        public event Action<char> onTextInput;
-        internal void RaiseText(char c) => onTextInput?.Invoke(c);
-        public override object ReadValueAsObject() => null;
 
-        public KeyControl spaceKey => this[Key.Space];
         public KeyControl enterKey => this[Key.Enter];
-        public KeyControl tabKey => this[Key.Tab];
         public KeyControl escapeKey => this[Key.Escape];
-        public KeyControl backspaceKey => this[Key.Backspace];
-        public KeyControl deleteKey => this[Key.Delete];
         public KeyControl numpadEnterKey => this[Key.NumpadEnter];
-        public KeyControl leftShiftKey => this[Key.LeftShift];
-        public KeyControl rightShiftKey => this[Key.RightShift];
         public KeyControl leftCtrlKey => this[Key.LeftCtrl];
-        public KeyControl rightCtrlKey => this[Key.RightCtrl];
-        public KeyControl leftAltKey => this[Key.LeftAlt];
-        public KeyControl rightAltKey => this[Key.RightAlt];
-        public KeyControl leftArrowKey => this[Key.LeftArrow];
-        public KeyControl rightArrowKey => this[Key.RightArrow];
-        public KeyControl upArrowKey => this[Key.UpArrow];
-        public KeyControl downArrowKey => this[Key.DownArrow];
-        public KeyControl pageUpKey => this[Key.PageUp];
-        public KeyControl pageDownKey => this[Key.PageDown];
-        public KeyControl homeKey => this[Key.Home];
-        public KeyControl endKey => this[Key.End];
-        public KeyControl digit0Key => this[Key.Digit0];
         public KeyControl digit1Key => this[Key.Digit1];
         public KeyControl digit2Key => this[Key.Digit2];
         public KeyControl digit3Key => this[Key.Digit3];
@@ -135,19 +101,6 @@ namespace UnityEngine.InputSystem
         public KeyControl digit5Key => this[Key.Digit5];
         public KeyControl digit6Key => this[Key.Digit6];
         public KeyControl digit7Key => this[Key.Digit7];
-        public KeyControl digit8Key => this[Key.Digit8];
-        public KeyControl digit9Key => this[Key.Digit9];
-        public KeyControl aKey => this[Key.A];
-        public KeyControl dKey => this[Key.D];
-        public KeyControl eKey => this[Key.E];
-        public KeyControl qKey => this[Key.Q];
-        public KeyControl sKey => this[Key.S];
-        public KeyControl wKey => this[Key.W];
-        public KeyControl f1Key => this[Key.F1];
-        public KeyControl f12Key => this[Key.F12];
-        public ButtonControl shiftKey => new AnyKeyControl(this, Key.LeftShift, Key.RightShift);
-        public ButtonControl ctrlKey => new AnyKeyControl(this, Key.LeftCtrl, Key.RightCtrl);
-        public ButtonControl altKey => new AnyKeyControl(this, Key.LeftAlt, Key.RightAlt);
     }
 
     public class Pointer : InputDevice
@@ -183,7 +136,6 @@ namespace UnityEngine.InputSystem
             backButton = new ButtonControl("backButton", "Back", this);
             forwardButton = new ButtonControl("forwardButton", "Forward", this);
         }
-        public void WarpCursorPosition(Vector2 p) => position.Set(p);
     }
 
     public class Touchscreen : Pointer
@@ -198,13 +150,6 @@ namespace UnityEngine.InputSystem
         Touchscreen() : base("Touchscreen")
         {
             _touches = Enumerable.Range(0, 10).Select(i => new TouchControl(i, this)).ToArray();
-        }
-        internal TouchControl Touch(int i) => _touches[i];
-        internal void MirrorPrimary()
-        {
-            var p = primaryTouch;
-            position.Set(p.position.ReadValue());
-            delta.Set(p.delta.ReadValue());
         }
     }
 
@@ -228,12 +173,6 @@ namespace UnityEngine.InputSystem
             c.Down(f);
             _tapped.Add(c);
         });
-        internal static void Hold(Key key, bool down) => Queue(f =>
-        {
-            var c = Keyboard.current[key];
-            if (down && !c.isPressed) c.Down(f);
-            else if (!down && c.isPressed) c.Up(f);
-        });
         internal static void SetPointer(Vector2 p) { Mouse.current.position.Set(p); _lastPointer = Mouse.current; }
         internal static void SetMouseButton(int button, bool down) => Queue(f =>
         {
@@ -244,26 +183,6 @@ namespace UnityEngine.InputSystem
             _lastPointer = m;
         });
         internal static void Scroll(Vector2 d) { lock (_lock) _scroll += d; }
-        internal static void EnableTouchscreen(bool on)
-        {
-            Touchscreen._enabled = on;
-            if (!on && _lastPointer == Touchscreen._instance) _lastPointer = null;
-        }
-        internal static void SetTouch(int index, Vector2 pos, bool pressed) => Queue(f =>
-        {
-            var ts = Touchscreen._instance;
-            if (index < 0 || index >= ts.touches.Count) return;
-            var t = ts.Touch(index);
-            t.delta.Set(t.press.isPressed ? pos - t.position.ReadValue() : Vector2.zero);
-            t.position.Set(pos);
-            if (pressed && !t.press.isPressed) t.press.Down(f);
-            else if (!pressed && t.press.isPressed) t.press.Up(f);
-            bool anyDown = ts.touches.Any(x => x.press.isPressed);
-            if (anyDown && !ts.press.isPressed) ts.press.Down(f);
-            else if (!anyDown && ts.press.isPressed) ts.press.Up(f);
-            ts.MirrorPrimary();
-            if (Touchscreen._enabled) _lastPointer = ts;
-        });
 
         internal static void BeginFrame()
         {
@@ -311,20 +230,17 @@ namespace UnityEngine.InputSystem.Controls
     {
         internal float _value;
         public override float ReadValue() => _value;
-        public override float magnitude => MathF.Abs(_value);
     }
 
     public class ButtonControl : AxisControl
     {
         bool _down;
         int _pressFrame = -1, _releaseFrame = -1;
-        public float pressPoint { get; set; } = 0.5f;
         internal ButtonControl() { }
         internal ButtonControl(string name, string display, InputDevice dev) { this.name = name; displayName = display; device = dev; }
         public virtual bool isPressed => _down;
         public virtual bool wasPressedThisFrame => _pressFrame == Time.frameCount && Time.frameCount > 0;
         public virtual bool wasReleasedThisFrame => _releaseFrame == Time.frameCount && Time.frameCount > 0;
-        public bool IsPressed() => isPressed;
         internal void Down(int frame) { _down = true; _value = 1f; _pressFrame = frame; }
         internal void Up(int frame) { _down = false; _value = 0f; _releaseFrame = frame; }
         internal void ResetState() { _down = false; _value = 0f; _pressFrame = _releaseFrame = -1; }
@@ -333,7 +249,6 @@ namespace UnityEngine.InputSystem.Controls
     public class KeyControl : ButtonControl
     {
         public Key keyCode { get; }
-        public int scanCode => (int)keyCode;
         internal KeyControl(Key key, InputDevice dev)
         {
             keyCode = key;
@@ -378,23 +293,11 @@ namespace UnityEngine.InputSystem.Controls
         }
     }
 
-    internal sealed class AnyKeyControl : ButtonControl
-    {
-        readonly Keyboard _kb; readonly Key[] _keys;
-        internal AnyKeyControl(Keyboard kb, params Key[] keys) { _kb = kb; _keys = keys; name = "anyKey"; displayName = "Any Key"; device = kb; }
-        IEnumerable<KeyControl> Keys => _keys.Length == 0 ? _kb.allKeys : _keys.Select(k => _kb[k]);
-        public override bool isPressed => Keys.Any(k => k.isPressed);
-        public override bool wasPressedThisFrame => Keys.Any(k => k.wasPressedThisFrame);
-        public override bool wasReleasedThisFrame => Keys.Any(k => k.wasReleasedThisFrame) && !isPressed;
-        public override float ReadValue() => isPressed ? 1f : 0f;
-    }
-
     public class Vector2Control : InputControl<Vector2>
     {
         Vector2 _v;
         internal Vector2Control(string name, InputDevice dev) { this.name = name; displayName = name; device = dev; }
         public override Vector2 ReadValue() => _v;
-        public override float magnitude => _v.magnitude;
         internal void Set(Vector2 v) => _v = v;
     }
 
@@ -418,7 +321,6 @@ namespace UnityEngine.InputSystem.Controls
             position = new Vector2Control("position", dev);
             delta = new Vector2Control("delta", dev);
         }
-        public bool isInProgress => press.isPressed;
         public override TouchState ReadValue() => new TouchState
         {
             touchId = touchIdValue,
@@ -433,5 +335,5 @@ namespace UnityEngine.InputSystem.Controls
 
 namespace UnityEngine.InputSystem
 {
-    public enum TouchPhase { None = 0, Began = 1, Moved = 2, Ended = 3, Canceled = 4, Stationary = 5 }
+    public enum TouchPhase { None = 0, Began = 1, Moved = 2, Ended = 3 }
 }

@@ -13,54 +13,18 @@ namespace UnityEngine
         public Vector2(float x, float y) { this.x = x; this.y = y; }
 
         public static Vector2 zero => new Vector2(0f, 0f);
-        public static Vector2 one => new Vector2(1f, 1f);
-        public static Vector2 up => new Vector2(0f, 1f);
-        public static Vector2 down => new Vector2(0f, -1f);
-        public static Vector2 left => new Vector2(-1f, 0f);
-        public static Vector2 right => new Vector2(1f, 0f);
-
-        public float this[int i]
-        {
-            get => i == 0 ? x : i == 1 ? y : throw new IndexOutOfRangeException();
-            set { if (i == 0) x = value; else if (i == 1) y = value; else throw new IndexOutOfRangeException(); }
-        }
 
         public float sqrMagnitude => x * x + y * y;
         public float magnitude => MathF.Sqrt(x * x + y * y);
         public Vector2 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
-        public void Normalize() { this = normalized; }
-        public void Set(float nx, float ny) { x = nx; y = ny; }
 
         public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
-        public static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
         public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01(t); return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t); }
-        public static Vector2 LerpUnclamped(Vector2 a, Vector2 b, float t) => new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
-        public static Vector2 MoveTowards(Vector2 cur, Vector2 target, float maxDelta)
-        {
-            Vector2 d = target - cur; float m = d.magnitude;
-            return m <= maxDelta || m == 0f ? target : cur + d / m * maxDelta;
-        }
-        public static Vector2 Scale(Vector2 a, Vector2 b) => new Vector2(a.x * b.x, a.y * b.y);
-        public static Vector2 Min(Vector2 a, Vector2 b) => new Vector2(MathF.Min(a.x, b.x), MathF.Min(a.y, b.y));
-        public static Vector2 Max(Vector2 a, Vector2 b) => new Vector2(MathF.Max(a.x, b.x), MathF.Max(a.y, b.y));
-        public static float Angle(Vector2 a, Vector2 b)
-        {
-            float d = MathF.Sqrt(a.sqrMagnitude * b.sqrMagnitude);
-            return d < 1e-15f ? 0f : MathF.Acos(Mathf.Clamp(Dot(a, b) / d, -1f, 1f)) * Mathf.Rad2Deg;
-        }
-        public static Vector2 ClampMagnitude(Vector2 v, float max) => v.sqrMagnitude > max * max ? v.normalized * max : v;
 
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
-        public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
         public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-        public static Vector2 operator *(float d, Vector2 a) => new Vector2(a.x * d, a.y * d);
-        public static Vector2 operator *(Vector2 a, Vector2 b) => new Vector2(a.x * b.x, a.y * b.y);
         public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
-        public static Vector2 operator /(Vector2 a, Vector2 b) => new Vector2(a.x / b.x, a.y / b.y);
-        // Unity compares vectors approximately.
-        public static bool operator ==(Vector2 a, Vector2 b) => (a - b).sqrMagnitude < 1e-10f;
-        public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
         public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0f);
 
@@ -68,15 +32,11 @@ namespace UnityEngine
         public override bool Equals(object o) => o is Vector2 v && Equals(v);
         public override int GetHashCode() => HashCode.Combine(x, y);
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2})", x, y);
-        public string ToString(string f) => string.Format(CultureInfo.InvariantCulture, "({0}, {1})", x.ToString(f, CultureInfo.InvariantCulture), y.ToString(f, CultureInfo.InvariantCulture));
     }
 
     public struct Vector2Int : IEquatable<Vector2Int>
     {
         public int x, y;
-        public Vector2Int(int x, int y) { this.x = x; this.y = y; }
-        public static Vector2Int zero => new Vector2Int(0, 0);
-        public static implicit operator Vector2(Vector2Int v) => new Vector2(v.x, v.y);
         public static bool operator ==(Vector2Int a, Vector2Int b) => a.x == b.x && a.y == b.y;
         public static bool operator !=(Vector2Int a, Vector2Int b) => !(a == b);
         public bool Equals(Vector2Int o) => this == o;
@@ -89,7 +49,6 @@ namespace UnityEngine
     {
         public float x, y, z;
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-        public Vector3(float x, float y) { this.x = x; this.y = y; z = 0f; }
 
         public static Vector3 zero => new Vector3(0f, 0f, 0f);
         public static Vector3 one => new Vector3(1f, 1f, 1f);
@@ -100,42 +59,19 @@ namespace UnityEngine
         public static Vector3 forward => new Vector3(0f, 0f, 1f);
         public static Vector3 back => new Vector3(0f, 0f, -1f);
 
-        public float this[int i]
-        {
-            get => i switch { 0 => x, 1 => y, 2 => z, _ => throw new IndexOutOfRangeException() };
-            set { switch (i) { case 0: x = value; break; case 1: y = value; break; case 2: z = value; break; default: throw new IndexOutOfRangeException(); } }
-        }
-
         public float sqrMagnitude => x * x + y * y + z * z;
         public float magnitude => MathF.Sqrt(x * x + y * y + z * z);
         public Vector3 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
-        public void Normalize() { this = normalized; }
-        public void Set(float nx, float ny, float nz) { x = nx; y = ny; z = nz; }
-        public static Vector3 Normalize(Vector3 v) => v.normalized;
 
         public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
         public static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
         public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
-        public static float Magnitude(Vector3 v) => v.magnitude;
-        public static float SqrMagnitude(Vector3 v) => v.sqrMagnitude;
         public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
         public static Vector3 Min(Vector3 a, Vector3 b) => new Vector3(MathF.Min(a.x, b.x), MathF.Min(a.y, b.y), MathF.Min(a.z, b.z));
         public static Vector3 Max(Vector3 a, Vector3 b) => new Vector3(MathF.Max(a.x, b.x), MathF.Max(a.y, b.y), MathF.Max(a.z, b.z));
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
         public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) => new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
-        public static Vector3 MoveTowards(Vector3 cur, Vector3 target, float maxDelta)
-        {
-            Vector3 d = target - cur; float m = d.magnitude;
-            return m <= maxDelta || m == 0f ? target : cur + d / m * maxDelta;
-        }
         public static Vector3 ClampMagnitude(Vector3 v, float max) => v.sqrMagnitude > max * max ? v.normalized * max : v;
-        public static Vector3 Project(Vector3 v, Vector3 n)
-        {
-            float s = Dot(n, n);
-            return s < 1e-15f ? zero : n * (Dot(v, n) / s);
-        }
-        public static Vector3 ProjectOnPlane(Vector3 v, Vector3 planeNormal) => v - Project(v, planeNormal);
-        public static Vector3 Reflect(Vector3 dir, Vector3 n) => dir - 2f * Dot(n, dir) * n;
 
         public static float Angle(Vector3 a, Vector3 b)
         {
@@ -146,15 +82,6 @@ namespace UnityEngine
         {
             float ang = Angle(a, b);
             return Dot(axis, Cross(a, b)) < 0f ? -ang : ang;
-        }
-        public static Vector3 Slerp(Vector3 a, Vector3 b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            float ma = a.magnitude, mb = b.magnitude;
-            if (ma < 1e-6f || mb < 1e-6f) return LerpUnclamped(a, b, t);
-            Quaternion q = Quaternion.FromToRotation(a, b);
-            Quaternion part = Quaternion.SlerpUnclamped(Quaternion.identity, q, t);
-            return part * a.normalized * Mathf.LerpUnclamped(ma, mb, t);
         }
 
         // Critically damped spring that moves current towards target (the usual game formula).
@@ -178,10 +105,6 @@ namespace UnityEngine
             }
             return output;
         }
-        public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 velocity, float smoothTime, float maxSpeed)
-            => SmoothDamp(current, target, ref velocity, smoothTime, maxSpeed, Time.deltaTime);
-        public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 velocity, float smoothTime)
-            => SmoothDamp(current, target, ref velocity, smoothTime, float.PositiveInfinity, Time.deltaTime);
 
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
@@ -196,28 +119,16 @@ namespace UnityEngine
         public override bool Equals(object o) => o is Vector3 v && Equals(v);
         public override int GetHashCode() => HashCode.Combine(x, y, z);
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2}, {2:F2})", x, y, z);
-        public string ToString(string f) => "(" + x.ToString(f, CultureInfo.InvariantCulture) + ", " + y.ToString(f, CultureInfo.InvariantCulture) + ", " + z.ToString(f, CultureInfo.InvariantCulture) + ")";
     }
 
     public struct Vector4 : IEquatable<Vector4>
     {
         public float x, y, z, w;
         public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
-        public Vector4(float x, float y, float z) : this(x, y, z, 0f) { }
-        public static Vector4 zero => new Vector4(0, 0, 0, 0);
-        public static Vector4 one => new Vector4(1, 1, 1, 1);
         public float sqrMagnitude => x * x + y * y + z * z + w * w;
-        public float magnitude => MathF.Sqrt(sqrMagnitude);
-        public static Vector4 operator +(Vector4 a, Vector4 b) => new Vector4(a.x + b.x, a.y + b.y, a.z + b.z, a.w + b.w);
         public static Vector4 operator -(Vector4 a, Vector4 b) => new Vector4(a.x - b.x, a.y - b.y, a.z - b.z, a.w - b.w);
-        public static Vector4 operator *(Vector4 a, float d) => new Vector4(a.x * d, a.y * d, a.z * d, a.w * d);
-        public static Vector4 operator /(Vector4 a, float d) => new Vector4(a.x / d, a.y / d, a.z / d, a.w / d);
         public static bool operator ==(Vector4 a, Vector4 b) => (a - b).sqrMagnitude < 1e-10f;
         public static bool operator !=(Vector4 a, Vector4 b) => !(a == b);
-        public static implicit operator Vector4(Vector3 v) => new Vector4(v.x, v.y, v.z, 0f);
-        public static implicit operator Vector3(Vector4 v) => new Vector3(v.x, v.y, v.z);
-        public static implicit operator Vector4(Vector2 v) => new Vector4(v.x, v.y, 0f, 0f);
-        public static implicit operator Vector2(Vector4 v) => new Vector2(v.x, v.y);
         public bool Equals(Vector4 o) => x.Equals(o.x) && y.Equals(o.y) && z.Equals(o.z) && w.Equals(o.w);
         public override bool Equals(object o) => o is Vector4 v && Equals(v);
         public override int GetHashCode() => HashCode.Combine(x, y, z, w);
@@ -244,34 +155,6 @@ namespace UnityEngine
             => AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
         public static Quaternion Euler(Vector3 e) => Euler(e.x, e.y, e.z);
 
-        public Vector3 eulerAngles
-        {
-            get
-            {
-                Quaternion q = normalized;
-                float m12 = 2f * (q.y * q.z - q.x * q.w);
-                float ex, ey, ez;
-                if (MathF.Abs(m12) < 0.999999f)
-                {
-                    ex = MathF.Asin(-m12);
-                    float m02 = 2f * (q.x * q.z + q.y * q.w), m22 = 1f - 2f * (q.x * q.x + q.y * q.y);
-                    float m10 = 2f * (q.x * q.y + q.z * q.w), m11 = 1f - 2f * (q.x * q.x + q.z * q.z);
-                    ey = MathF.Atan2(m02, m22);
-                    ez = MathF.Atan2(m10, m11);
-                }
-                else
-                {
-                    ex = m12 < 0f ? MathF.PI / 2f : -MathF.PI / 2f;
-                    float m20 = 2f * (q.x * q.z - q.y * q.w), m00 = 1f - 2f * (q.y * q.y + q.z * q.z);
-                    ey = MathF.Atan2(-m20, m00);
-                    ez = 0f;
-                }
-                return new Vector3(Wrap360(ex * Mathf.Rad2Deg), Wrap360(ey * Mathf.Rad2Deg), Wrap360(ez * Mathf.Rad2Deg));
-            }
-            set { this = Euler(value); }
-        }
-        static float Wrap360(float a) { a %= 360f; if (a < 0f) a += 360f; return a; }
-
         public Quaternion normalized
         {
             get
@@ -280,8 +163,6 @@ namespace UnityEngine
                 return m < 1e-12f ? identity : new Quaternion(x / m, y / m, z / m, w / m);
             }
         }
-        public void Normalize() { this = normalized; }
-        public static Quaternion Normalize(Quaternion q) => q.normalized;
 
         public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
         public static Quaternion Inverse(Quaternion q)
@@ -374,7 +255,6 @@ namespace UnityEngine
             if (Dot(a, b) < 0f) b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
             return new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t).normalized;
         }
-        public static Quaternion Lerp(Quaternion a, Quaternion b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
         public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
         {
             float ang = Angle(from, to);
@@ -396,8 +276,6 @@ namespace UnityEngine
             return v + q.w * t + Vector3.Cross(u, t);
         }
 
-        public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 0.999999f;
-        public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
         public bool Equals(Quaternion o) => x.Equals(o.x) && y.Equals(o.y) && z.Equals(o.z) && w.Equals(o.w);
         public override bool Equals(object o) => o is Quaternion q && Equals(q);
         public override int GetHashCode() => HashCode.Combine(x, y, z, w);
@@ -408,7 +286,6 @@ namespace UnityEngine
     {
         public float m00, m10, m20, m30, m01, m11, m21, m31, m02, m12, m22, m32, m03, m13, m23, m33;
 
-        public static Matrix4x4 zero => default;
         public static Matrix4x4 identity => new Matrix4x4 { m00 = 1f, m11 = 1f, m22 = 1f, m33 = 1f };
 
         public float this[int row, int col]
@@ -463,62 +340,16 @@ namespace UnityEngine
                 }
             return r;
         }
-        public static Vector4 operator *(Matrix4x4 m, Vector4 v) => new Vector4(
-            m.m00 * v.x + m.m01 * v.y + m.m02 * v.z + m.m03 * v.w,
-            m.m10 * v.x + m.m11 * v.y + m.m12 * v.z + m.m13 * v.w,
-            m.m20 * v.x + m.m21 * v.y + m.m22 * v.z + m.m23 * v.w,
-            m.m30 * v.x + m.m31 * v.y + m.m32 * v.z + m.m33 * v.w);
 
         public Vector3 MultiplyPoint3x4(Vector3 p) => new Vector3(
             m00 * p.x + m01 * p.y + m02 * p.z + m03,
             m10 * p.x + m11 * p.y + m12 * p.z + m13,
             m20 * p.x + m21 * p.y + m22 * p.z + m23);
-        public Vector3 MultiplyPoint(Vector3 p)
-        {
-            Vector3 r = MultiplyPoint3x4(p);
-            float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
-            return w != 0f && w != 1f ? r / w : r;
-        }
         public Vector3 MultiplyVector(Vector3 v) => new Vector3(
             m00 * v.x + m01 * v.y + m02 * v.z,
             m10 * v.x + m11 * v.y + m12 * v.z,
             m20 * v.x + m21 * v.y + m22 * v.z);
 
-        public Matrix4x4 transpose
-        {
-            get { var r = new Matrix4x4(); for (int i = 0; i < 4; i++) for (int j = 0; j < 4; j++) r[i, j] = this[j, i]; return r; }
-        }
-        public Matrix4x4 inverse
-        {
-            get
-            {
-                // Gauss-Jordan elimination on a 4x8 block.
-                var a = new double[4, 8];
-                for (int i = 0; i < 4; i++) { for (int j = 0; j < 4; j++) a[i, j] = this[i, j]; a[i, i + 4] = 1; }
-                for (int c = 0; c < 4; c++)
-                {
-                    int p = c;
-                    for (int r = c + 1; r < 4; r++) if (Math.Abs(a[r, c]) > Math.Abs(a[p, c])) p = r;
-                    if (Math.Abs(a[p, c]) < 1e-12) return zero;
-                    for (int j = 0; j < 8; j++) { double t = a[c, j]; a[c, j] = a[p, j]; a[p, j] = t; }
-                    double d = a[c, c];
-                    for (int j = 0; j < 8; j++) a[c, j] /= d;
-                    for (int r = 0; r < 4; r++)
-                    {
-                        if (r == c) continue;
-                        double f = a[r, c];
-                        for (int j = 0; j < 8; j++) a[r, j] -= f * a[c, j];
-                    }
-                }
-                var m = new Matrix4x4();
-                for (int i = 0; i < 4; i++) for (int j = 0; j < 4; j++) m[i, j] = (float)a[i, j + 4];
-                return m;
-            }
-        }
-        public Vector3 GetPosition() => new Vector3(m03, m13, m23);
-
-        public static bool operator ==(Matrix4x4 a, Matrix4x4 b) => a.Equals(b);
-        public static bool operator !=(Matrix4x4 a, Matrix4x4 b) => !a.Equals(b);
         public bool Equals(Matrix4x4 o) { for (int i = 0; i < 16; i++) if (!this[i].Equals(o[i])) return false; return true; }
         public override bool Equals(object o) => o is Matrix4x4 m && Equals(m);
         public override int GetHashCode() { var h = new HashCode(); for (int i = 0; i < 16; i++) h.Add(this[i]); return h.ToHashCode(); }
@@ -530,8 +361,6 @@ namespace UnityEngine
         public const float Deg2Rad = MathF.PI / 180f;
         public const float Rad2Deg = 180f / MathF.PI;
         public const float Infinity = float.PositiveInfinity;
-        public const float NegativeInfinity = float.NegativeInfinity;
-        public static readonly float Epsilon = float.Epsilon;
 
         public static float Abs(float f) => MathF.Abs(f);
         public static int Abs(int v) => Math.Abs(v);
@@ -539,18 +368,10 @@ namespace UnityEngine
         public static float Sqrt(float f) => MathF.Sqrt(f);
         public static float Pow(float f, float p) => MathF.Pow(f, p);
         public static float Exp(float p) => MathF.Exp(p);
-        public static float Log(float f) => MathF.Log(f);
-        public static float Log(float f, float b) => MathF.Log(f, b);
-        public static float Log10(float f) => MathF.Log10(f);
         public static float Sin(float f) => MathF.Sin(f);
         public static float Cos(float f) => MathF.Cos(f);
-        public static float Tan(float f) => MathF.Tan(f);
-        public static float Asin(float f) => MathF.Asin(f);
-        public static float Acos(float f) => MathF.Acos(f);
-        public static float Atan(float f) => MathF.Atan(f);
         public static float Atan2(float y, float x) => MathF.Atan2(y, x);
         public static float Floor(float f) => MathF.Floor(f);
-        public static float Ceil(float f) => MathF.Ceiling(f);
         // Unity rounds half to even, like Math.Round.
         public static float Round(float f) => MathF.Round(f);
         public static int FloorToInt(float f) => (int)MathF.Floor(f);
@@ -560,21 +381,14 @@ namespace UnityEngine
         public static float Max(float a, float b) => a > b ? a : b;
         public static int Min(int a, int b) => a < b ? a : b;
         public static int Max(int a, int b) => a > b ? a : b;
-        public static float Min(params float[] v) { if (v.Length == 0) return 0f; float m = v[0]; foreach (var x in v) if (x < m) m = x; return m; }
-        public static float Max(params float[] v) { if (v.Length == 0) return 0f; float m = v[0]; foreach (var x in v) if (x > m) m = x; return m; }
-        public static int Min(params int[] v) { if (v.Length == 0) return 0; int m = v[0]; foreach (var x in v) if (x < m) m = x; return m; }
-        public static int Max(params int[] v) { if (v.Length == 0) return 0; int m = v[0]; foreach (var x in v) if (x > m) m = x; return m; }
         public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
         public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
         public static float Clamp01(float v) => v < 0f ? 0f : v > 1f ? 1f : v;
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
         public static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
-        public static float InverseLerp(float a, float b, float v) => a != b ? Clamp01((v - a) / (b - a)) : 0f;
-        public static float LerpAngle(float a, float b, float t) => a + DeltaAngle(a, b) * Clamp01(t);
         public static bool Approximately(float a, float b)
             => MathF.Abs(b - a) < MathF.Max(1e-6f * MathF.Max(MathF.Abs(a), MathF.Abs(b)), float.Epsilon * 8f);
         public static float Repeat(float t, float length) => Clamp(t - MathF.Floor(t / length) * length, 0f, length);
-        public static float PingPong(float t, float length) { t = Repeat(t, length * 2f); return length - MathF.Abs(t - length); }
         public static float DeltaAngle(float current, float target)
         {
             float d = Repeat(target - current, 360f);
@@ -583,29 +397,12 @@ namespace UnityEngine
         }
         public static float MoveTowards(float cur, float target, float maxDelta)
             => MathF.Abs(target - cur) <= maxDelta ? target : cur + MathF.Sign(target - cur) * maxDelta;
-        public static float MoveTowardsAngle(float cur, float target, float maxDelta)
-        {
-            float d = DeltaAngle(cur, target);
-            if (-maxDelta < d && d < maxDelta) return target;
-            return MoveTowards(cur, cur + d, maxDelta);
-        }
         public static float SmoothStep(float from, float to, float t)
         {
             t = Clamp01(t);
             t = -2f * t * t * t + 3f * t * t;
             return to * t + from * (1f - t);
         }
-        public static float SmoothDamp(float current, float target, ref float velocity, float smoothTime, float maxSpeed, float deltaTime)
-        {
-            Vector3 v = new Vector3(velocity, 0f, 0f);
-            float r = Vector3.SmoothDamp(new Vector3(current, 0, 0), new Vector3(target, 0, 0), ref v, smoothTime, maxSpeed, deltaTime).x;
-            velocity = v.x;
-            return r;
-        }
-        public static float SmoothDamp(float current, float target, ref float velocity, float smoothTime)
-            => SmoothDamp(current, target, ref velocity, smoothTime, float.PositiveInfinity, Time.deltaTime);
-        public static bool IsPowerOfTwo(int v) => v > 0 && (v & (v - 1)) == 0;
-        public static int NextPowerOfTwo(int v) { int p = 1; while (p < v) p <<= 1; return p; }
 
         // Gradient noise on a fixed permutation, mapped to about 0..1 (0.5 at whole coordinates).
         static readonly int[] _perm = MakePerm();
@@ -657,22 +454,6 @@ namespace UnityEngine
         public static Color black => new Color(0f, 0f, 0f, 1f);
         public static Color white => new Color(1f, 1f, 1f, 1f);
         public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1f);
-        public static Color grey => gray;
-        public static Color red => new Color(1f, 0f, 0f, 1f);
-        public static Color green => new Color(0f, 1f, 0f, 1f);
-        public static Color blue => new Color(0f, 0f, 1f, 1f);
-        public static Color yellow => new Color(1f, 0.92156863f, 0.015686275f, 1f);
-        public static Color cyan => new Color(0f, 1f, 1f, 1f);
-        public static Color magenta => new Color(1f, 0f, 1f, 1f);
-        public static Color clear => new Color(0f, 0f, 0f, 0f);
-
-        public float this[int i]
-        {
-            get => i switch { 0 => r, 1 => g, 2 => b, 3 => a, _ => throw new IndexOutOfRangeException() };
-            set { switch (i) { case 0: r = value; break; case 1: g = value; break; case 2: b = value; break; case 3: a = value; break; default: throw new IndexOutOfRangeException(); } }
-        }
-        public float grayscale => 0.299f * r + 0.587f * g + 0.114f * b;
-        public float maxColorComponent => MathF.Max(r, MathF.Max(g, b));
 
         public static Color Lerp(Color x, Color y, float t) => LerpUnclamped(x, y, Mathf.Clamp01(t));
         public static Color LerpUnclamped(Color x, Color y, float t)
@@ -716,16 +497,11 @@ namespace UnityEngine
             if (h < 0f) h += 1f;
         }
 
-        public static Color operator +(Color x, Color y) => new Color(x.r + y.r, x.g + y.g, x.b + y.b, x.a + y.a);
-        public static Color operator -(Color x, Color y) => new Color(x.r - y.r, x.g - y.g, x.b - y.b, x.a - y.a);
         public static Color operator *(Color x, Color y) => new Color(x.r * y.r, x.g * y.g, x.b * y.b, x.a * y.a);
         public static Color operator *(Color x, float d) => new Color(x.r * d, x.g * d, x.b * d, x.a * d);
-        public static Color operator *(float d, Color x) => new Color(x.r * d, x.g * d, x.b * d, x.a * d);
-        public static Color operator /(Color x, float d) => new Color(x.r / d, x.g / d, x.b / d, x.a / d);
         public static bool operator ==(Color x, Color y) => ((Vector4)x) == ((Vector4)y);
         public static bool operator !=(Color x, Color y) => !(x == y);
         public static implicit operator Vector4(Color c) => new Vector4(c.r, c.g, c.b, c.a);
-        public static implicit operator Color(Vector4 v) => new Color(v.x, v.y, v.z, v.w);
 
         public bool Equals(Color o) => r.Equals(o.r) && g.Equals(o.g) && b.Equals(o.b) && a.Equals(o.a);
         public override bool Equals(object o) => o is Color c && Equals(c);
@@ -740,11 +516,6 @@ namespace UnityEngine
         static byte B(float f) => (byte)MathF.Round(Mathf.Clamp01(f) * 255f);
         public static implicit operator Color32(Color c) => new Color32(B(c.r), B(c.g), B(c.b), B(c.a));
         public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
-        public static Color32 Lerp(Color32 x, Color32 y, float t)
-        {
-            t = Mathf.Clamp01(t);
-            return new Color32((byte)(x.r + (y.r - x.r) * t), (byte)(x.g + (y.g - x.g) * t), (byte)(x.b + (y.b - x.b) * t), (byte)(x.a + (y.a - x.a) * t));
-        }
         public bool Equals(Color32 o) => r == o.r && g == o.g && b == o.b && a == o.a;
         public override bool Equals(object o) => o is Color32 c && Equals(c);
         public override int GetHashCode() => HashCode.Combine(r, g, b, a);
@@ -755,7 +526,6 @@ namespace UnityEngine
     {
         float _x, _y, _w, _h;
         public Rect(float x, float y, float width, float height) { _x = x; _y = y; _w = width; _h = height; }
-        public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
         public static Rect zero => new Rect(0f, 0f, 0f, 0f);
         public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax) => new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
 
@@ -763,11 +533,7 @@ namespace UnityEngine
         public float y { get => _y; set => _y = value; }
         public float width { get => _w; set => _w = value; }
         public float height { get => _h; set => _h = value; }
-        public Vector2 position { get => new Vector2(_x, _y); set { _x = value.x; _y = value.y; } }
-        public Vector2 size { get => new Vector2(_w, _h); set { _w = value.x; _h = value.y; } }
         public Vector2 center { get => new Vector2(_x + _w / 2f, _y + _h / 2f); set { _x = value.x - _w / 2f; _y = value.y - _h / 2f; } }
-        public Vector2 min { get => new Vector2(xMin, yMin); set { xMin = value.x; yMin = value.y; } }
-        public Vector2 max { get => new Vector2(xMax, yMax); set { xMax = value.x; yMax = value.y; } }
         // Setting a min edge keeps the max edge where it is, and the other way round.
         public float xMin { get => MathF.Min(_x, _x + _w); set { float xm = xMax; _x = value; _w = xm - _x; } }
         public float yMin { get => MathF.Min(_y, _y + _h); set { float ym = yMax; _y = value; _h = ym - _y; } }
@@ -789,26 +555,11 @@ namespace UnityEngine
     public struct Bounds : IEquatable<Bounds>
     {
         Vector3 _center, _extents;
-        public Bounds(Vector3 center, Vector3 size) { _center = center; _extents = size * 0.5f; }
         public Vector3 center { get => _center; set => _center = value; }
         public Vector3 size { get => _extents * 2f; set => _extents = value * 0.5f; }
-        public Vector3 extents { get => _extents; set => _extents = value; }
         public Vector3 min { get => _center - _extents; set => SetMinMax(value, max); }
         public Vector3 max { get => _center + _extents; set => SetMinMax(min, value); }
         public void SetMinMax(Vector3 mn, Vector3 mx) { _extents = (mx - mn) * 0.5f; _center = mn + _extents; }
-        public void Encapsulate(Vector3 p) => SetMinMax(Vector3.Min(min, p), Vector3.Max(max, p));
-        public void Encapsulate(Bounds b) { Encapsulate(b.min); Encapsulate(b.max); }
-        public void Expand(float amount) => _extents += new Vector3(amount, amount, amount) * 0.5f;
-        public bool Contains(Vector3 p)
-        {
-            Vector3 mn = min, mx = max;
-            return p.x >= mn.x && p.x <= mx.x && p.y >= mn.y && p.y <= mx.y && p.z >= mn.z && p.z <= mx.z;
-        }
-        public bool Intersects(Bounds b)
-        {
-            Vector3 a0 = min, a1 = max, b0 = b.min, b1 = b.max;
-            return a0.x <= b1.x && a1.x >= b0.x && a0.y <= b1.y && a1.y >= b0.y && a0.z <= b1.z && a1.z >= b0.z;
-        }
         public static bool operator ==(Bounds a, Bounds b) => a._center == b._center && a._extents == b._extents;
         public static bool operator !=(Bounds a, Bounds b) => !(a == b);
         public bool Equals(Bounds o) => this == o;
@@ -823,35 +574,14 @@ namespace UnityEngine
         public Ray(Vector3 origin, Vector3 direction) { _origin = origin; _direction = direction.normalized; }
         public Vector3 origin { get => _origin; set => _origin = value; }
         public Vector3 direction { get => _direction; set => _direction = value.normalized; }
-        public Vector3 GetPoint(float distance) => _origin + _direction * distance;
         public override string ToString() => "Origin: " + _origin + ", Dir: " + _direction;
-    }
-
-    public struct Plane
-    {
-        public Vector3 normal; public float distance;
-        public Plane(Vector3 inNormal, Vector3 inPoint) { normal = inNormal.normalized; distance = -Vector3.Dot(normal, inPoint); }
-        public Plane(Vector3 inNormal, float d) { normal = inNormal.normalized; distance = d; }
-        public bool Raycast(Ray ray, out float enter)
-        {
-            float vd = Vector3.Dot(ray.direction, normal), nd = -Vector3.Dot(ray.origin, normal) - distance;
-            if (Mathf.Approximately(vd, 0f)) { enter = 0f; return false; }
-            enter = nd / vd;
-            return enter > 0f;
-        }
-        public float GetDistanceToPoint(Vector3 p) => Vector3.Dot(normal, p) + distance;
     }
 
     public static class Random
     {
         static System.Random _rng = new System.Random();
-        static int _seed;
-        public static void InitState(int seed) { _seed = seed; _rng = new System.Random(seed); }
-        public static int seed { get => _seed; set => InitState(value); }
-        public static float value => (float)_rng.NextDouble();
         // Float version includes both ends, int version excludes max (as in Unity).
         public static float Range(float min, float max) => min + (max - min) * (float)_rng.NextDouble();
-        public static int Range(int min, int max) => max <= min ? min : _rng.Next(min, max);
         public static Vector2 insideUnitCircle
         {
             get
@@ -870,11 +600,7 @@ namespace UnityEngine
             }
         }
         public static Vector3 insideUnitSphere => onUnitSphere * MathF.Cbrt((float)_rng.NextDouble());
-        public static Quaternion rotation => Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f));
-        public static Color ColorHSV() => Color.HSVToRGB(value, value, value);
     }
-
-    public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
 
     public struct Keyframe
     {
@@ -888,21 +614,10 @@ namespace UnityEngine
     public class AnimationCurve
     {
         readonly List<Keyframe> _keys = new List<Keyframe>();
-        public WrapMode preWrapMode = WrapMode.Clamp, postWrapMode = WrapMode.Clamp;
         public AnimationCurve(params Keyframe[] keys) { if (keys != null) { _keys.AddRange(keys); Sort(); } }
         public AnimationCurve() { }
 
         void Sort() => _keys.Sort((a, b) => a.time.CompareTo(b.time));
-        public Keyframe[] keys { get => _keys.ToArray(); set { _keys.Clear(); if (value != null) _keys.AddRange(value); Sort(); } }
-        public int length => _keys.Count;
-        public Keyframe this[int i] => _keys[i];
-        public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
-        public int AddKey(Keyframe k)
-        {
-            for (int i = 0; i < _keys.Count; i++) if (_keys[i].time == k.time) return -1;
-            _keys.Add(k); Sort();
-            return _keys.IndexOf(k);
-        }
 
         public static AnimationCurve Linear(float t0, float v0, float t1, float v1)
         {
@@ -911,25 +626,6 @@ namespace UnityEngine
             return new AnimationCurve(new Keyframe(t0, v0, 0f, s), new Keyframe(t1, v1, s, 0f));
         }
         public static AnimationCurve Constant(float t0, float t1, float v) => new AnimationCurve(new Keyframe(t0, v), new Keyframe(t1, v));
-        public static AnimationCurve EaseInOut(float t0, float v0, float t1, float v1) => new AnimationCurve(new Keyframe(t0, v0), new Keyframe(t1, v1));
-
-        // Cubic Hermite between neighbouring keys using their tangents; clamped outside the keys.
-        public float Evaluate(float t)
-        {
-            int n = _keys.Count;
-            if (n == 0) return 0f;
-            if (n == 1 || t <= _keys[0].time) return _keys[0].value;
-            if (t >= _keys[n - 1].time) return _keys[n - 1].value;
-            int i = 0;
-            while (i < n - 2 && t > _keys[i + 1].time) i++;
-            Keyframe a = _keys[i], b = _keys[i + 1];
-            float dt = b.time - a.time;
-            if (dt <= 0f) return b.value;
-            if (float.IsInfinity(a.outTangent) || float.IsInfinity(b.inTangent)) return a.value;
-            float s = (t - a.time) / dt, s2 = s * s, s3 = s2 * s;
-            return (2f * s3 - 3f * s2 + 1f) * a.value + (s3 - 2f * s2 + s) * dt * a.outTangent
-                 + (-2f * s3 + 3f * s2) * b.value + (s3 - s2) * dt * b.inTangent;
-        }
     }
 
     public struct GradientColorKey
@@ -944,47 +640,17 @@ namespace UnityEngine
         public GradientAlphaKey(float alpha, float time) { this.alpha = alpha; this.time = time; }
     }
 
-    public enum GradientMode { Blend = 0, Fixed = 1 }
-
     [Serializable]
     public class Gradient
     {
         GradientColorKey[] _c = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
         GradientAlphaKey[] _a = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
-        public GradientMode mode = GradientMode.Blend;
-        public GradientColorKey[] colorKeys { get => (GradientColorKey[])_c.Clone(); set => SetKeys(value, _a); }
-        public GradientAlphaKey[] alphaKeys { get => (GradientAlphaKey[])_a.Clone(); set => SetKeys(_c, value); }
         public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
         {
             _c = (GradientColorKey[])(colorKeys ?? Array.Empty<GradientColorKey>()).Clone();
             _a = (GradientAlphaKey[])(alphaKeys ?? Array.Empty<GradientAlphaKey>()).Clone();
             Array.Sort(_c, (x, y) => x.time.CompareTo(y.time));
             Array.Sort(_a, (x, y) => x.time.CompareTo(y.time));
-        }
-        public Color Evaluate(float t)
-        {
-            Color c = Color.white;
-            if (_c.Length > 0)
-            {
-                int i = 0;
-                while (i < _c.Length - 1 && t > _c[i + 1].time) i++;
-                if (t <= _c[0].time) c = _c[0].color;
-                else if (i >= _c.Length - 1) c = _c[_c.Length - 1].color;
-                else if (mode == GradientMode.Fixed) c = _c[i + 1].color;
-                else c = Color.Lerp(_c[i].color, _c[i + 1].color, Mathf.InverseLerp(_c[i].time, _c[i + 1].time, t));
-            }
-            float al = 1f;
-            if (_a.Length > 0)
-            {
-                int i = 0;
-                while (i < _a.Length - 1 && t > _a[i + 1].time) i++;
-                if (t <= _a[0].time) al = _a[0].alpha;
-                else if (i >= _a.Length - 1) al = _a[_a.Length - 1].alpha;
-                else if (mode == GradientMode.Fixed) al = _a[i + 1].alpha;
-                else al = Mathf.Lerp(_a[i].alpha, _a[i + 1].alpha, Mathf.InverseLerp(_a[i].time, _a[i + 1].time, t));
-            }
-            c.a = al;
-            return c;
         }
     }
 }

@@ -17,8 +17,6 @@ namespace UnityEngine.Networking
     public class DownloadHandler : IDisposable
     {
         internal volatile bool _done;
-        public bool isDone => _done;
-        public string error => null;
         public virtual byte[] data => null;
         public virtual string text { get { var d = data; return d == null ? null : DecodeText(d); } }
         internal static string DecodeText(byte[] d)
@@ -40,7 +38,6 @@ namespace UnityEngine.Networking
         public override byte[] data { get { lock (_ms) return _bytes ?? _ms.ToArray(); } }
         internal override void Receive(byte[] buffer, int count) { lock (_ms) _ms.Write(buffer, 0, count); }
         internal override void Complete(bool ok) { lock (_ms) _bytes = _ms.ToArray(); base.Complete(ok); }
-        public static string GetContent(UnityWebRequest www) => www.downloadHandler?.text;
     }
 
     public sealed class DownloadHandlerFile : DownloadHandler
@@ -49,7 +46,6 @@ namespace UnityEngine.Networking
         FileStream _fs;
         public bool removeFileOnAbort { get; set; }
         public DownloadHandlerFile(string path) { _path = path; }
-        public DownloadHandlerFile(string path, bool append) { _path = path; }
         public override string text => null;
         internal override void Begin(long? contentLength)
         {
@@ -85,17 +81,12 @@ namespace UnityEngine.Networking
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
         public UnityWebRequest webRequest { get; internal set; }
-        public override float progress => webRequest != null ? webRequest.downloadProgress : base.progress;
     }
 
     public class UnityWebRequest : IDisposable
     {
         public const string kHttpVerbGET = "GET";
-        public const string kHttpVerbHEAD = "HEAD";
         public const string kHttpVerbPOST = "POST";
-        public const string kHttpVerbPUT = "PUT";
-        public const string kHttpVerbCREATE = "CREATE";
-        public const string kHttpVerbDELETE = "DELETE";
 
         public enum Result { InProgress = 0, Success = 1, ConnectionError = 2, ProtocolError = 3, DataProcessingError = 4 }
 
@@ -117,49 +108,24 @@ namespace UnityEngine.Networking
         bool _aborted;
 
         public string url { get; set; }
-        public Uri uri { get => url != null ? new Uri(url) : null; set => url = value?.ToString(); }
         public string method { get; set; } = kHttpVerbGET;
         public int timeout { get; set; }
-        public int redirectLimit { get; set; } = 32;
-        public bool useHttpContinue { get; set; } = true;
-        public bool chunkedTransfer { get; set; }
         public DownloadHandler downloadHandler { get; set; }
         public UploadHandler uploadHandler { get; set; }
         public bool disposeDownloadHandlerOnDispose { get; set; } = true;
         public bool disposeUploadHandlerOnDispose { get; set; } = true;
 
         public UnityWebRequest() { }
-        public UnityWebRequest(string url) { this.url = url; }
-        public UnityWebRequest(Uri uri) { this.uri = uri; }
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
         public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler)
         { this.url = url; this.method = method; this.downloadHandler = downloadHandler; this.uploadHandler = uploadHandler; }
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
-        public static UnityWebRequest Get(Uri uri) => Get(uri.ToString());
-        public static UnityWebRequest Delete(string uri) => new UnityWebRequest(uri, kHttpVerbDELETE);
-        public static UnityWebRequest Head(string uri) => new UnityWebRequest(uri, kHttpVerbHEAD);
-        public static UnityWebRequest Put(string uri, byte[] body)
-            => new UnityWebRequest(uri, kHttpVerbPUT, new DownloadHandlerBuffer(), new UploadHandlerRaw(body));
-        public static UnityWebRequest Put(string uri, string body) => Put(uri, Encoding.UTF8.GetBytes(body ?? ""));
-        public static UnityWebRequest Post(string uri, string postData, string contentType)
-        {
-            var r = new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), new UploadHandlerRaw(Encoding.UTF8.GetBytes(postData ?? "")));
-            r.uploadHandler.contentType = contentType;
-            return r;
-        }
-        public static UnityWebRequest PostWwwForm(string uri, string form) => Post(uri, form, "application/x-www-form-urlencoded");
-        public static string EscapeURL(string s) => Uri.EscapeDataString(s ?? "");
-        public static string UnEscapeURL(string s) => Uri.UnescapeDataString(s ?? "");
 
         public Result result => (Result)_result;
         public string error => _error;
         public long responseCode => Interlocked.Read(ref _responseCode);
         public bool isDone => _op != null && _op.isDone;
-        public bool isModifiable => _op == null;
-        public ulong downloadedBytes => (ulong)Interlocked.Read(ref _received);
-        public ulong uploadedBytes => isDone && uploadHandler?.data != null ? (ulong)uploadHandler.data.Length : 0;
-        public float uploadProgress => _op == null ? -1f : isDone ? 1f : uploadHandler != null ? uploadHandler.progress : 1f;
         public float downloadProgress
         {
             get
@@ -176,9 +142,6 @@ namespace UnityEngine.Networking
             if (_op != null) throw new InvalidOperationException("UnityWebRequest has already been sent; its headers cannot be changed");
             _headers[name] = value;
         }
-        public string GetRequestHeader(string name) => _headers.TryGetValue(name, out var v) ? v : null;
-        public string GetResponseHeader(string name) => _responseHeaders != null && _responseHeaders.TryGetValue(name, out var v) ? v : null;
-        public Dictionary<string, string> GetResponseHeaders() => _responseHeaders;
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {

@@ -15,7 +15,6 @@ namespace UnityEngine
         public Mesh mesh { get; set; }
         public int subMeshIndex { get; set; }
         public Matrix4x4 transform { get; set; }
-        public Vector4 lightmapScaleOffset { get; set; }
     }
 
     public sealed class Mesh : Object
@@ -27,11 +26,9 @@ namespace UnityEngine
         List<List<int>> _sub = new List<List<int>> { new List<int>() };
         Bounds _bounds;
         public IndexFormat indexFormat { get; set; } = IndexFormat.UInt16;
-        public bool isReadable => true;
 
         public Mesh() { name = ""; }
 
-        public int vertexCount => _v.Count;
         public Bounds bounds { get => _bounds; set => _bounds = value; }
         public int subMeshCount
         {
@@ -44,22 +41,7 @@ namespace UnityEngine
             }
         }
 
-        public Vector3[] vertices { get => _v.ToArray(); set { SetVertices(value); } }
-        public Vector3[] normals { get => _n.ToArray(); set => _n = new List<Vector3>(value ?? Array.Empty<Vector3>()); }
-        public Vector2[] uv { get => UvList(0).ToArray(); set => SetUVs(0, value); }
-        public Vector2[] uv2 { get => UvList(1).ToArray(); set => SetUVs(1, value); }
-        public Color[] colors { get => _c.ToArray(); set => _c = new List<Color>(value ?? Array.Empty<Color>()); }
-        public Color32[] colors32 { get => _c.Select(c => (Color32)c).ToArray(); set => _c = (value ?? Array.Empty<Color32>()).Select(c => (Color)c).ToList(); }
-        public int[] triangles
-        {
-            get => _sub.SelectMany(s => s).ToArray();
-            set { subMeshCount = 1; SetTriangles(value, 0); }
-        }
-
-        List<Vector2> UvList(int ch) => ch == 0 ? _uv0 : _uvs.TryGetValue(ch, out var l) ? l : new List<Vector2>();
-
         public void SetVertices(List<Vector3> v) => SetVertices((IEnumerable<Vector3>)v);
-        public void SetVertices(Vector3[] v) => SetVertices((IEnumerable<Vector3>)v);
         void SetVertices(IEnumerable<Vector3> v)
         {
             _v = new List<Vector3>(v ?? Array.Empty<Vector3>());
@@ -68,23 +50,15 @@ namespace UnityEngine
             RecalculateBounds();
         }
         public void SetNormals(List<Vector3> n) => _n = new List<Vector3>(n ?? new List<Vector3>());
-        public void SetNormals(Vector3[] n) => _n = new List<Vector3>(n ?? Array.Empty<Vector3>());
         public void SetColors(List<Color> c) => _c = new List<Color>(c ?? new List<Color>());
-        public void SetColors(Color[] c) => _c = new List<Color>(c ?? Array.Empty<Color>());
-        public void SetColors(List<Color32> c) => _c = (c ?? new List<Color32>()).Select(x => (Color)x).ToList();
         public void SetUVs(int channel, List<Vector2> uvs) => SetUVs(channel, (IEnumerable<Vector2>)uvs);
-        public void SetUVs(int channel, Vector2[] uvs) => SetUVs(channel, (IEnumerable<Vector2>)uvs);
         void SetUVs(int channel, IEnumerable<Vector2> uvs)
         {
             var l = new List<Vector2>(uvs ?? Array.Empty<Vector2>());
             if (channel == 0) _uv0 = l; else _uvs[channel] = l;
         }
-        public void GetVertices(List<Vector3> into) { into.Clear(); into.AddRange(_v); }
 
         public void SetTriangles(List<int> tris, int submesh) => SetTriangles((IEnumerable<int>)tris, submesh);
-        public void SetTriangles(int[] tris, int submesh) => SetTriangles((IEnumerable<int>)tris, submesh);
-        public void SetTriangles(List<int> tris, int submesh, bool calculateBounds) => SetTriangles((IEnumerable<int>)tris, submesh);
-        public void SetIndices(int[] indices, MeshTopology topology, int submesh) => SetTriangles((IEnumerable<int>)indices, submesh);
         void SetTriangles(IEnumerable<int> tris, int submesh)
         {
             if (submesh < 0 || submesh >= _sub.Count) { Debug.LogError("Failed setting triangles. Submesh index is out of bounds."); return; }
@@ -93,16 +67,6 @@ namespace UnityEngine
             foreach (int i in l)
                 if (i < 0 || i >= _v.Count) { Debug.LogError("Failed setting triangles. Some indices are referencing out of bounds vertices."); return; }
             _sub[submesh] = l;
-        }
-        public int[] GetTriangles(int submesh) => _sub[submesh].ToArray();
-        public int[] GetIndices(int submesh) => _sub[submesh].ToArray();
-
-        public void Clear() => Clear(true);
-        public void Clear(bool keepVertexLayout)
-        {
-            _v.Clear(); _n.Clear(); _uv0.Clear(); _uvs.Clear(); _c.Clear();
-            _sub = new List<List<int>> { new List<int>() };
-            _bounds = default;
         }
 
         public void RecalculateBounds()
@@ -127,13 +91,7 @@ namespace UnityEngine
                 }
             _n = n.Select(x => x.normalized).ToList();
         }
-        public void RecalculateTangents() { }
-        public void MarkDynamic() { }
-        public void UploadMeshData(bool markNoLongerReadable) { }
-        public void Optimize() { }
 
-        public void CombineMeshes(CombineInstance[] combine) => CombineMeshes(combine, true, true);
-        public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes) => CombineMeshes(combine, mergeSubMeshes, true);
         public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes, bool useMatrices)
         {
             var v = new List<Vector3>(); var n = new List<Vector3>(); var uv = new List<Vector2>(); var col = new List<Color>();
@@ -167,8 +125,6 @@ namespace UnityEngine
             RecalculateBounds();
         }
     }
-
-    public enum MeshTopology { Triangles = 0, Quads = 2, Lines = 3, LineStrip = 4, Points = 5 }
 
     // Simple meshes for GameObject.CreatePrimitive (Unity's sizes: unit quad/cube, sphere of radius 0.5).
     internal static class PrimitiveMeshes
@@ -266,19 +222,12 @@ namespace UnityEngine
     public class MeshFilter : Component
     {
         public Mesh sharedMesh { get; set; }
-        public Mesh mesh
-        {
-            get { if (sharedMesh == null) sharedMesh = new Mesh(); return sharedMesh; }
-            set => sharedMesh = value;
-        }
     }
 
     // ---------------- materials, textures ----------------
 
     public sealed class Shader : Object
     {
-        static readonly Dictionary<string, int> _ids = new Dictionary<string, int>();
-        static readonly Dictionary<int, string> _names = new Dictionary<int, string>();
         static readonly Dictionary<string, Shader> _shaders = new Dictionary<string, Shader>();
         Shader() { }
         // Every shader name is "found": there is no shader compiler, only the name is kept.
@@ -291,26 +240,12 @@ namespace UnityEngine
                 return s;
             }
         }
-        public static int PropertyToID(string name)
-        {
-            lock (_ids)
-            {
-                if (!_ids.TryGetValue(name, out int id)) { id = _ids.Count + 1; _ids[name] = id; _names[id] = name; }
-                return id;
-            }
-        }
-        internal static string NameOf(int id) { lock (_ids) return _names.TryGetValue(id, out var n) ? n : "#" + id; }
-        public bool isSupported => true;
-        public static void SetGlobalColor(string n, Color c) { }
-        public static void SetGlobalFloat(string n, float f) { }
-        public static void SetGlobalVector(string n, Vector4 v) { }
     }
 
     // Property storage shared by Material and MaterialPropertyBlock.
     internal sealed class PropertyBag
     {
         internal readonly Dictionary<string, object> Values = new Dictionary<string, object>();
-        internal T Get<T>(string n, T def) => Values.TryGetValue(n, out var o) && o is T t ? t : def;
         internal void CopyFrom(PropertyBag o) { Values.Clear(); foreach (var kv in o.Values) Values[kv.Key] = kv.Value; }
     }
 
@@ -320,8 +255,6 @@ namespace UnityEngine
         readonly HashSet<string> _keywords = new HashSet<string>();
         public Shader shader { get; set; }
         public int renderQueue { get; set; } = -1;
-        public bool enableInstancing { get; set; }
-        public MaterialGlobalIlluminationFlags globalIlluminationFlags { get; set; }
 
         internal Material() { name = "Material"; }
         public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
@@ -335,67 +268,26 @@ namespace UnityEngine
         static Material _default;
         internal static Material DefaultMaterial => _default ? _default : (_default = new Material(Shader.Find("Universal Render Pipeline/Lit")) { name = "Default-Material" });
 
-        public Color color { get => GetColor("_Color"); set { SetColor("_Color", value); SetColor("_BaseColor", value); } }
-        public Texture mainTexture { get => GetTexture("_MainTex"); set { SetTexture("_MainTex", value); SetTexture("_BaseMap", value); } }
-        public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
-        public Vector2 mainTextureScale { get => GetTextureScale("_MainTex"); set => SetTextureScale("_MainTex", value); }
-
         public void SetColor(string n, Color v) => _props.Values[n] = v;
-        public void SetColor(int id, Color v) => SetColor(Shader.NameOf(id), v);
         public void SetFloat(string n, float v) => _props.Values[n] = v;
-        public void SetFloat(int id, float v) => SetFloat(Shader.NameOf(id), v);
-        public void SetInt(string n, int v) => _props.Values[n] = (float)v;
-        public void SetInteger(string n, int v) => _props.Values[n] = (float)v;
         public void SetVector(string n, Vector4 v) => _props.Values[n] = v;
-        public void SetVector(int id, Vector4 v) => SetVector(Shader.NameOf(id), v);
         public void SetTexture(string n, Texture t) => _props.Values[n] = t;
-        public void SetTexture(int id, Texture t) => SetTexture(Shader.NameOf(id), t);
         public void SetTextureOffset(string n, Vector2 v) => _props.Values[n + "_ST.offset"] = v;
         public void SetTextureScale(string n, Vector2 v) => _props.Values[n + "_ST.scale"] = v;
-        public Color GetColor(string n) => _props.Get(n, Color.clear);
-        public float GetFloat(string n) => _props.Get(n, 0f);
-        public int GetInt(string n) => (int)_props.Get(n, 0f);
-        public Vector4 GetVector(string n) => _props.Get(n, Vector4.zero);
-        public Texture GetTexture(string n) => _props.Get<Texture>(n, null);
-        public Vector2 GetTextureOffset(string n) => _props.Get(n + "_ST.offset", Vector2.zero);
-        public Vector2 GetTextureScale(string n) => _props.Get(n + "_ST.scale", Vector2.one);
-        public bool HasProperty(string n) => _props.Values.ContainsKey(n);
-        public bool HasColor(string n) => _props.Values.TryGetValue(n, out var o) && o is Color;
-        public bool HasFloat(string n) => _props.Values.TryGetValue(n, out var o) && o is float;
-        public void EnableKeyword(string k) => _keywords.Add(k);
-        public void DisableKeyword(string k) => _keywords.Remove(k);
-        public bool IsKeywordEnabled(string k) => _keywords.Contains(k);
-        public string[] shaderKeywords { get => _keywords.ToArray(); set { _keywords.Clear(); foreach (var k in value ?? Array.Empty<string>()) _keywords.Add(k); } }
-        public void CopyPropertiesFromMaterial(Material m) { if (m != null) _props.CopyFrom(m._props); }
     }
-
-    [Flags] public enum MaterialGlobalIlluminationFlags { None = 0, RealtimeEmissive = 1, BakedEmissive = 2, EmissiveIsBlack = 4, AnyEmissive = 3 }
 
     public sealed class MaterialPropertyBlock
     {
         internal readonly PropertyBag _props = new PropertyBag();
-        public bool isEmpty => _props.Values.Count == 0;
-        public void Clear() => _props.Values.Clear();
         public void SetColor(string n, Color v) => _props.Values[n] = v;
-        public void SetColor(int id, Color v) => SetColor(Shader.NameOf(id), v);
         public void SetFloat(string n, float v) => _props.Values[n] = v;
-        public void SetFloat(int id, float v) => SetFloat(Shader.NameOf(id), v);
-        public void SetInt(string n, int v) => _props.Values[n] = (float)v;
-        public void SetVector(string n, Vector4 v) => _props.Values[n] = v;
-        public void SetVector(int id, Vector4 v) => SetVector(Shader.NameOf(id), v);
-        public void SetTexture(string n, Texture t) => _props.Values[n] = t;
-        public Color GetColor(string n) => _props.Get(n, Color.clear);
-        public float GetFloat(string n) => _props.Get(n, 0f);
-        public Vector4 GetVector(string n) => _props.Get(n, Vector4.zero);
-        public Texture GetTexture(string n) => _props.Get<Texture>(n, null);
-        public bool HasProperty(string n) => _props.Values.ContainsKey(n);
     }
 
-    public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-    public enum TextureWrapMode { Repeat = 0, Clamp = 1, Mirror = 2, MirrorOnce = 3 }
-    public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, R16 = 9, DXT1 = 10, DXT5 = 12, RGBA4444 = 13, BGRA32 = 14, RHalf = 15, RGHalf = 16, RGBAHalf = 17, RFloat = 18, RGFloat = 19, RGBAFloat = 20, R8 = 63, RG16 = 62 }
-    public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Shadowmap = 3, RGB565 = 4, ARGB4444 = 5, ARGB1555 = 6, Default = 7, ARGB2101010 = 8, DefaultHDR = 9, ARGB64 = 10, ARGBFloat = 11, RGFloat = 12, RGHalf = 13, RFloat = 14, RHalf = 15, R8 = 16, ARGBInt = 17, RGInt = 18, RInt = 19, BGRA32 = 20 }
-    public enum RenderTextureReadWrite { Default = 0, Linear = 1, sRGB = 2 }
+    public enum FilterMode { Bilinear = 1, Trilinear = 2 }
+    public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
+    public enum TextureFormat { RGBA32 = 4 }
+    public enum RenderTextureFormat { ARGB32 = 0, ARGBHalf = 2 }
+    public enum RenderTextureReadWrite { Default = 0, Linear = 1 }
 
     public class Texture : Object
     {
@@ -405,8 +297,6 @@ namespace UnityEngine
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
         public TextureWrapMode wrapMode { get; set; } = TextureWrapMode.Repeat;
         public int anisoLevel { get; set; } = 1;
-        public float mipMapBias { get; set; }
-        public Vector2 texelSize => new Vector2(_width > 0 ? 1f / _width : 0f, _height > 0 ? 1f / _height : 0f);
     }
 
     public sealed class Texture2D : Texture
@@ -426,37 +316,12 @@ namespace UnityEngine
         }
         public override int width { get => _width; set => throw new UnityException("Texture2D width is read-only."); }
         public override int height { get => _height; set => throw new UnityException("Texture2D height is read-only."); }
-        public bool isReadable => _readable;
         void CheckReadable() { if (!_readable) throw new UnityException("Texture '" + name + "' is not readable, the texture memory can not be accessed from scripts."); }
 
         // Pixel (0,0) is the bottom-left corner, as in Unity.
         public void SetPixel(int x, int y, Color c) { CheckReadable(); if (x >= 0 && y >= 0 && x < _width && y < _height) _px[y * _width + x] = c; }
-        public Color GetPixel(int x, int y)
-        {
-            CheckReadable();
-            x = Math.Clamp(x, 0, _width - 1); y = Math.Clamp(y, 0, _height - 1);
-            return _px[y * _width + x];
-        }
-        public Color GetPixelBilinear(float u, float v) => GetPixel((int)(u * _width), (int)(v * _height));
-        public void SetPixels(Color[] colors) { CheckReadable(); for (int i = 0; i < _px.Length && i < colors.Length; i++) _px[i] = colors[i]; }
         public void SetPixels32(Color32[] colors) { CheckReadable(); Array.Copy(colors, _px, Math.Min(colors.Length, _px.Length)); }
-        public Color[] GetPixels() { CheckReadable(); return _px.Select(c => (Color)c).ToArray(); }
-        public Color32[] GetPixels32() { CheckReadable(); return (Color32[])_px.Clone(); }
-        public void Apply() => Apply(true, false);
-        public void Apply(bool updateMipmaps) => Apply(updateMipmaps, false);
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { if (makeNoLongerReadable) _readable = false; }
-        public bool Reinitialize(int w, int h) { _width = Math.Max(1, w); _height = Math.Max(1, h); _px = new Color32[_width * _height]; return true; }
-        public byte[] EncodeToPNG()
-        {
-            CheckReadable();
-            return Png.Encode(_width, _height, (x, y) => _px[(_height - 1 - y) * _width + x]);
-        }
-        internal Color32[] RawPixels => _px;
-
-        static Texture2D Solid(Color32 c) { var t = new Texture2D(4, 4, TextureFormat.RGBA32, false); for (int i = 0; i < t._px.Length; i++) t._px[i] = c; return t; }
-        static Texture2D _white, _black;
-        public static Texture2D whiteTexture => _white ? _white : (_white = Solid(new Color32(255, 255, 255, 255)));
-        public static Texture2D blackTexture => _black ? _black : (_black = Solid(new Color32(0, 0, 0, 255)));
     }
 
     public sealed class RenderTexture : Texture
@@ -467,17 +332,12 @@ namespace UnityEngine
         public int antiAliasing { get; set; } = 1;
         public bool autoGenerateMips { get; set; } = true;
         public bool useMipMap { get; set; }
-        public bool enableRandomWrite { get; set; }
-        public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth, format, RenderTextureReadWrite.Default) { }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite)
         { _width = width; _height = height; this.depth = depth; this.format = format; }
         public bool Create() { _created = true; return true; }
         public bool IsCreated() => _created && !_destroyed;
         public void Release() => _created = false;
-        public static RenderTexture active { get; set; }
-        public static RenderTexture GetTemporary(int w, int h, int depth = 0) => new RenderTexture(w, h, depth);
-        public static void ReleaseTemporary(RenderTexture rt) => rt?.Release();
         internal override void OnDestroyed() => _created = false;
     }
 
@@ -486,7 +346,6 @@ namespace UnityEngine
         // Nothing is drawn; a blit only makes sure the target exists.
         public static void Blit(Texture source, RenderTexture dest) { if (dest != null && !dest.IsCreated()) dest.Create(); }
         public static void Blit(Texture source, RenderTexture dest, Material mat) => Blit(source, dest);
-        public static void Blit(Texture source, RenderTexture dest, Material mat, int pass) => Blit(source, dest);
     }
 
     // ---------------- renderers ----------------
@@ -498,16 +357,6 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         public bool receiveShadows { get; set; } = true;
         public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
-        public int sortingOrder { get; set; }
-        public int sortingLayerID { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
-        public uint renderingLayerMask { get; set; } = 1;
-        public bool isVisible => enabled && gameObject != null && gameObject.activeInHierarchy;
-        public bool forceRenderingOff { get; set; }
-        public LightProbeUsage lightProbeUsage { get; set; } = LightProbeUsage.BlendProbes;
-        public ReflectionProbeUsage reflectionProbeUsage { get; set; } = ReflectionProbeUsage.BlendProbes;
-        public MotionVectorGenerationMode motionVectorGenerationMode { get; set; }
-        public bool allowOcclusionWhenDynamic { get; set; } = true;
 
         public Material sharedMaterial
         {
@@ -515,18 +364,6 @@ namespace UnityEngine
             set { if (_materials.Length == 0) _materials = new Material[1]; _materials[0] = value; }
         }
         public Material[] sharedMaterials { get => (Material[])_materials.Clone(); set => _materials = (Material[])(value ?? Array.Empty<Material>()).Clone(); }
-        // Like Unity, reading 'material' gives this renderer its own copy.
-        bool _instanced;
-        public Material material
-        {
-            get
-            {
-                if (!_instanced && sharedMaterial != null) { sharedMaterial = new Material(sharedMaterial) { name = sharedMaterial.name + " (Instance)" }; _instanced = true; }
-                return sharedMaterial;
-            }
-            set { sharedMaterial = value; _instanced = true; }
-        }
-        public Material[] materials { get => sharedMaterials; set => sharedMaterials = value; }
 
         public void SetPropertyBlock(MaterialPropertyBlock p) => SetPropertyBlock(p, -1);
         public void SetPropertyBlock(MaterialPropertyBlock p, int materialIndex)
@@ -535,48 +372,19 @@ namespace UnityEngine
             var bag = new PropertyBag(); bag.CopyFrom(p._props);
             _blocks[materialIndex] = bag;
         }
-        public void GetPropertyBlock(MaterialPropertyBlock dest) => GetPropertyBlock(dest, -1);
-        public void GetPropertyBlock(MaterialPropertyBlock dest, int materialIndex)
-        {
-            dest._props.Values.Clear();
-            if (_blocks.TryGetValue(materialIndex, out var b)) dest._props.CopyFrom(b);
-        }
-        public bool HasPropertyBlock() => _blocks.Count > 0;
-
-        public virtual Bounds bounds
-        {
-            get
-            {
-                var mf = GetComponent<MeshFilter>();
-                var t = transform;
-                if (mf == null || mf.sharedMesh == null) return new Bounds(t.position, Vector3.zero);
-                var lb = mf.sharedMesh.bounds;
-                var b = new Bounds(t.TransformPoint(lb.center), Vector3.zero);
-                Vector3 mn = lb.min, mx = lb.max;
-                for (int i = 0; i < 8; i++)
-                    b.Encapsulate(t.TransformPoint(new Vector3((i & 1) != 0 ? mx.x : mn.x, (i & 2) != 0 ? mx.y : mn.y, (i & 4) != 0 ? mx.z : mn.z)));
-                return b;
-            }
-        }
     }
 
     public class MeshRenderer : Renderer { }
 
     public enum LineAlignment { View = 0, TransformZ = 1 }
-    public enum LineTextureMode { Stretch = 0, Tile = 1, DistributePerSegment = 2, RepeatPerSegment = 3 }
 
     public class LineRenderer : Renderer
     {
         Vector3[] _pos = Array.Empty<Vector3>();
         public LineAlignment alignment { get; set; } = LineAlignment.View;
-        public LineTextureMode textureMode { get; set; }
         public Color startColor { get; set; } = Color.white;
         public Color endColor { get; set; } = Color.white;
-        public float startWidth { get; set; } = 1f;
-        public float endWidth { get; set; } = 1f;
         public float widthMultiplier { get; set; } = 1f;
-        public AnimationCurve widthCurve { get; set; } = AnimationCurve.Constant(0f, 1f, 1f);
-        public Gradient colorGradient { get; set; } = new Gradient();
         public bool loop { get; set; }
         public bool useWorldSpace { get; set; } = true;
         public int numCapVertices { get; set; }
@@ -587,9 +395,6 @@ namespace UnityEngine
             if (index < 0 || index >= _pos.Length) { Debug.LogError("LineRenderer.SetPosition index " + index + " out of bounds (" + _pos.Length + ")."); return; }
             _pos[index] = p;
         }
-        public Vector3 GetPosition(int index) => _pos[index];
-        public void SetPositions(Vector3[] positions) { if (positions == null) return; Array.Copy(positions, _pos, Math.Min(positions.Length, _pos.Length)); }
-        public int GetPositions(Vector3[] into) { int n = Math.Min(into.Length, _pos.Length); Array.Copy(_pos, into, n); return n; }
     }
 
     public class TrailRenderer : Renderer
@@ -599,27 +404,18 @@ namespace UnityEngine
         public bool emitting { get; set; } = true;
         public Color startColor { get; set; } = Color.white;
         public Color endColor { get; set; } = Color.white;
-        public float startWidth { get; set; } = 1f;
-        public float endWidth { get; set; } = 1f;
         public float widthMultiplier { get; set; } = 1f;
         public AnimationCurve widthCurve { get; set; } = AnimationCurve.Constant(0f, 1f, 1f);
         public Gradient colorGradient { get; set; } = new Gradient();
         public float minVertexDistance { get; set; } = 0.1f;
         public int numCapVertices { get; set; }
-        public int numCornerVertices { get; set; }
-        public bool autodestruct { get; set; }
-        public LineAlignment alignment { get; set; }
-        public int positionCount => _points.Count;
         public void Clear() => _points.Clear();
-        public void AddPosition(Vector3 p) => _points.Add(p);
-        public Vector3 GetPosition(int i) => _points[i];
     }
 
     // ---------------- lights and cameras ----------------
 
-    public enum LightType { Spot = 0, Directional = 1, Point = 2, Area = 3, Rectangle = 3, Disc = 4 }
-    public enum LightShadows { None = 0, Hard = 1, Soft = 2 }
-    public enum LightRenderMode { Auto = 0, ForcePixel = 1, ForceVertex = 2 }
+    public enum LightType { Directional = 1, Point = 2 }
+    public enum LightShadows { None = 0 }
 
     public class Light : Behaviour
     {
@@ -627,21 +423,11 @@ namespace UnityEngine
         public Color color { get; set; } = Color.white;
         public float intensity { get; set; } = 1f;
         public float range { get; set; } = 10f;
-        public float spotAngle { get; set; } = 30f;
-        public float innerSpotAngle { get; set; } = 21.8f;
-        public float bounceIntensity { get; set; } = 1f;
         public LightShadows shadows { get; set; } = LightShadows.None;
-        public float shadowStrength { get; set; } = 1f;
-        public float shadowBias { get; set; } = 0.05f;
         public int cullingMask { get; set; } = -1;
-        public uint renderingLayerMask { get; set; } = 1;
-        public LightRenderMode renderMode { get; set; }
-        public bool useColorTemperature { get; set; }
-        public float colorTemperature { get; set; } = 6570f;
     }
 
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-    public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2, MotionVectors = 4 }
+    public enum CameraClearFlags { Skybox = 1, SolidColor = 2 }
 
     public class Camera : Behaviour
     {
@@ -655,19 +441,12 @@ namespace UnityEngine
         public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
         public int cullingMask { get; set; } = -1;
         public RenderTexture targetTexture { get; set; }
-        public float depth { get; set; }
-        public bool allowHDR { get; set; } = true;
-        public bool allowMSAA { get; set; } = true;
-        public bool useOcclusionCulling { get; set; } = true;
-        public DepthTextureMode depthTextureMode { get; set; }
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
         float? _aspect;
         public float aspect { get => _aspect ?? (pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1f); set => _aspect = value; }
-        public void ResetAspect() => _aspect = null;
 
         public int pixelWidth => (int)((targetTexture != null ? targetTexture.width : Screen.width) * rect.width);
         public int pixelHeight => (int)((targetTexture != null ? targetTexture.height : Screen.height) * rect.height);
-        public Rect pixelRect => new Rect(0f, 0f, pixelWidth, pixelHeight);
 
         internal override void OnAdded() => _all.Add(this);
         internal override void OnDestroyed() => _all.Remove(this);
@@ -684,11 +463,6 @@ namespace UnityEngine
                     ?? live.FirstOrDefault();
             }
         }
-        public static Camera current => main;
-        public static Camera[] allCameras => _all.Where(c => c && c.enabled && c.gameObject.activeInHierarchy).ToArray();
-        public static int allCamerasCount => allCameras.Length;
-
-        public void Render() { }
 
         // Screen point (pixels, origin bottom-left) to a ray from the near plane.
         public Ray ScreenPointToRay(Vector3 pos)
@@ -705,7 +479,6 @@ namespace UnityEngine
             Vector3 dir = new Vector3(nx * tan * aspect, ny * tan, 1f);
             return new Ray(t.position + t.rotation * (dir * nearClipPlane), t.rotation * dir);
         }
-        public Ray ViewportPointToRay(Vector3 p) => ScreenPointToRay(new Vector3(p.x * pixelWidth, p.y * pixelHeight, p.z));
 
         // World point to screen pixels; z is the distance in front of the camera.
         public Vector3 WorldToScreenPoint(Vector3 world)
@@ -723,39 +496,13 @@ namespace UnityEngine
             float z = MathF.Abs(c.z) < 1e-6f ? 1e-6f : c.z;
             return new Vector3(c.x / (z * tan * aspect) * 0.5f + 0.5f, c.y / (z * tan) * 0.5f + 0.5f, c.z);
         }
-        public Vector3 ScreenToWorldPoint(Vector3 screen)
-        {
-            var r = ScreenPointToRay(screen);
-            var t = transform;
-            // z is the distance along the camera's forward axis.
-            float along = Vector3.Dot(r.direction, t.forward);
-            float startZ = Vector3.Dot(r.origin - t.position, t.forward);
-            return along <= 0f ? r.origin : r.origin + r.direction * ((screen.z - startZ) / along);
-        }
-        public Vector3 ViewportToWorldPoint(Vector3 p) => ScreenToWorldPoint(new Vector3(p.x * pixelWidth, p.y * pixelHeight, p.z));
-        public Vector3 ScreenToViewportPoint(Vector3 p) => new Vector3(p.x / Math.Max(1, pixelWidth), p.y / Math.Max(1, pixelHeight), p.z);
-        public Vector3 ViewportToScreenPoint(Vector3 p) => new Vector3(p.x * pixelWidth, p.y * pixelHeight, p.z);
     }
 
     public static class RenderSettings
     {
         public static Color ambientLight { get; set; } = new Color(0.212f, 0.227f, 0.259f);
         public static AmbientMode ambientMode { get; set; } = AmbientMode.Skybox;
-        public static float ambientIntensity { get; set; } = 1f;
-        public static Color ambientSkyColor { get; set; } = new Color(0.212f, 0.227f, 0.259f);
-        public static bool fog { get; set; }
-        public static Color fogColor { get; set; } = Color.gray;
-        public static float fogDensity { get; set; } = 0.01f;
-        public static float fogStartDistance { get; set; }
-        public static float fogEndDistance { get; set; } = 300f;
-        public static FogMode fogMode { get; set; } = FogMode.ExponentialSquared;
-        public static Material skybox { get; set; }
-        public static Light sun { get; set; }
-        public static float reflectionIntensity { get; set; } = 1f;
     }
-
-    public enum FogMode { Linear = 1, Exponential = 2, ExponentialSquared = 3 }
-    public enum MotionVectorGenerationMode { Camera = 0, Object = 1, ForceNoMotion = 2 }
 
     // ---------------- audio ----------------
 
@@ -766,8 +513,6 @@ namespace UnityEngine
         public int channels { get; internal set; } = 1;
         public int frequency { get; internal set; } = 44100;
         public AudioClip() { }
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-            => new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
     }
 
     public class AudioBehaviour : Behaviour { }
@@ -775,7 +520,6 @@ namespace UnityEngine
     public sealed class AudioListener : AudioBehaviour
     {
         public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
     }
 
     // Nothing is heard: playing only records state. A clip of known length stops on its own
@@ -788,17 +532,8 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
         public float spatialBlend { get; set; }
-        public int priority { get; set; } = 128;
-        public float panStereo { get; set; }
-        public float minDistance { get; set; } = 1f;
-        public float maxDistance { get; set; } = 500f;
-        public float dopplerLevel { get; set; } = 1f;
-        public bool ignoreListenerPause { get; set; }
-        public bool ignoreListenerVolume { get; set; }
-        public AudioRolloffMode rolloffMode { get; set; }
 
         float Duration => clip == null || clip.length <= 0f ? float.PositiveInfinity : clip.length / MathF.Max(0.01f, MathF.Abs(pitch));
         public bool isPlaying
@@ -810,40 +545,18 @@ namespace UnityEngine
                 return Time._unscaledTime - _startedAt < Duration;
             }
         }
-        public float time
-        {
-            get
-            {
-                if (!_playing || clip == null) return 0f;
-                float t = (float)(Time._unscaledTime - _startedAt) * MathF.Abs(pitch);
-                return clip.length > 0f ? (loop ? t % clip.length : MathF.Min(t, clip.length)) : t;
-            }
-            set => _startedAt = Time._unscaledTime - value / MathF.Max(0.01f, MathF.Abs(pitch));
-        }
         public void Play() { if (clip == null) return; _playing = true; _paused = false; _startedAt = Time._unscaledTime; }
-        public void Play(ulong delay) => Play();
-        public void PlayDelayed(float delay) { Play(); _startedAt += delay; }
-        public void PlayOneShot(AudioClip c) { }
-        public void PlayOneShot(AudioClip c, float volumeScale) { }
         public void Stop() { _playing = false; _paused = false; }
-        public void Pause() { if (_playing) _paused = true; }
-        public void UnPause() => _paused = false;
-        public static void PlayClipAtPoint(AudioClip c, Vector3 p) { }
-        public static void PlayClipAtPoint(AudioClip c, Vector3 p, float v) { }
     }
-
-    public enum AudioRolloffMode { Logarithmic = 0, Linear = 1, Custom = 2 }
 
     // ---------------- physics ----------------
 
-    public enum QueryTriggerInteraction { UseGlobal = 0, Ignore = 1, Collide = 2 }
+    public enum QueryTriggerInteraction { UseGlobal = 0, Collide = 2 }
 
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
-        public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
-        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
     }
 
     public class SphereCollider : Collider
@@ -851,35 +564,19 @@ namespace UnityEngine
         public float radius { get; set; } = 0.5f;
         public Vector3 center { get; set; }
         internal float WorldRadius { get { var s = transform.lossyScale; return radius * MathF.Max(MathF.Abs(s.x), MathF.Max(MathF.Abs(s.y), MathF.Abs(s.z))); } }
-        public override Bounds bounds => new Bounds(transform.TransformPoint(center), Vector3.one * WorldRadius * 2f);
     }
 
     public class BoxCollider : Collider
     {
-        public Vector3 size { get; set; } = Vector3.one;
-        public Vector3 center { get; set; }
     }
 
     public class CapsuleCollider : Collider
     {
-        public float radius { get; set; } = 0.5f;
-        public float height { get; set; } = 2f;
-        public int direction { get; set; } = 1;
-        public Vector3 center { get; set; }
     }
 
     public class MeshCollider : Collider
     {
         public Mesh sharedMesh { get; set; }
-        public bool convex { get; set; }
-    }
-
-    public class Rigidbody : Component
-    {
-        public bool isKinematic { get; set; }
-        public bool useGravity { get; set; } = true;
-        public Vector3 velocity { get; set; }
-        public float mass { get; set; } = 1f;
     }
 
     public struct RaycastHit
@@ -888,28 +585,12 @@ namespace UnityEngine
         public Vector3 point { get; set; }
         public Vector3 normal { get; set; }
         public float distance { get; set; }
-        public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
     }
 
     // There is no physics world: rays are tested against enabled SphereColliders only.
     public static class Physics
     {
-        public const int IgnoreRaycastLayer = 4;
-        public const int DefaultRaycastLayers = -5;
-        public const int AllLayers = -1;
         public static bool queriesHitTriggers { get; set; } = true;
-        public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
-
-        public static bool Raycast(Ray ray) => Raycast(ray, out _, float.PositiveInfinity, DefaultRaycastLayers, QueryTriggerInteraction.UseGlobal);
-        public static bool Raycast(Ray ray, float maxDistance) => Raycast(ray, out _, maxDistance, DefaultRaycastLayers, QueryTriggerInteraction.UseGlobal);
-        public static bool Raycast(Ray ray, out RaycastHit hit) => Raycast(ray, out hit, float.PositiveInfinity, DefaultRaycastLayers, QueryTriggerInteraction.UseGlobal);
-        public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance) => Raycast(ray, out hit, maxDistance, DefaultRaycastLayers, QueryTriggerInteraction.UseGlobal);
-        public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance, int layerMask) => Raycast(ray, out hit, maxDistance, layerMask, QueryTriggerInteraction.UseGlobal);
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance, int layerMask)
-            => Raycast(new Ray(origin, direction), out hit, maxDistance, layerMask, QueryTriggerInteraction.UseGlobal);
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance)
-            => Raycast(new Ray(origin, direction), out _, maxDistance, DefaultRaycastLayers, QueryTriggerInteraction.UseGlobal);
 
         public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance, int layerMask, QueryTriggerInteraction q)
         {
@@ -937,32 +618,15 @@ namespace UnityEngine
             }
             return found;
         }
-
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-            => Raycast(ray, out var h, maxDistance, layerMask, QueryTriggerInteraction.UseGlobal) ? new[] { h } : Array.Empty<RaycastHit>();
-    }
-
-    public struct LayerMask
-    {
-        int _mask;
-        public int value { get => _mask; set => _mask = value; }
-        public static implicit operator int(LayerMask m) => m._mask;
-        public static implicit operator LayerMask(int i) => new LayerMask { _mask = i };
-        static readonly string[] _names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
-        public static int NameToLayer(string n) => Array.IndexOf(_names, n);
-        public static string LayerToName(int l) => l >= 0 && l < _names.Length ? _names[l] : "";
-        public static int GetMask(params string[] names) { int m = 0; foreach (var n in names) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; } return m; }
     }
 }
 
 namespace UnityEngine.Rendering
 {
-    public enum ShadowCastingMode { Off = 0, On = 1, TwoSided = 2, ShadowsOnly = 3 }
+    public enum ShadowCastingMode { Off = 0, On = 1 }
     public enum IndexFormat { UInt16 = 0, UInt32 = 1 }
-    public enum AmbientMode { Skybox = 0, Trilight = 1, Flat = 3, Custom = 4 }
-    public enum LightProbeUsage { Off = 0, BlendProbes = 1, UseProxyVolume = 2, CustomProvided = 4 }
-    public enum ReflectionProbeUsage { Off = 0, BlendProbes = 1, BlendProbesAndSkybox = 2, Simple = 3 }
-    public enum GraphicsDeviceType { Direct3D11 = 2, Null = 4, OpenGLES3 = 11, Metal = 16, OpenGLCore = 17, Direct3D12 = 18, Vulkan = 21, WebGPU = 25 }
+    public enum AmbientMode { Skybox = 0, Flat = 3 }
+    public enum GraphicsDeviceType { Null = 4 }
 
     public abstract class RenderPipelineAsset : ScriptableObject { }
 
@@ -980,52 +644,33 @@ namespace UnityEngine.Rendering
     public static class GraphicsSettings
     {
         public static RenderPipelineAsset defaultRenderPipeline { get; set; } = ScriptableObject.CreateInstance<UnityEngine.Rendering.Universal.UniversalRenderPipelineAsset>();
-        public static RenderPipelineAsset currentRenderPipeline => defaultRenderPipeline;
     }
 
     public class VolumeProfile : ScriptableObject
     {
-        public bool isDirty { get; set; }
     }
 
     public class Volume : MonoBehaviour
     {
         public bool isGlobal { get; set; } = true;
-        public float weight { get; set; } = 1f;
-        public float priority { get; set; }
-        public float blendDistance { get; set; }
         public VolumeProfile sharedProfile { get; set; }
-        public VolumeProfile profile
-        {
-            get { if (sharedProfile == null) sharedProfile = ScriptableObject.CreateInstance<VolumeProfile>(); return sharedProfile; }
-            set => sharedProfile = value;
-        }
     }
 }
 
 namespace UnityEngine.Rendering.Universal
 {
-    public enum AntialiasingMode { None = 0, FastApproximateAntialiasing = 1, SubpixelMorphologicalAntiAliasing = 2, TemporalAntiAliasing = 3 }
-    public enum AntialiasingQuality { Low = 0, Medium = 1, High = 2 }
+    public enum AntialiasingMode { None = 0, SubpixelMorphologicalAntiAliasing = 2 }
 
     public class UniversalAdditionalCameraData : MonoBehaviour
     {
         public bool renderPostProcessing { get; set; }
         public AntialiasingMode antialiasing { get; set; } = AntialiasingMode.None;
-        public AntialiasingQuality antialiasingQuality { get; set; } = AntialiasingQuality.High;
-        public bool renderShadows { get; set; } = true;
-        public bool requiresDepthTexture { get; set; }
-        public bool requiresColorTexture { get; set; }
-        public bool stopNaN { get; set; }
-        public bool dithering { get; set; }
     }
 
     public class UniversalRenderPipelineAsset : RenderPipelineAsset
     {
         public int msaaSampleCount { get; set; } = 1;
         public float renderScale { get; set; } = 1f;
-        public bool supportsHDR { get; set; } = true;
-        public float shadowDistance { get; set; } = 50f;
     }
 
     public class UniversalRenderPipeline : RenderPipeline
@@ -1033,14 +678,10 @@ namespace UnityEngine.Rendering.Universal
         public class SingleCameraRequest
         {
             public RenderTexture destination;
-            public int mipLevel;
-            public CubemapFace face = CubemapFace.Unknown;
-            public int slice;
         }
     }
 }
 
 namespace UnityEngine
 {
-    public enum CubemapFace { Unknown = -1, PositiveX = 0, NegativeX = 1, PositiveY = 2, NegativeY = 3, PositiveZ = 4, NegativeZ = 5 }
 }

@@ -8,8 +8,6 @@ namespace UnityEngine.UIElements
 {
     public interface INotifyValueChanged<T>
     {
-        T value { get; set; }
-        void SetValueWithoutNotify(T newValue);
     }
 
     public static class INotifyValueChangedExtensions
@@ -17,12 +15,6 @@ namespace UnityEngine.UIElements
         public static bool RegisterValueChangedCallback<T>(this INotifyValueChanged<T> control, EventCallback<ChangeEvent<T>> callback)
         {
             if (control is CallbackEventHandler h) { h.RegisterCallback(callback); return true; }
-            return false;
-        }
-
-        public static bool UnregisterValueChangedCallback<T>(this INotifyValueChanged<T> control, EventCallback<ChangeEvent<T>> callback)
-        {
-            if (control is CallbackEventHandler h) { h.UnregisterCallback(callback); return true; }
             return false;
         }
     }
@@ -96,13 +88,6 @@ namespace UnityEngine.UIElements
                 _clickable = value;
                 if (_clickable != null) this.AddManipulator(_clickable);
             }
-        }
-
-        /// <summary>Raised when the button is clicked while enabled.</summary>
-        public event Action clicked
-        {
-            add { if (_clickable == null) clickable = new Clickable((Action)null); _clickable.clicked += value; }
-            remove { if (_clickable != null) _clickable.clicked -= value; }
         }
     }
 
@@ -182,7 +167,6 @@ namespace UnityEngine.UIElements
 
     public abstract class TextInputBaseField<TValueType> : BaseField<TValueType>
     {
-        public static readonly string textInputUssName = "unity-text-input";
         private bool _password;
         private char _mask = '*';
         internal int cursorIndexInternal, selectIndexInternal;
@@ -394,16 +378,6 @@ namespace UnityEngine.UIElements
 
         public List<string> choices { get; set; }
 
-        public int index
-        {
-            get => choices != null && value != null ? choices.IndexOf(value) : -1;
-            set
-            {
-                if (choices != null && value >= 0 && value < choices.Count) this.value = choices[value];
-                else this.value = null;
-            }
-        }
-
         public override void SetValueWithoutNotify(string newValue)
         {
             base.SetValueWithoutNotify(newValue);
@@ -427,9 +401,6 @@ namespace UnityEngine.UIElements
             SetValueWithoutNotify(start);
         }
 
-        public float lowValue { get => _low; set { _low = value; SetValueWithoutNotify(rawValue); } }
-        public float highValue { get => _high; set { _high = value; SetValueWithoutNotify(rawValue); } }
-
         private float Clamp(float v) => _low <= _high ? Math.Clamp(v, _low, _high) : Math.Clamp(v, _high, _low);
 
         public override float value { get => base.value; set => base.value = Clamp(value); }
@@ -438,7 +409,7 @@ namespace UnityEngine.UIElements
     }
 
     public enum ScrollViewMode { Vertical, Horizontal, VerticalAndHorizontal }
-    public enum ScrollerVisibility { Auto, AlwaysVisible, Hidden }
+    public enum ScrollerVisibility { Auto, Hidden }
 
     /// <summary>A scroll view: viewport (unity-scroll-view__content-viewport) holding the content
     /// container (unity-scroll-view__content-container) that Add puts children into.</summary>

@@ -13,7 +13,6 @@ namespace UnityEngine.UIElements
     {
         public abstract FocusController focusController { get; }
         public bool focusable { get; set; }
-        public int tabIndex { get; set; }
         public virtual bool canGrabFocus => focusable;
         public virtual void Focus() { }
         public virtual void Blur() { }
@@ -99,9 +98,6 @@ namespace UnityEngine.UIElements
 
     public interface IVisualElementScheduledItem
     {
-        VisualElement element { get; }
-        bool isActive { get; }
-        void Resume();
         void Pause();
         IVisualElementScheduledItem StartingIn(long delayMs);
         IVisualElementScheduledItem Every(long intervalMs);
@@ -114,8 +110,6 @@ namespace UnityEngine.UIElements
 
     public class MeshGenerationContext
     {
-        internal MeshGenerationContext(VisualElement ve) { visualElement = ve; }
-        public VisualElement visualElement { get; }
         public Painter2D painter2D { get; } = new Painter2D();
     }
 
@@ -149,8 +143,6 @@ namespace UnityEngine.UIElements
         public IVisualElementScheduler schedule => this;
         public VisualElementStyleSheetSet styleSheets => new VisualElementStyleSheetSet(this);
         internal List<StyleSheet> StyleSheetList => _styleSheets ??= new List<StyleSheet>();
-        /// <summary>How many times a repaint was asked for (nothing is drawn).</summary>
-        internal int RepaintCount => _repaintCount;
 
         // ---------------- hierarchy ----------------
 
@@ -163,8 +155,6 @@ namespace UnityEngine.UIElements
             public VisualElement parent => _owner._hierarchyParent;
             public int childCount => _owner._children.Count;
             public VisualElement this[int index] => _owner._children[index];
-            public int IndexOf(VisualElement element) => _owner._children.IndexOf(element);
-            public IEnumerable<VisualElement> Children() => _owner._children.ToArray();
             public void Add(VisualElement child) => Insert(_owner._children.Count, child);
 
             public void Insert(int index, VisualElement child)
@@ -249,12 +239,6 @@ namespace UnityEngine.UIElements
             element._logicalParent = this;
         }
 
-        public void Remove(VisualElement element)
-        {
-            VisualElement c = contentContainer;
-            if (c == this) hierarchy.Remove(element); else c?.Remove(element);
-        }
-
         public void RemoveAt(int index)
         {
             VisualElement c = contentContainer;
@@ -275,12 +259,6 @@ namespace UnityEngine.UIElements
         public VisualElement this[int key]
         {
             get { VisualElement c = contentContainer; return c == this ? _children[key] : c[key]; }
-        }
-
-        public int IndexOf(VisualElement element)
-        {
-            VisualElement c = contentContainer;
-            return c == this ? _children.IndexOf(element) : c != null ? c.IndexOf(element) : -1;
         }
 
         public IEnumerable<VisualElement> Children()
@@ -440,10 +418,8 @@ namespace UnityEngine.UIElements
             get { Rect l = layout; Vector2 o = WorldOrigin(); return new Rect(o.x, o.y, l.width, l.height); }
         }
 
-        public Vector2 LocalToWorld(Vector2 p) { Vector2 o = WorldOrigin(); return new Vector2(p.x + o.x, p.y + o.y); }
         public Rect LocalToWorld(Rect r) { Vector2 o = WorldOrigin(); return new Rect(r.x + o.x, r.y + o.y, r.width, r.height); }
         public Vector2 WorldToLocal(Vector2 p) { Vector2 o = WorldOrigin(); return new Vector2(p.x - o.x, p.y - o.y); }
-        public Rect WorldToLocal(Rect r) { Vector2 o = WorldOrigin(); return new Rect(r.x - o.x, r.y - o.y, r.width, r.height); }
 
         // ---------------- drawing (kept, not drawn) and scheduling ----------------
 
@@ -481,9 +457,6 @@ namespace UnityEngine.UIElements
 
         public static UQueryBuilder<T> Query<T>(this VisualElement e, string name = null, string className = null) where T : VisualElement
             => new UQueryBuilder<T>(e, name, className);
-
-        public static UQueryBuilder<VisualElement> Query(this VisualElement e, string name = null, string className = null)
-            => new UQueryBuilder<VisualElement>(e, name, className);
     }
 
     /// <summary>A query over an element and everything below it (physical tree, depth first).</summary>
@@ -492,7 +465,6 @@ namespace UnityEngine.UIElements
         private readonly VisualElement _root;
         private readonly string _name, _className;
 
-        public UQueryBuilder(VisualElement visualElement) : this(visualElement, null, null) { }
         internal UQueryBuilder(VisualElement root, string name, string className) { _root = root; _name = name; _className = className; }
 
         public void ForEach(Action<T> funcCall)
@@ -524,14 +496,11 @@ namespace UnityEngine.UIElements
     {
         private readonly VisualElement _element;
         internal VisualElementStyleSheetSet(VisualElement element) { _element = element; }
-        public int count => _element.StyleSheetList.Count;
         public void Add(StyleSheet styleSheet)
         {
             if (styleSheet == null) throw new ArgumentNullException(nameof(styleSheet));
             if (!_element.StyleSheetList.Contains(styleSheet)) _element.StyleSheetList.Add(styleSheet);
         }
-        public bool Remove(StyleSheet styleSheet) => _element.StyleSheetList.Remove(styleSheet);
-        public bool Contains(StyleSheet styleSheet) => _element.StyleSheetList.Contains(styleSheet);
     }
 
     /// <summary>Panel settings: only the scale is used (constant pixel size).</summary>

@@ -8,13 +8,12 @@ namespace UnityEngine.UIElements
 {
     public enum TrickleDown { NoTrickleDown = 0, TrickleDown = 1 }
     public enum PropagationPhase { None, TrickleDown, AtTarget, BubbleUp }
-    public enum MouseButton { LeftMouse = 0, RightMouse = 1, MiddleMouse = 2 }
+    public enum MouseButton { LeftMouse = 0, RightMouse = 1 }
 
     public delegate void EventCallback<in TEventType>(TEventType evt);
 
     public interface IEventHandler
     {
-        void SendEvent(EventBase e);
     }
 
     public abstract class EventBase : IDisposable
@@ -27,8 +26,6 @@ namespace UnityEngine.UIElements
         public IEventHandler target { get; set; }
         public IEventHandler currentTarget { get; internal set; }
         public PropagationPhase propagationPhase { get; internal set; }
-        public bool bubbles => Bubbles;
-        public bool tricklesDown => TricklesDown;
         public long timestamp { get; internal set; }
         public bool isPropagationStopped { get; private set; }
         public bool isImmediatePropagationStopped { get; private set; }
@@ -36,7 +33,6 @@ namespace UnityEngine.UIElements
         protected EventBase() { timestamp = (long)(Time.unscaledTime * 1000f); }
 
         public void StopPropagation() { isPropagationStopped = true; }
-        public void StopImmediatePropagation() { isPropagationStopped = true; isImmediatePropagationStopped = true; }
         public virtual void Dispose() { }
     }
 
@@ -48,10 +44,6 @@ namespace UnityEngine.UIElements
     public interface IPointerEvent
     {
         int pointerId { get; }
-        Vector3 position { get; }
-        Vector3 localPosition { get; }
-        int button { get; }
-        int pressedButtons { get; }
     }
 
     public static class PointerId
@@ -68,7 +60,6 @@ namespace UnityEngine.UIElements
         public Vector3 position { get; protected set; }
         /// <summary>The position in the space of the element that is handling the event now.</summary>
         public Vector3 localPosition => currentTarget is VisualElement v ? (Vector3)v.WorldToLocal((Vector2)position) : position;
-        public Vector3 deltaPosition { get; protected set; }
         public int button { get; protected set; }
         public int pressedButtons { get; protected set; }
         public EventModifiers modifiers { get; protected set; }
@@ -379,7 +370,6 @@ namespace UnityEngine.UIElements
         public event Action<EventBase> clickedWithEventInfo;
 
         public Clickable(Action handler) { clicked = handler; }
-        public Clickable(Action<EventBase> handler) { clickedWithEventInfo = handler; }
 
         protected override void RegisterCallbacksOnTarget() => target.RegisterCallback<ClickEvent>(OnClick);
         protected override void UnregisterCallbacksFromTarget() => target.UnregisterCallback<ClickEvent>(OnClick);

@@ -3,10 +3,10 @@
 // and counts the path commands it is given.
 namespace UnityEngine.UIElements
 {
-    public enum ArcDirection { Clockwise, CounterClockwise }
-    public enum FillRule { NonZero, OddEven }
+    public enum ArcDirection { Clockwise }
+    public enum FillRule { NonZero }
     public enum LineCap { Butt, Round }
-    public enum LineJoin { Miter, Bevel, Round }
+    public enum LineJoin { Miter, Round }
 
     public class Painter2D
     {

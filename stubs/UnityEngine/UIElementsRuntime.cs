@@ -17,7 +17,6 @@ namespace UnityEngine.UIElements
         internal ScheduledItem(VisualElement element, Action action) { this.element = element; _action = action; }
 
         public VisualElement element { get; }
-        public bool isActive => Active;
 
         public IVisualElementScheduledItem StartingIn(long delayMs)
         {
@@ -183,7 +182,7 @@ namespace UnityEngine.UIElements
 
         /// <summary>Sends what a real click sends: PointerDownEvent (focus then moves to the
         /// nearest focusable element, or away), PointerUpEvent, then ClickEvent, each with
-        /// dispatch. A Button fires <c>clicked</c>, a Toggle flips.</summary>
+        /// dispatch. A Button runs its action, a Toggle flips.</summary>
         public static void Click(VisualElement e, int button = 0)
         {
             Press(e, button);

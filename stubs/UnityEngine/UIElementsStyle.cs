@@ -6,21 +6,21 @@ using System.Collections.Generic;
 
 namespace UnityEngine.UIElements
 {
-    public enum StyleKeyword { Undefined, Null, Auto, None, Initial }
+    public enum StyleKeyword { Undefined, Null, Auto, None }
     public enum LengthUnit { Pixel, Percent }
-    public enum Align { Auto, FlexStart, Center, FlexEnd, Stretch }
-    public enum Justify { FlexStart, Center, FlexEnd, SpaceBetween, SpaceAround, SpaceEvenly }
+    public enum Align { FlexStart, Center, FlexEnd, Stretch }
+    public enum Justify { Center }
     public enum DisplayStyle { Flex, None }
     public enum Visibility { Visible, Hidden }
     public enum Position { Relative, Absolute }
-    public enum FlexDirection { Column, ColumnReverse, Row, RowReverse }
-    public enum Wrap { NoWrap, Wrap, WrapReverse }
-    public enum WhiteSpace { Normal, NoWrap, Pre, PreWrap }
-    public enum Overflow { Visible, Hidden }
-    public enum TextOverflow { Clip, Ellipsis }
+    public enum FlexDirection { Row }
+    public enum Wrap { Wrap }
+    public enum WhiteSpace { Normal, NoWrap }
+    public enum Overflow { Hidden }
+    public enum TextOverflow { Ellipsis }
     public enum TextGeneratorType { Standard, Advanced }
-    public enum LanguageDirection { Inherit, LTR, RTL }
-    public enum AngleUnit { Degree, Gradian, Radian, Turn }
+    public enum LanguageDirection { Inherit, RTL }
+    public enum AngleUnit { Degree }
 
     public struct Length : IEquatable<Length>
     {
@@ -33,8 +33,6 @@ namespace UnityEngine.UIElements
         public bool Equals(Length other) => value.Equals(other.value) && unit == other.unit;
         public override bool Equals(object obj) => obj is Length l && Equals(l);
         public override int GetHashCode() => HashCode.Combine(value, unit);
-        public static bool operator ==(Length a, Length b) => a.Equals(b);
-        public static bool operator !=(Length a, Length b) => !a.Equals(b);
         public override string ToString() => unit == LengthUnit.Percent ? value + "%" : value + "px";
     }
 
@@ -44,13 +42,6 @@ namespace UnityEngine.UIElements
         public AngleUnit unit { get; set; }
         public Angle(float value, AngleUnit unit) { this.value = value; this.unit = unit; }
         public static Angle Degrees(float value) => new Angle(value, AngleUnit.Degree);
-        public float ToDegrees() => unit switch
-        {
-            AngleUnit.Gradian => value * 360f / 400f,
-            AngleUnit.Radian => value * 180f / MathF.PI,
-            AngleUnit.Turn => value * 360f,
-            _ => value,
-        };
     }
 
     public struct Scale
@@ -173,7 +164,6 @@ namespace UnityEngine.UIElements
         public StyleKeyword keyword { get; set; }
         public StyleBackgroundSize(BackgroundSize v) { value = v; keyword = StyleKeyword.Undefined; }
         public StyleBackgroundSize(StyleKeyword k) { value = default; keyword = k; }
-        public static implicit operator StyleBackgroundSize(BackgroundSize v) => new StyleBackgroundSize(v);
         public static implicit operator StyleBackgroundSize(StyleKeyword k) => new StyleBackgroundSize(k);
     }
 
