@@ -305,7 +305,6 @@ namespace UnityEngine
         bool _readable = true;
         public TextureFormat format { get; }
         public int mipmapCount { get; }
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height, textureFormat, mipChain, false) { }
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear)
         {
