@@ -17,6 +17,22 @@ namespace Miteria.Oyun
         static RenderTexture _bulutsuDoku;
 
         /// <summary>
+        /// Holds the meshes and materials made for one root and destroys them with it.
+        /// </summary>
+        private sealed class Sahiplik : MonoBehaviour
+        {
+            public readonly List<UnityEngine.Object> Varliklar = new List<UnityEngine.Object>();
+            void OnDestroy() { foreach (var v in Varliklar) if (v != null) UnityEngine.Object.Destroy(v); }
+        }
+
+        internal static T Sahiplen<T>(Transform kok, T o) where T : UnityEngine.Object
+        {
+            var s = kok.GetComponentInParent<Sahiplik>();
+            if (s != null) s.Varliklar.Add(o);
+            return o;
+        }
+
+        /// <summary>
         /// Returns a new root parented to the given transform. Nothing here destroys an earlier
         /// root, so the caller owns its cleanup.
         /// </summary>
@@ -24,6 +40,7 @@ namespace Miteria.Oyun
         {
             var kok = new GameObject($"Sektor_{h.Kod}").transform;
             kok.SetParent(ebeveyn, false);
+            kok.gameObject.AddComponent<Sahiplik>();
             // Map units are scaled by 0.01 into world units, so a width of 16500 becomes 165.
             float gen = h.Genislik * 0.01f, yuk = h.Yukseklik * 0.01f;
             // This is the centre of the map in world space. The map runs along +x from 0 and along
@@ -142,6 +159,7 @@ namespace Miteria.Oyun
             var mesh = new Mesh { name = "Yildizlar" + derinlik, indexFormat = UnityEngine.Rendering.IndexFormat.UInt32 };
             mesh.SetVertices(v); mesh.SetColors(c); mesh.SetUVs(0, u); mesh.SetTriangles(t, 0); mesh.RecalculateBounds();
             var go = new GameObject("Yildizlar_" + derinlik); go.transform.SetParent(kok, false);
+            Sahiplen(kok, mesh);
             go.AddComponent<MeshFilter>().sharedMesh = mesh;
             var mr = go.AddComponent<MeshRenderer>();
             // The shared additive material is assigned, not copied. Shadows are turned off because
@@ -194,6 +212,7 @@ namespace Miteria.Oyun
             mesh.SetVertices(v); mesh.SetUVs(0, u); mesh.SetColors(c); mesh.SetTriangles(t, 0);
             mesh.RecalculateBounds();
             var go = new GameObject("ParlakYildizlar"); go.transform.SetParent(kok, false);
+            Sahiplen(kok, mesh);
             go.AddComponent<MeshFilter>().sharedMesh = mesh;
             var mr = go.AddComponent<MeshRenderer>();
             mr.sharedMaterial = Kaynak.Isik; mr.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
@@ -241,6 +260,7 @@ namespace Miteria.Oyun
             // A new material instance is made on each call so that texture and parameter changes
             // do not touch the shared asset.
             var bulut = new Material(Kaynak.Bulutsu);
+            Sahiplen(kok, bulut);
             bulut.SetTexture("_BaseMap", _bulutsuDoku);
             bulut.SetFloat("_Parlaklik", 1.05f);
             bulut.SetFloat("_DetayOlcek", 26f);
@@ -248,6 +268,7 @@ namespace Miteria.Oyun
             Dortgen(kok, "Bulutsu", merkez + new Vector3(0, -330, 0), gen + 1000, yuk + 1000, bulut);
 
             var tul = new Material(Kaynak.BulutsuTul);
+            Sahiplen(kok, tul);
             tul.SetTexture("_BaseMap", _bulutsuDoku);
             tul.SetTextureScale("_BaseMap", new Vector2(1.6f, 1.6f));
             tul.SetTextureOffset("_BaseMap", new Vector2(0.37f, 0.61f));
@@ -325,6 +346,7 @@ namespace Miteria.Oyun
             // as a single draw.
             mesh.CombineMeshes(parcalar.ToArray(), true, true);
             var go = new GameObject("SusTaslari"); go.transform.SetParent(kok, false);
+            Sahiplen(kok, mesh);
             go.AddComponent<MeshFilter>().sharedMesh = mesh;
             var mr = go.AddComponent<MeshRenderer>();
             mr.sharedMaterial = Kaynak.Gemi;
@@ -360,7 +382,7 @@ namespace Miteria.Oyun
         static void Gezegen(Transform kok, Vector3 konum, float yaricap, Color r1, Color r2, Color atm, int tohum, float bant)
         {
             var go = new GameObject("Gezegen");
-            go.AddComponent<MeshFilter>().sharedMesh = Modeller.Kure(128);
+            go.AddComponent<MeshFilter>().sharedMesh = Sahiplen(kok, Modeller.Kure(128));
             go.AddComponent<MeshRenderer>();
             go.transform.SetParent(kok, false);
             go.transform.position = konum;
@@ -368,6 +390,7 @@ namespace Miteria.Oyun
             // The spin about y comes from the seed, so each map shows a fixed face of the planet.
             go.transform.rotation = Quaternion.Euler(20, tohum * 37f, 15);
             var mat = new Material(Kaynak.Gezegen);
+            Sahiplen(kok, mat);
             mat.SetColor("_Renk1", r1); mat.SetColor("_Renk2", r2); mat.SetColor("_Atmosfer", atm);
             mat.SetFloat("_Tohum", tohum); mat.SetFloat("_Bant", bant);
             mat.SetVector("_IsikYonu", new Vector4(0.85f, 0.35f, 0.4f, 0));
@@ -400,9 +423,10 @@ namespace Miteria.Oyun
                 halka.transform.localRotation = Quaternion.Euler(8 + tohum % 5 * 4f, 0, -14 + tohum % 3 * 9f);
                 // The ring is parented to the planet, so radii of 0.7 to 1.1 are in the planet's
                 // unit scale and the ring follows its rotation.
-                halka.AddComponent<MeshFilter>().sharedMesh = Modeller.HalkaDuzlem(0.7f, 1.1f, 128);
+                halka.AddComponent<MeshFilter>().sharedMesh = Sahiplen(kok, Modeller.HalkaDuzlem(0.7f, 1.1f, 128));
                 var hmr = halka.AddComponent<MeshRenderer>(); hmr.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
                 var hm = new Material(Kaynak.GezegenHalka);
+                Sahiplen(kok, hm);
                 hm.SetColor("_Renk1", Color.Lerp(r1, Color.gray, 0.5f) * 0.8f);
                 hm.SetColor("_Renk2", Color.Lerp(r2, Color.white, 0.3f));
                 hm.SetFloat("_Tohum", tohum); hm.SetFloat("_Parlaklik", 0.6f);
@@ -444,6 +468,7 @@ namespace Miteria.Oyun
             var mesh = new Mesh { name = "HaritaSiniri", indexFormat = UnityEngine.Rendering.IndexFormat.UInt32 };
             mesh.SetVertices(v); mesh.SetColors(c); mesh.SetTriangles(t, 0); mesh.RecalculateBounds();
             var go = new GameObject("HaritaSiniri"); go.transform.SetParent(kok, false);
+            Sahiplen(kok, mesh);
             go.AddComponent<MeshFilter>().sharedMesh = mesh;
             var mr = go.AddComponent<MeshRenderer>();
             mr.sharedMaterial = Kaynak.Parilti; mr.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
@@ -482,6 +507,7 @@ namespace Miteria.Oyun
                 var mesh = new Mesh { name = "Kor" + katman, indexFormat = UnityEngine.Rendering.IndexFormat.UInt32 };
                 mesh.SetVertices(v); mesh.SetColors(c); mesh.SetUVs(0, u); mesh.SetTriangles(t, 0); mesh.RecalculateBounds();
                 var go = new GameObject("KorFirtinasi_" + katman); go.transform.SetParent(kok, false);
+                Sahiplen(kok, mesh);
                 go.transform.position = merkez;
                 go.AddComponent<MeshFilter>().sharedMesh = mesh;
                 var mr = go.AddComponent<MeshRenderer>();
@@ -525,14 +551,14 @@ namespace Miteria.Oyun
                     yay.transform.localPosition = new Vector3((float)rnd.NextDouble() - 0.5f, (float)rnd.NextDouble() * 1.6f - 0.8f,
                         (float)rnd.NextDouble() - 0.5f) * 1.6f;
                     yay.transform.localRotation = Quaternion.Euler((float)rnd.NextDouble() * 10 - 5, 0, (float)rnd.NextDouble() * 10 - 5);
-                    yay.AddComponent<MeshFilter>().sharedMesh = Modeller.Yay(yaricap, tuple, baslangic, aci, 14, 6);
+                    yay.AddComponent<MeshFilter>().sharedMesh = Sahiplen(kok, Modeller.Yay(yaricap, tuple, baslangic, aci, 14, 6));
                     yay.AddComponent<MeshRenderer>().sharedMaterial = Kaynak.Istasyon;
 
                     var damar = new GameObject("Damar"); damar.transform.SetParent(yay.transform, false);
                     // The glowing vein sits on top of its arc and covers its middle 76%, starting
                     // 12% of the way in.
                     damar.transform.localPosition = new Vector3(0, tuple * 0.92f, 0);
-                    damar.AddComponent<MeshFilter>().sharedMesh = Modeller.Yay(yaricap, tuple * 0.16f, baslangic + aci * 0.12f, aci * 0.76f, 12, 5);
+                    damar.AddComponent<MeshFilter>().sharedMesh = Sahiplen(kok, Modeller.Yay(yaricap, tuple * 0.16f, baslangic + aci * 0.12f, aci * 0.76f, 12, 5));
                     var mr = damar.AddComponent<MeshRenderer>();
                     mr.sharedMaterial = Kaynak.Vurgu; mr.SetPropertyBlock(mpb);
                     // The gap before the next arc is 18 to 58°. The spans are not capped at 360°,
@@ -608,7 +634,7 @@ namespace Miteria.Oyun
             var go = new GameObject(m.name);
             go.transform.SetParent(ebeveyn, false);
             go.transform.localPosition = yer;
-            go.AddComponent<MeshFilter>().sharedMesh = m;
+            go.AddComponent<MeshFilter>().sharedMesh = Sahiplen(ebeveyn, m);
             var mr = go.AddComponent<MeshRenderer>();
             mr.sharedMaterial = mat;
             if (mpb != null) mr.SetPropertyBlock(mpb);

@@ -46,7 +46,7 @@ namespace Miteria.Oyun
                     // Eight posts, 45 degrees apart, tilted inward by 38 degrees.
                     d.transform.localPosition = ac * new Vector3(0f, 0.6f, 2.6f);
                     d.transform.localRotation = ac * Quaternion.Euler(-38f, 0f, 0f);
-                    d.AddComponent<MeshFilter>().sharedMesh = Modeller.Kutu(new Vector3(0.26f, 0.26f, 4.4f));
+                    d.AddComponent<MeshFilter>().sharedMesh = Arkaplan.Sahiplen(kok, Modeller.Kutu(new Vector3(0.26f, 0.26f, 4.4f)));
                     d.AddComponent<MeshRenderer>().sharedMaterial = Kaynak.Istasyon;
                 }
                 foreach ((float cap, float yuk) in new[] { (3.9f, -0.9f), (1.1f, 2.1f) })
@@ -54,13 +54,13 @@ namespace Miteria.Oyun
                     GameObject h = new GameObject("Kasnak");
                     h.transform.SetParent(direkler.transform, false);
                     h.transform.localPosition = new Vector3(0f, yuk, 0f);
-                    h.AddComponent<MeshFilter>().sharedMesh = Modeller.Simit(cap, 0.3f, 32, 6);
+                    h.AddComponent<MeshFilter>().sharedMesh = Arkaplan.Sahiplen(kok, Modeller.Simit(cap, 0.3f, 32, 6));
                     h.AddComponent<MeshRenderer>().sharedMaterial = Kaynak.Istasyon;
                     // Kasnağın üstünde ışıklı ince halka
                     GameObject k = new GameObject("KasnakIsigi");
                     k.transform.SetParent(h.transform, false);
                     k.transform.localPosition = new Vector3(0f, 0.3f, 0f);
-                    k.AddComponent<MeshFilter>().sharedMesh = Modeller.Simit(cap, 0.07f, 32, 5);
+                    k.AddComponent<MeshFilter>().sharedMesh = Arkaplan.Sahiplen(kok, Modeller.Simit(cap, 0.07f, 32, 5));
                     MeshRenderer mr = k.AddComponent<MeshRenderer>();
                     mr.sharedMaterial = Kaynak.Vurgu;
                     mr.SetPropertyBlock(halka);
