@@ -228,7 +228,7 @@ namespace Miteria.Oyun
             string hafiza;
             if (_onbellek.TryGetValue(tr, out hafiza)) { return hafiza; }
             string son;
-            if (tr.IndexOf('\n') >= 0)
+            if (tr.IndexOf('\n') >= 0 && !_tam.ContainsKey(Sayilar(tr)))
             {
                 string[] parcalar = tr.Split('\n');
                 for (int i = 0; i < parcalar.Length; i++)
