@@ -295,10 +295,11 @@ namespace Miteria.Oyun
             // Satır içi punto bizim uyguladığımızdan farklıysa dışarıdan değiştirilmiştir.
             bool sinyal; float satirIci = SatirIci(e, out sinyal);
             // The base size is re-captured on first sight, when the inline size differs from the
-            // one this class applied, or when the inline size was removed while a size was still
-            // applied.
+            // one this class applied, when the inline size was removed while a size was still
+            // applied, or when the resolved size changed while none was applied.
             if (k.Asil <= 0f || (sinyal && Mathf.Abs(satirIci - k.Uygulanan) > 0.01f)
-                || (!sinyal && k.Uygulanan > 0f))
+                || (!sinyal && k.Uygulanan > 0f)
+                || (!sinyal && k.Uygulanan <= 0f && Mathf.Abs(orijinal - k.Asil) > 0.01f))
             {
                 k.Asil = sinyal ? satirIci : orijinal;
                 k.AsilSatirIci = sinyal;
