@@ -1892,8 +1892,8 @@ namespace Miteria.Oyun
             if (_kazmayaGidilen != 0 && Benim != null)
             {
                 var h = Bul(_kazmayaGidilen);
-                if (h == null || KilitHedef != _kazmayaGidilen) { _kazmayaGidilen = 0; }
-                else if ((h.transform.position - Benim.transform.position).sqrMagnitude < 3.3f * 3.3f)
+                if (h == null) { _kazmayaGidilen = 0; }
+                else if (KilitHedef == _kazmayaGidilen && (h.transform.position - Benim.transform.position).sqrMagnitude < 3.3f * 3.3f)
                 {
                     Ag.Gonder(new SaldirMesaji { Acik = true });
                     _kazmayaGidilen = 0;

@@ -213,7 +213,8 @@ public class UcusTestleri(SunucuOrtami ortam)
         var o = Gir("UcusMaden");
         int kaya = Yaklastir("UcusMaden", NesneTuru.Kaya, 800, -600);
         Bekle(0.2f);
-        Tikla(o, kaya);                         // flies to within reach, then mines
+        // The lock is confirmed frames after the click, as over a real network.
+        lock (ortam.S.Oyun.Kilit) Tikla(o, kaya);   // flies to within reach, then mines
         Assert.True(OyunOrtami.Bekle(() => o.KazilanKaya == kaya, 4));
         Assert.True(OyunOrtami.Bekle(() => o.Bul(kaya) == null, 5));
         int adet = Sunucuda("UcusMaden", (p, _) => p.Hangar.Madenler[(int)Maden.Zegronit]);
