@@ -312,11 +312,14 @@ namespace Miteria.Oyun
                         var n = 0;
                         while (n < tampon.Length)
                         {
-                            var r = ag.Read(tampon, n, tampon.Length - n);
+                            int r;
+                            try { r = ag.Read(tampon, n, tampon.Length - n); }
+                            catch (IOException) { n = -1; break; }
                             if (r <= 0) break;
                             n += r;
                             if (Encoding.ASCII.GetString(tampon, 0, n).Contains("\r\n\r\n")) break;
                         }
+                        if (n < 0) continue;
                         var istek = Encoding.ASCII.GetString(tampon, 0, n);
                         var bosluk1 = istek.IndexOf(' ');
                         var bosluk2 = bosluk1 < 0 ? -1 : istek.IndexOf(' ', bosluk1 + 1);

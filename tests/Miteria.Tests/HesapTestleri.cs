@@ -100,11 +100,17 @@ public class HesapTestleri(SunucuOrtami ortam)
     [Fact]
     public void GoogleIleYeniPilotKayitliPilotGirisiVeBaglama()
     {
+        // The browser first opens a spare connection to the return address and sends nothing on it.
+        System.Net.Sockets.TcpClient bos = null;
+        Action<string> onBaglanti = a => bos ??= new System.Net.Sockets.TcpClient("127.0.0.1", new Uri(Uri.UnescapeDataString(a.Split("redirect_uri=")[1].Split('&')[0])).Port);
+        EngineHost.UrlOpened += onBaglanti;
         GoogleHesabiyla("gokhan.kartal@ornek.com", () =>
         {
             var o = OyunOrtami.Baslat("-sunucu", ortam.S.Adres);
             K("tikla Google ile devam et");
-            OyunOrtami.Gor("Google hesabın doğrulandı");
+            OyunOrtami.Gor("Google hesabın doğrulandı", 10);
+            EngineHost.UrlOpened -= onBaglanti;
+            bos.Dispose();
             K("yaz 3 GokKartal");          // the window's name field, after the login form's two
             K("tikla AYÇINAR");
             K("tikla PİLOTU OLUŞTUR VE UÇ");
