@@ -72,7 +72,7 @@ namespace Miteria.Ortak
         public const float HalkaDugumAcisi = 30f;
         /// <summary>Geçerli içeriğin harita listesi.</summary>
         public static HaritaTanimi[] Hepsi { get { return Icerik.Simdi.Haritalar; } }
-        /// <summary>Kopya: npc ve kaya dizileri ayrılır, üzerinde güvenle oynanabilsin diye (Faz B).</summary>
+        /// <summary>Kopya: npc ve kaya dizileri ayrılır, üzerinde güvenle oynanabilsin diye.</summary>
         public HaritaTanimi Kopya()
         {
             // MemberwiseClone shares every array; Npcler and Kayalar are re-cloned so edits to

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Miteria.Tests;
 
-/// <summary>Flight and combat (C1–C8) and gates with the galaxy map (C7), played with the pointer and keys against the in-process server.</summary>
+/// <summary>Flight and combat and gates with the galaxy map, played with the pointer and keys against the in-process server.</summary>
 [Collection("Oyun")]
 public class UcusTestleri(SunucuOrtami ortam)
 {
