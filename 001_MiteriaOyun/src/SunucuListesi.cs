@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Sistem = System;
 using UnityEngine;
 using UnityEngine.Networking;
 
@@ -129,7 +128,7 @@ namespace Miteria.Oyun
             Degisti?.Invoke();
         }
 
-        [Sistem.Serializable]
+        [Serializable]
         public sealed class Sunucu
         {
             public string kimlik;        // kayıtta seçili sunucu olarak yazılan değer
@@ -147,7 +146,7 @@ namespace Miteria.Oyun
             [NonSerialized] public int GecikmeMs;
         }
         public enum Durum { Yoklaniyor, Acik, Kapali }
-        [Sistem.Serializable] private sealed class Liste { public Sunucu[] sunucular; }
-        [Sistem.Serializable] private sealed class Saglik { public bool tamam; public int cevrimici; public int surum; }
+        [Serializable] private sealed class Liste { public Sunucu[] sunucular; }
+        [Serializable] private sealed class Saglik { public bool tamam; public int cevrimici; public int surum; }
     }
 }
