@@ -407,24 +407,24 @@ namespace Miteria.Ortak
             var s = GemiSinifi.Bul(sinif);
             var d = h.Donanim(sinif);
             var r = new GemiDegerleri { Govde = s.Govde, Hiz = s.Hiz };
-            double toplamYuvalanabilirYukseltme = 0;
-            int lazerStok = 0;
+            double toplamKademe = 0;
+            int lazerAdedi = 0;
             foreach (var id in d.Lazerler)
             {
                 var o = h.Esya(id);
                 var e = o == null ? null : EsyaTanimi.Bul(o.No);
                 if (e == null || e.Tur != EsyaTuru.Lazer)
                     continue;
-                toplamYuvalanabilirYukseltme += e.Kademe;
-                lazerStok++;
+                toplamKademe += e.Kademe;
+                lazerAdedi++;
             }
             // The average laser tier shortens the interval 5% per tier above 1, e.g. two tier-3
             // lasers give 0.90; the 0.45 floor caps the combined speed-up.
-            r.AtisAralikCarpani = lazerStok > 0
-                ? 1.0 - 0.05 * (toplamYuvalanabilirYukseltme / lazerStok - 1)
+            r.AtisAralikCarpani = lazerAdedi > 0
+                ? 1.0 - 0.05 * (toplamKademe / lazerAdedi - 1)
                 : 1.0;
             r.AtisAralikCarpani = Math.Max(0.45, s.AtisAralikCarpani * r.AtisAralikCarpani);
-            double lazerTemel = 0, kalkanTemel = 0, ekFiyat = 0, haraket = 0;
+            double lazerTemel = 0, kalkanTemel = 0, ekHasar = 0, iticiHizi = 0;
             foreach (var id in d.Lazerler)
             {
                 var o = h.Esya(id);
@@ -443,7 +443,7 @@ namespace Miteria.Ortak
                 if (e.Tur == EsyaTuru.Kalkan)
                     kalkanTemel += e.Deger * EsyaTanimi.YukseltmeCarpani(o.Yukseltme);
                 else if (e.Tur == EsyaTuru.Itici)
-                    haraket += e.Deger * EsyaTanimi.YukseltmeCarpani(o.Yukseltme);
+                    iticiHizi += e.Deger * EsyaTanimi.YukseltmeCarpani(o.Yukseltme);
             }
             foreach (var id in d.Ekler)
             {
@@ -456,14 +456,14 @@ namespace Miteria.Ortak
                 if (e.No == 41) // Onarim robotu
                     r.OnarimSaniyede = 0.015;
                 else if (e.No == 42) // Hedef bilgisayari
-                    ekFiyat += e.Deger / 100.0;
+                    ekHasar += e.Deger / 100.0;
                 else if (e.No == 43) // Madencilik isini
                     r.MadenIsini = true;
             }
-            int eslikciKapi = s.Eslikci;
+            int eslikciSiniri = s.Eslikci;
             // Escort slots fill in list order, so with fewer allowed escorts only the first ones
             // count; escort thrusters and extras add nothing.
-            for (int k = 0; k < h.Eslikciler.Count && k < eslikciKapi; k++)
+            for (int k = 0; k < h.Eslikciler.Count && k < eslikciSiniri; k++)
             {
                 var o = h.Esya(h.Eslikciler[k].Esya);
                 var e = o == null ? null : EsyaTanimi.Bul(o.No);
@@ -479,7 +479,7 @@ namespace Miteria.Ortak
             }
             // Item 42 at Deger 5 gives 1.05, multiplied by the class bonus, formation and faction
             // factors.
-            double hasarKatsayi = (1 + ekFiyat) * (1 + s.HasarBonus);
+            double hasarKatsayi = (1 + ekHasar) * (1 + s.HasarBonus);
             double kalkanKatsayi = 1 + s.KalkanBonus;
             double hizKatsayi = 1;
             switch ((Dizilim)h.Dizilim)
@@ -506,7 +506,7 @@ namespace Miteria.Ortak
             }
             r.LazerHasari = (int)Math.Round(lazerTemel * hasarKatsayi);
             r.Kalkan = (int)Math.Round(kalkanTemel * kalkanKatsayi);
-            r.Hiz = (int)Math.Round((s.Hiz + haraket) * hizKatsayi);
+            r.Hiz = (int)Math.Round((s.Hiz + iticiHizi) * hizKatsayi);
             return r;
         }
     }

@@ -80,9 +80,9 @@ namespace Miteria.Ortak
             // NPC is 108 or 107 with equal chance.
             if (r.Next(2) == 0)
             {
-                bool kek = seviye >= KizilelmaSeviyesi && r.Next(2) == 0;
-                s[0] = Yeni(ay, GorevTuru.NpcDusur, kek ? (ushort)108 : (ushort)107,
-                    (kek ? ay.KoncolosAdet : ay.AlbastiAdet) + r.Next(0, 3), seviye, kek ? ay.MeydanAgirlik[5] : ay.MeydanAgirlik[4]);
+                bool koncolos = seviye >= KizilelmaSeviyesi && r.Next(2) == 0;
+                s[0] = Yeni(ay, GorevTuru.NpcDusur, koncolos ? (ushort)108 : (ushort)107,
+                    (koncolos ? ay.KoncolosAdet : ay.AlbastiAdet) + r.Next(0, 3), seviye, koncolos ? ay.MeydanAgirlik[5] : ay.MeydanAgirlik[4]);
             }
             List<GorevTuru> kalan = new List<GorevTuru> { GorevTuru.MeydanKaz, GorevTuru.MeydanPilot };
             if (seviye >= KizilelmaSeviyesi) { kalan.Add(GorevTuru.UlcaKesinlestir); kalan.Add(GorevTuru.OtagTut); }
@@ -142,26 +142,26 @@ namespace Miteria.Ortak
             GorevAyari ay = Icerik.Simdi.Gorev;
 
             // 1) Her zaman bir NPC DÜŞÜR
-            ushort seviyeTuru = (ushort)(seviye < 5 ? 101 : seviye < 10 ? 102
+            ushort hedefNpc = (ushort)(seviye < 5 ? 101 : seviye < 10 ? 102
                 : seviye < 16 ? 103 : seviye < 22 ? 104 : 105);
             // Targets 101 to 105 map to table slots 0 to 4; e.g. level 12 gives 103 and slot 2.
-            int adet = ay.NpcAdet[seviyeTuru - 101];
-            liste.Add(Yeni(ay, GorevTuru.NpcDusur, seviyeTuru, adet + r.Next(0, 4), seviye));
+            int adet = ay.NpcAdet[hedefNpc - 101];
+            liste.Add(Yeni(ay, GorevTuru.NpcDusur, hedefNpc, adet + r.Next(0, 4), seviye));
 
             // 2) Kalan iki görev rastgele
-            List<GorevTuru> seceneekler = new List<GorevTuru> { GorevTuru.KayaKaz, GorevTuru.KutuTopla };
+            List<GorevTuru> secenekler = new List<GorevTuru> { GorevTuru.KayaKaz, GorevTuru.KutuTopla };
             // Pilot missions only from level 12; at most two of the remaining options are taken,
             // so the list has three entries.
-            if (seviye >= 12) seceneekler.Add(GorevTuru.PilotDusur);
-            for (int i = 0; i < 2 && seceneekler.Count > 0; i++)
+            if (seviye >= 12) secenekler.Add(GorevTuru.PilotDusur);
+            for (int i = 0; i < 2 && secenekler.Count > 0; i++)
             {
-                GorevTuru t = seceneekler[r.Next(seceneekler.Count)];
-                seceneekler.Remove(t);
+                GorevTuru t = secenekler[r.Next(secenekler.Count)];
+                secenekler.Remove(t);
                 switch (t)
                 {
                     case GorevTuru.KayaKaz:
-                        ushort m = (ushort)(seviye >= 18 ? (ushort)Maden.Plazmit
-                            : (seviye >= 10 ? (ushort)Maden.Kuvarsit : (ushort)Maden.Zegronit));
+                        ushort m = seviye >= 18 ? (ushort)Maden.Plazmit
+                            : (seviye >= 10 ? (ushort)Maden.Kuvarsit : (ushort)Maden.Zegronit);
                         liste.Add(Yeni(ay, t, m, 4 + r.Next(0, 3), seviye));
                         break;
                     case GorevTuru.KutuTopla:

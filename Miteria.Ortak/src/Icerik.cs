@@ -26,10 +26,7 @@ namespace Miteria.Ortak
         /// </summary>
         public static void Uygula(IcerikAnlik a) => System.Threading.Volatile.Write(ref _simdi, a ?? Varsayilan);
 
-        /// <summary>
-        /// Both branches return the same list. The condition only reads _kuruldu.
-        /// </summary>
-        public static IReadOnlyList<IcerikAlani> Alanlar => _kuruldu ? _alanlar : _alanlar;
+        public static IReadOnlyList<IcerikAlani> Alanlar => _alanlar;
 
         /// <summary>
         /// Returns null for a null key or an unknown key. Callers such as Dogrula rely on this to

@@ -143,13 +143,13 @@ namespace Miteria.Ortak
             u = U(23, MagazaTuru.Kredi, "3.000.000 kredi", "Hangara anında eklenir.", 750); u.Miktar = 3_000_000; l.Add(u);
 
             // --- Yarık anahtarları ---
-            string[] anaAd = { "Alfa", "Beta", "Gama" };
-            int[] anaF = { 50, 100, 200 };
-            // Alt 0, 1 and 2 select Alfa, Beta and Gama; the price comes from anaF at the same
-            // index.
+            string[] anahtarAdi = { "Alfa", "Beta", "Gama" };
+            int[] anahtarFiyati = { 50, 100, 200 };
+            // Alt 0, 1 and 2 select Alfa, Beta and Gama; the price comes from anahtarFiyati at the
+            // same index.
             for (byte i = 0; i < 3; i++)
             {
-                u = U((ushort)(31 + i), MagazaTuru.Anahtar, anaAd[i] + " yarık anahtarı", "Bir " + anaAd[i] + " yarığı açar (mağazada krediyle ve madenle de alınır).", anaF[i]); u.Alt = i; l.Add(u);
+                u = U((ushort)(31 + i), MagazaTuru.Anahtar, anahtarAdi[i] + " yarık anahtarı", "Bir " + anahtarAdi[i] + " yarığı açar (mağazada krediyle ve madenle de alınır).", anahtarFiyati[i]); u.Alt = i; l.Add(u);
             }
 
             // The 300-crystal refund in this description matches the paid track: 30 crystals on
@@ -222,7 +222,7 @@ namespace Miteria.Ortak
         /// Each tier needs 12000 points and the result is capped at 40. For example, 250000 points
         /// gives 20 and 600000 gives 40.
         /// </summary>
-        public static int UlasilanKademe(long sezonPuani) => (int)System.Math.Min(System.Convert.ToInt64(Kademe), sezonPuani / KademePuani);
+        public static int UlasilanKademe(long sezonPuani) => (int)System.Math.Min(Kademe, sezonPuani / KademePuani);
 
         /// <summary>İçerikteki yoldan kademe ödülü; aralık dışında boş ödül.</summary>
         public static SezonOdulu Odul(int kademe, bool ucretli)

@@ -409,8 +409,7 @@ namespace Miteria.Ortak
             if (n >= EnYuksek)
                 return 0;
             // 380·n^3.13, yüzlüğe yuvarlanır; en az 400.
-            var eten = Math.Max(400L, (long)Math.Round(380 * Math.Pow(n, 3.13) / 100) * 100);
-            return eten;
+            return Math.Max(400L, (long)Math.Round(380 * Math.Pow(n, 3.13) / 100) * 100);
         }
 
         /// <summary>Toplam deneyimden seviyeyi çözer; çubuğun doluluğu için artan parçayı da verir.</summary>

@@ -224,29 +224,29 @@ namespace Miteria.Ortak
                                          new NpcDogumu(106, 1, 19000, 9000, 600) } });
 
             // Her taraf bir yayla + bir derinlik
-            int[][] ya = { new[] { 16, 30, 4 }, new[] { 8, 16, 4 }, new[] { 10, 22, 6 }, new[] { 8, 18, 12 } };
-            int[][] kaY = { new[] { 18, 10 }, new[] { 34, 20 }, new[] { 14, 22 }, new[] { 18, 14 } };
-            int[][] deT = { new[] { 22, 12, 2 }, new[] { 14, 18, 3 }, new[] { 16, 16, 2 }, new[] { 18, 14, 4 } };
-            int[][] kaD = { new[] { 12, 4 }, new[] { 18, 8 }, new[] { 16, 5 }, new[] { 12, 6 } };
-            string[] ozY = { "Kalabalık ve hızlı sürü; seri av", "Maden zengini: geniş kaya yatakları",
+            int[][] yaylaNpc = { new[] { 16, 30, 4 }, new[] { 8, 16, 4 }, new[] { 10, 22, 6 }, new[] { 8, 18, 12 } };
+            int[][] yaylaKaya = { new[] { 18, 10 }, new[] { 34, 20 }, new[] { 14, 22 }, new[] { 18, 14 } };
+            int[][] derinlikNpc = { new[] { 22, 12, 2 }, new[] { 14, 18, 3 }, new[] { 16, 16, 2 }, new[] { 18, 14, 4 } };
+            int[][] derinlikKaya = { new[] { 12, 4 }, new[] { 18, 8 }, new[] { 16, 5 }, new[] { 12, 6 } };
+            string[] yaylaOzellik = { "Kalabalık ve hızlı sürü; seri av", "Maden zengini: geniş kaya yatakları",
                              "Kaya bahçeleri; dengeli av", "Menzilli sürü hattı; bol deneyim" };
             for (int i = 0; i < 4; i++)
             {
                 byte taraf = (byte)(i + 1);
                 list.Add(new HaritaTanimi { No = Yaylalar[i], Kod = yyKod[i], Ad = yyAd[i], Taraf = taraf, MinSeviye = 7,
                     Palet = pal[i], Bolge = Bolge.Ic, TonKaydir = 0.07f, Yogunluk = 0.8f, MadenCarpani = i == 1 ? 1.25 : 1.0,
-                    Ozellik = ozY[i],
-                    Kayalar = new[] { new KayaDogumu(Maden.Zegronit, kaY[i][0], 10500, Ort, 9000),
-                        new KayaDogumu(Maden.Kuvarsit, kaY[i][1], 10500, 4200, 5200) },
-                    Npcler = new[] { new NpcDogumu(101, ya[i][0], 10500, Ort, 9500), new NpcDogumu(102, ya[i][1], 10500, Ort, 9000),
-                        new NpcDogumu(103, ya[i][2], 10500, 3600, 3600) } });
+                    Ozellik = yaylaOzellik[i],
+                    Kayalar = new[] { new KayaDogumu(Maden.Zegronit, yaylaKaya[i][0], 10500, Ort, 9000),
+                        new KayaDogumu(Maden.Kuvarsit, yaylaKaya[i][1], 10500, 4200, 5200) },
+                    Npcler = new[] { new NpcDogumu(101, yaylaNpc[i][0], 10500, Ort, 9500), new NpcDogumu(102, yaylaNpc[i][1], 10500, Ort, 9000),
+                        new NpcDogumu(103, yaylaNpc[i][2], 10500, 3600, 3600) } });
                 list.Add(new HaritaTanimi { No = Derinlikler[i], Kod = drKod[i], Ad = drAd[i], Taraf = taraf, MinSeviye = 13,
                     Palet = pal[i], Bolge = Bolge.Ic, TonKaydir = -0.08f, Yogunluk = 1.3f,
                     Ozellik = "Pilot savaşı yok; zorlu sürü ve nadir maden",
-                    Kayalar = new[] { new KayaDogumu(Maden.Kuvarsit, kaD[i][0], 10500, Ort, 9000),
-                        new KayaDogumu(Maden.Plazmit, kaD[i][1], 10500, 9400, 3200) },
-                    Npcler = new[] { new NpcDogumu(103, deT[i][0], 10500, Ort, 9000), new NpcDogumu(104, deT[i][1], 10500, Ort, 9000),
-                        new NpcDogumu(105, deT[i][2], 10500, 9400, 2600) } });
+                    Kayalar = new[] { new KayaDogumu(Maden.Kuvarsit, derinlikKaya[i][0], 10500, Ort, 9000),
+                        new KayaDogumu(Maden.Plazmit, derinlikKaya[i][1], 10500, 9400, 3200) },
+                    Npcler = new[] { new NpcDogumu(103, derinlikNpc[i][0], 10500, Ort, 9000), new NpcDogumu(104, derinlikNpc[i][1], 10500, Ort, 9000),
+                        new NpcDogumu(105, derinlikNpc[i][2], 10500, 9400, 2600) } });
             }
 
             // Altınoluk: maden zengini er meydanı; ulca taşınır
