@@ -50,8 +50,8 @@ namespace Miteria.Ortak
                 Basarimlar = Basarimlar.Varsayilanlar,
                 Sefer = Sefer.Varsayilanlar,
                 Urunler = Magaza.Varsayilanlar,
-                SezonUcretsiz = new SezonOdulu[40],
-                SezonUcretli = new SezonOdulu[40],
+                SezonUcretsiz = new SezonOdulu[SezonKarti.Kademe],
+                SezonUcretli = new SezonOdulu[SezonKarti.Kademe],
                 Gorev = new GorevAyari(),
                 Maden = new MadenAyari(),
                 Carpan = new GenelCarpanlar(),
@@ -63,7 +63,7 @@ namespace Miteria.Ortak
             };
             // Tiers are numbered 1..40 and stored at indices 0..39. Both arrays have room for 40
             // tiers.
-            for (int b = 1; b <= 40; b++)
+            for (int b = 1; b <= SezonKarti.Kademe; b++)
             {
                 a.SezonUcretsiz[b - 1] = SezonKarti.VarsayilanOdul(b, false);
                 a.SezonUcretli[b - 1] = SezonKarti.VarsayilanOdul(b, true);
@@ -208,7 +208,7 @@ namespace Miteria.Ortak
             Ekle("galaksi.kut_yuzde", "galaksi", "Kut (Otağ'ı alan güç)", "Deneyim ve kredi bonusu (%)", 0, 100, o => o.Galaksi.KutYuzde, (o, v) => o.Galaksi.KutYuzde = v, true);
             Ekle("galaksi.otag_saniye", "galaksi", "Otağ (Kızılelma)", "Rakipsiz tutma (sn)", 5, 3600, o => o.Galaksi.OtagSaniye, (o, v) => o.Galaksi.OtagSaniye = T(v));
             Ekle("galaksi.otag_yaricap", "galaksi", "Otağ (Kızılelma)", "Yarıçap", 200, 5000, o => o.Galaksi.OtagYaricapi, (o, v) => o.Galaksi.OtagYaricapi = T(v));
-            Ekle("galaksi.otag_kredi", "galaksi", "Otağ (Kızılelma)", "Ele geçirme kredisi (Ulca)", 0, 1e10, o => o.Galaksi.OtagKredi, (o, v) => o.Galaksi.OtagKredi = U(v));
+            Ekle("galaksi.otag_kredi", "galaksi", "Otağ (Kızılelma)", "Ele geçirme kredisi (Ulca)", 0, Milyar10, o => o.Galaksi.OtagKredi, (o, v) => o.Galaksi.OtagKredi = U(v));
             Ekle("galaksi.otag_onur", "galaksi", "Otağ (Kızılelma)", "Ele geçirme onuru", 0, 1e7, o => o.Galaksi.OtagOnur, (o, v) => o.Galaksi.OtagOnur = U(v));
             Ekle("galaksi.ulca_kayip", "galaksi", "Ulca (ham ganimet)", "Düşünce yiten pay (%)", 0, 100, o => o.Galaksi.UlcaKayipYuzde, (o, v) => o.Galaksi.UlcaKayipYuzde = v, true);
             Ekle("galaksi.ulca_kapma", "galaksi", "Ulca (ham ganimet)", "Yiten payın düşürene geçen bölümü (%)", 0, 100, o => o.Galaksi.UlcaKapmaYuzde, (o, v) => o.Galaksi.UlcaKapmaYuzde = v, true);
@@ -297,7 +297,7 @@ namespace Miteria.Ortak
                 // Premium ammunition is priced in crystals and all other ammunition in credits,
                 // never both.
                 if (m.Premium) Ekle(p + "kristal", "muhimmat", grup, "Paket fiyatı (Kristal)", 1, 1e6, o => o.Muhimmat(no).Kristal, (o, v) => o.Muhimmat(no).Kristal = T(v));
-                else Ekle(p + "fiyat", "muhimmat", grup, "Paket fiyatı (kredi)", 1, 1e10, o => o.Muhimmat(no).Fiyat, (o, v) => o.Muhimmat(no).Fiyat = U(v));
+                else Ekle(p + "fiyat", "muhimmat", grup, "Paket fiyatı (kredi)", 1, Milyar10, o => o.Muhimmat(no).Fiyat, (o, v) => o.Muhimmat(no).Fiyat = U(v));
                 Ekle(p + "paket", "muhimmat", grup, "Paket adedi", 1, 1e6, o => o.Muhimmat(no).Paket, (o, v) => o.Muhimmat(no).Paket = T(v));
                 Ekle(p + "seviye", "muhimmat", grup, "Seviye şartı", 1, 30, o => o.Muhimmat(no).Seviye, (o, v) => o.Muhimmat(no).Seviye = (byte)T(v));
                 Ekle(p + "satilik", "muhimmat", grup, "Satılık (1/0)", 0, 1, o => o.Muhimmat(no).Satilik ? 1 : 0, (o, v) => o.Muhimmat(no).Satilik = v >= 0.5);
@@ -326,7 +326,7 @@ namespace Miteria.Ortak
                 else if (e.Tur == EsyaTuru.Kalkan) Ekle(p + "deger", "esya", grup, "Kalkan", 1, 1e6, o => o.Esya(no).Deger, (o, v) => o.Esya(no).Deger = T(v));
                 else if (e.Tur == EsyaTuru.Itici) Ekle(p + "deger", "esya", grup, "Hız etkisi", 1, 1000, o => o.Esya(no).Deger, (o, v) => o.Esya(no).Deger = T(v));
                 else if (no == 42) Ekle(p + "deger", "esya", grup, "Hasar bonusu %", 0, 100, o => o.Esya(no).Deger, (o, v) => o.Esya(no).Deger = T(v));
-                Ekle(p + "fiyat", "esya", grup, "Fiyat (kredi)", 0, 1e10, o => o.Esya(no).Fiyat, (o, v) => o.Esya(no).Fiyat = U(v));
+                Ekle(p + "fiyat", "esya", grup, "Fiyat (kredi)", 0, Milyar10, o => o.Esya(no).Fiyat, (o, v) => o.Esya(no).Fiyat = U(v));
                 // The index i runs over the three ores in MadenKod order and matches the
                 // MadenFiyati slots.
                 for (int i = 0; i < 3; i++)
@@ -457,8 +457,8 @@ namespace Miteria.Ortak
                 // Sector steps have no count to tune.
                 if (s.Tur != SeferTuru.Sektor)
                     Ekle(p + "gereken", "sefer", grup, s.Tur == SeferTuru.Seviye ? "Gereken seviye" : "Gereken adet", 1, s.Tur == SeferTuru.Seviye ? 30 : 100000, o => o.Sefer[ii].Gereken, (o, v) => { o.Sefer[ii].Gereken = T(v); if (o.Sefer[ii].Tur == SeferTuru.Seviye) o.Sefer[ii].Hedef = (ushort)T(v); });
-                Ekle(p + "kredi", "sefer", grup, "Ödül kredi", 0, 1e10, o => o.Sefer[ii].Kredi, (o, v) => o.Sefer[ii].Kredi = U(v));
-                Ekle(p + "deneyim", "sefer", grup, "Ödül deneyim", 0, 1e10, o => o.Sefer[ii].Deneyim, (o, v) => o.Sefer[ii].Deneyim = U(v));
+                Ekle(p + "kredi", "sefer", grup, "Ödül kredi", 0, Milyar10, o => o.Sefer[ii].Kredi, (o, v) => o.Sefer[ii].Kredi = U(v));
+                Ekle(p + "deneyim", "sefer", grup, "Ödül deneyim", 0, Milyar10, o => o.Sefer[ii].Deneyim, (o, v) => o.Sefer[ii].Deneyim = U(v));
                 Ekle(p + "kristal", "sefer", grup, "Ödül Kristal", 0, 1e4, o => o.Sefer[ii].Kristal, (o, v) => o.Sefer[ii].Kristal = T(v));
             }
 
@@ -469,14 +469,14 @@ namespace Miteria.Ortak
                 string p = "yarik." + kd + ".";
                 string grup = y.Ad;
                 Ekle(p + "seviye", "yarik", grup, "Seviye şartı", 1, 30, o => o.Yarik(kd).Seviye, (o, v) => o.Yarik(kd).Seviye = (byte)T(v));
-                Ekle(p + "anahtar_kredi", "yarik", grup, "Anahtar kredisi", 0, 1e10, o => o.Yarik(kd).AnahtarKredisi, (o, v) => o.Yarik(kd).AnahtarKredisi = U(v));
+                Ekle(p + "anahtar_kredi", "yarik", grup, "Anahtar kredisi", 0, Milyar10, o => o.Yarik(kd).AnahtarKredisi, (o, v) => o.Yarik(kd).AnahtarKredisi = U(v));
                 for (int i = 0; i < 3; i++)
                 {
                     int mi = i;
                     Ekle(p + "anahtar_" + MadenKod[i], "yarik", grup, "Anahtar " + MadenAd[i], 0, 1e6, o => o.Yarik(kd).AnahtarMadeni[mi], (o, v) => o.Yarik(kd).AnahtarMadeni[mi] = T(v));
                 }
-                Ekle(p + "odul_kredi", "yarik", grup, "Ödül kredi", 0, 1e10, o => o.Yarik(kd).OdulKredi, (o, v) => o.Yarik(kd).OdulKredi = U(v));
-                Ekle(p + "odul_deneyim", "yarik", grup, "Ödül deneyim", 0, 1e10, o => o.Yarik(kd).OdulDeneyim, (o, v) => o.Yarik(kd).OdulDeneyim = U(v));
+                Ekle(p + "odul_kredi", "yarik", grup, "Ödül kredi", 0, Milyar10, o => o.Yarik(kd).OdulKredi, (o, v) => o.Yarik(kd).OdulKredi = U(v));
+                Ekle(p + "odul_deneyim", "yarik", grup, "Ödül deneyim", 0, Milyar10, o => o.Yarik(kd).OdulDeneyim, (o, v) => o.Yarik(kd).OdulDeneyim = U(v));
                 for (int i = 0; i < 3; i++)
                 {
                     int mi = i;
@@ -517,14 +517,14 @@ namespace Miteria.Ortak
                 string grup = b.Ad;
                 Ekle(p + "hedef", "basarim", grup, "Hedef", 1, 1e9, o => o.Basarim(no).Hedef, (o, v) => o.Basarim(no).Hedef = U(v));
                 Ekle(p + "kristal", "basarim", grup, "Ödül Kristal", 0, 1e4, o => o.Basarim(no).Kristal, (o, v) => o.Basarim(no).Kristal = T(v));
-                Ekle(p + "kredi", "basarim", grup, "Ödül kredi", 0, 1e10, o => o.Basarim(no).Kredi, (o, v) => o.Basarim(no).Kredi = U(v));
+                Ekle(p + "kredi", "basarim", grup, "Ödül kredi", 0, Milyar10, o => o.Basarim(no).Kredi, (o, v) => o.Basarim(no).Kredi = U(v));
             }
 
             // ---- Sezon kartı — kademe ödülleri ----
             for (int s = 0; s < 2; s++)
             {
                 bool ucretli = s == 1;
-                for (int k = 1; k <= 40; k++)
+                for (int k = 1; k <= SezonKarti.Kademe; k++)
                 {
                     // Tier k maps to array slot k-1, the same mapping as in VarsayilanKur.
                     int i = k - 1;

@@ -197,14 +197,14 @@ namespace Miteria.Ortak
                     // sık".
                     if (t.Kademe > 1)
                         satirlar.Add(new EtkiSatiri("Atış hızı", "%" + 5 * (t.Kademe - 1) + " daha sık", null, 1));
-                    satirlar.Add(new EtkiSatiri("Menzil", Kultur.Sayi(1000L)));
+                    satirlar.Add(new EtkiSatiri("Menzil", Kultur.Sayi(Savas.LazerMenzili)));
                     break;
                 }
                 case EsyaTuru.Kalkan:
                 {
                     double? takili = h == null ? null : TakiliEnZayif(h, aktifGemi, t.Tur, out bosYuva, out takiliAd);
                     satirlar.Add(Farkli("Kalkan", deger, takili));
-                    satirlar.Add(new EtkiSatiri("Emilen hasar", Yuzde(0.8f)));
+                    satirlar.Add(new EtkiSatiri("Emilen hasar", Yuzde(Savas.KalkanEmme)));
                     break;
                 }
                 case EsyaTuru.Itici:
@@ -257,8 +257,8 @@ namespace Miteria.Ortak
                 satirlar.Add(new EtkiSatiri("Kalkan dolumu", Carpan(s.KalkanDolumCarpani), null, 1));
             // Delay is shown only when it departs from 6000 ms, and a shorter delay is marked as
             // an improvement.
-            if (s.KalkanDolumGecikmeMs != 6000)
-                satirlar.Add(new EtkiSatiri("Dolum gecikmesi", Saniye(s.KalkanDolumGecikmeMs), null, s.KalkanDolumGecikmeMs < 6000 ? 1 : -1));
+            if (s.KalkanDolumGecikmeMs != Savas.KalkanDolmaGecikmesiMs)
+                satirlar.Add(new EtkiSatiri("Dolum gecikmesi", Saniye(s.KalkanDolumGecikmeMs), null, s.KalkanDolumGecikmeMs < Savas.KalkanDolmaGecikmesiMs ? 1 : -1));
             if (s.ItkiBeklemeCarpani != 1)
                 satirlar.Add(new EtkiSatiri("İtki beklemesi", Saniye((int)(YetenekTanimi.Bul(Yetenek.Itki).BeklemeMs * s.ItkiBeklemeCarpani)), null, 1));
             if (s.RoketBeklemeCarpani != 1)
@@ -309,7 +309,7 @@ namespace Miteria.Ortak
                 satirlar.Add(new EtkiSatiri(m.Tur == MuhimmatTuru.Mayin ? "Patlama alanı" : "Alan etkisi", Kultur.Sayi(m.Yaricap)));
             if (m.Tur == MuhimmatTuru.Roket)
             {
-                satirlar.Add(new EtkiSatiri("Menzil", Kultur.Sayi(1350L)));
+                satirlar.Add(new EtkiSatiri("Menzil", Kultur.Sayi(Savas.FuzeMenzili)));
                 satirlar.Add(new EtkiSatiri("Uçuş süresi", Saniye(m.UcusMs) + (m.Kacinilmaz ? " · kaçılamaz" : "")));
             }
             else

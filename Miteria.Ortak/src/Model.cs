@@ -88,7 +88,7 @@ namespace Miteria.Ortak
         {
             // A side outside 1–4 (including 0) falls back to the first side's entry, so the side
             // tables are never indexed out of range.
-            int t = (taraf >= 1 && taraf <= 4) ? taraf - 1 : 0;
+            int t = (taraf >= 1 && taraf <= Taraflar.Sayi) ? taraf - 1 : 0;
             switch (hedef)
             {
                 case 2:  return haritaNo == HaritaTanimi.Akintilar[t];
@@ -97,19 +97,19 @@ namespace Miteria.Ortak
                 // other cases each match exactly one map.
                 case 10: return Array.IndexOf(HaritaTanimi.OrtaKusak, haritaNo) >= 0;
                 // Here the target number is itself the map number, with no per-side lookup.
-                case 13: return haritaNo == 13;
+                case 13: return haritaNo == HaritaTanimi.KaranlikSiniri;
                 default: return false;
             }
         }
 
         public static string SektorAdi(byte taraf, ushort hedef)
         {
-            int t = (taraf >= 1 && taraf <= 4) ? taraf - 1 : 0;
+            int t = (taraf >= 1 && taraf <= Taraflar.Sayi) ? taraf - 1 : 0;
             switch (hedef)
             {
                 case 2: { var h = HaritaTanimi.Bul(HaritaTanimi.Akintilar[t]); return h != null ? h.Ad : "?"; }
                 case 3: { var h = HaritaTanimi.Bul(HaritaTanimi.Sinirlar[t]); return h != null ? h.Ad : "?"; }
-                case 13: { var h = HaritaTanimi.Bul(13); return h != null ? h.Ad : "?"; }
+                case 13: { var h = HaritaTanimi.Bul(HaritaTanimi.KaranlikSiniri); return h != null ? h.Ad : "?"; }
                 case 10: return "Orta Kuşak";
                 default: return "?";
             }
@@ -194,7 +194,7 @@ namespace Miteria.Ortak
         public double HasarBonus;
         public double KalkanBonus;
         public double KalkanDolumCarpani = 1d;
-        public int KalkanDolumGecikmeMs = 6000;        // hasardan sonraki bekleme
+        public int KalkanDolumGecikmeMs = Savas.KalkanDolmaGecikmesiMs;        // hasardan sonraki bekleme
         public double ItkiBeklemeCarpani = 1d;
         public double RoketBeklemeCarpani = 1d;
         public double AtisAralikCarpani = 1d;          // düşük = daha sık atış

@@ -26,7 +26,7 @@ namespace Miteria.Ortak
         public KapiTanimi[] Kapilar = new KapiTanimi[0];
         public NpcDogumu[] Npcler = new NpcDogumu[0];
         public KayaDogumu[] Kayalar = new KayaDogumu[0];
-        public int NpcYenidenDogmaMs = 8000;
+        public int NpcYenidenDogmaMs = Savas.NpcYenidenDogmaMs;
         public double OdulCarpani = 1.0;
         public double MadenCarpani = 1.0;
         public double KutuCarpani = 1.0;
@@ -41,7 +41,7 @@ namespace Miteria.Ortak
         public bool OtagVar { get { return OtagX != 0 || OtagY != 0; } }
         public bool UlcaBolgesi { get { return UlcaToplanir || UlcaTasinir; } }
         /// <summary>Yeni içerik (bütünlük yaması): üst id'ler, düzen kalsın diye.</summary>
-        public bool Yeni { get { return No > 13 && No < 100; } }
+        public bool Yeni { get { return No > EskiSonNo && No < 100; } }
         /// <summary>Eski evrenin kodları (artık her harita kendi kodunu taşır).</summary>
         public static readonly string[] EskiKodlar = new string[] { "GB-1", "GB-2", "GB-3", "DK-1", "DK-2", "DK-3",
             "AÇ-1", "AÇ-2", "AÇ-3", "O-1", "O-2", "O-3", "K-1" };
@@ -101,7 +101,7 @@ namespace Miteria.Ortak
             return null;
         }
         /// <summary>Taraf → ev haritası.</summary>
-        public static int EvHaritasi(byte taraf) { return (taraf >= 1 && taraf <= 4) ? Evler[taraf - 1] : 1; }
+        public static int EvHaritasi(byte taraf) { return (taraf >= 1 && taraf <= Taraflar.Sayi) ? Evler[taraf - 1] : 1; }
         public static bool EvSektoru(int no) { return Array.IndexOf(Evler, no) >= 0; }
         private static HaritaTanimi YarikHaritasi(int kademe, string kod, string ad)
         {
@@ -204,7 +204,7 @@ namespace Miteria.Ortak
                 }
                 // The arrival y on the Dark Frontier is taken from okEv, which must match the y of
                 // that map's own return gate for the same middle belt map.
-                kap.Add(new KapiTanimi(G - 1500, Ort, 13, 1700, okEv[i]));      // Karanlık Sınırı'na geçit
+                kap.Add(new KapiTanimi(G - 1500, Ort, KaranlikSiniri, 1700, okEv[i]));      // Karanlık Sınırı'na geçit
                 list.Add(new HaritaTanimi { No = OrtaKusak[i], Kod = okKod[i], Ad = okAd[i], Taraf = 0, MinSeviye = 15,
                     PvP = true, Palet = HaritaPaleti.Orta, Bolge = Bolge.OrtaKusak,
                     TonKaydir = i == 3 ? 0.06f : 0f, Kapilar = kap.ToArray(),
