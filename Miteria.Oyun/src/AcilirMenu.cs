@@ -359,13 +359,13 @@ namespace Miteria.Oyun
                 if (dugme.HasPointerCapture(isaretci)) dugme.ReleasePointer(isaretci);
                 // Whether the pointer was released inside the button decides between a click and a
                 // drag away from it.
-                bool bastaIcinde = dugme.worldBound.Contains(e.position);
+                bool birakistaIcinde = dugme.worldBound.Contains(e.position);
                 if (buBasistaAcildi)
                 {
                     // Sürükleyip bıraktı: satır üzerinde değilse ve düğmeden çıktıysa menü kapanır.
-                    if (O != null && !O.Birak(e.position) && !bastaIcinde) O.Kapat();
+                    if (O != null && !O.Birak(e.position) && !birakistaIcinde) O.Kapat();
                 }
-                else if (bastaIcinde)
+                else if (birakistaIcinde)
                 {
                     if (kisa != null)
                     {

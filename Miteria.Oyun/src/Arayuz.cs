@@ -300,8 +300,8 @@ namespace Miteria.Oyun
             // UI Toolkit panel coordinates grow downward while screen coordinates grow upward, so
             // the y value is flipped before converting. Without the flip, a point near the bottom
             // of the screen would be tested against the top of the panel.
-            Vector2 panelNo = RuntimePanelUtils.ScreenToPanel(Panel, new Vector2(ekran.x, Screen.height - ekran.y));
-            VisualElement pick = Panel.Pick(panelNo);
+            Vector2 panelNoktasi = RuntimePanelUtils.ScreenToPanel(Panel, new Vector2(ekran.x, Screen.height - ekran.y));
+            VisualElement pick = Panel.Pick(panelNoktasi);
             // The root ignores picking, so a hit that only reaches the root or nothing means the
             // point is over empty space and belongs to the game.
             return pick != null && pick != Kok;

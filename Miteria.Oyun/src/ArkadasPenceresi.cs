@@ -166,8 +166,8 @@ namespace Miteria.Oyun
             Button dahasi = null;
             dahasi = Dugme("•••", () =>
             {
-                var sir = dahasi.worldBound;
-                o.Arayuz.OyuncuMenusuAc(kim, new Vector2(sir.xMax - 290f, sir.yMax + 4f));
+                var alan = dahasi.worldBound;
+                o.Arayuz.OyuncuMenusuAc(kim, new Vector2(alan.xMax - 290f, alan.yMax + 4f));
             }, 56f);
             dahasi.tooltip = "Engelle, şikâyet et";
             switch (a.Durum)
@@ -260,13 +260,13 @@ namespace Miteria.Oyun
             else if (gosterilen < toplam && _satirBoy > 0f && !float.IsNaN(bosluk))
             {
                 // Yalnız bir satır gizliyse onu açınca "+N" da kalkar; onun yeri de boşluğa sayılır.
-                float izlece = (toplam - gosterilen) == 1 && Fazla.layout.height > 0f
+                float fazlaYeri = (toplam - gosterilen) == 1 && Fazla.layout.height > 0f
                     ? Fazla.layout.height + Fazla.resolvedStyle.marginTop : 0f;
                 // Grow by one row only when the free space, plus the "+N" label's own space if
                 // that is the last hidden row, fits a whole row with a 1 px margin. Example: row
                 // height 30, free 20, "+N" label 14 with margin 3: 20+17 ≥ 31, so the last row is
                 // shown and the label is hidden.
-                if (bosluk + izlece >= _satirBoy + Pay) _sinir = gosterilen + 1;
+                if (bosluk + fazlaYeri >= _satirBoy + Pay) _sinir = gosterilen + 1;
             }
             gosterilen = Mathf.Min(_sinir, toplam);
             for (int i = 0; i < toplam; i++)

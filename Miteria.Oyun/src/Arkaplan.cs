@@ -78,12 +78,12 @@ namespace Miteria.Oyun
             {
                 // The northeast region gets a hotter fixed colour, more embers and more broken
                 // rings than the north.
-                var hizli = h.Bolge == Bolge.Kuzeydoğu;
+                var kuzeydogu = h.Bolge == Bolge.Kuzeydoğu;
                 // The ember count scales with area only. For example, 1500 × 1.0 gives 1500 embers
                 // per layer in the northeast and 800 in the north.
                 KorFirtinasi(kok, rnd, m, gen, yuk,
-                    hizli ? new Color(1f, 0.5f, 0.12f) : Color.Lerp(p.Sinir, new Color(1f, 0.45f, 0.15f), 0.6f), (int)((hizli ? 1500 : 800) * kat));
-                KirikHalkalar(kok, rnd, gen, yuk, p.Sinir, hizli ? 7 : 4);
+                    kuzeydogu ? new Color(1f, 0.5f, 0.12f) : Color.Lerp(p.Sinir, new Color(1f, 0.45f, 0.15f), 0.6f), (int)((kuzeydogu ? 1500 : 800) * kat));
+                KirikHalkalar(kok, rnd, gen, yuk, p.Sinir, kuzeydogu ? 7 : 4);
             }
             if (h.OtagVar)
                 OtagGorunumu.Kur(kok, Donusum.Dunyaya(h.OtagX, h.OtagY));
@@ -540,7 +540,7 @@ namespace Miteria.Oyun
                 halka.transform.rotation = Quaternion.Euler(
                     (float)rnd.NextDouble() * 50f - 25f, (float)rnd.NextDouble() * 360f, (float)rnd.NextDouble() * 50f - 25f);
                 float yaricap = 9f + (float)rnd.NextDouble() * 12f;
-                float tuple = 0.5f + (float)rnd.NextDouble() * 0.5f;
+                float kalinlik = 0.5f + (float)rnd.NextDouble() * 0.5f;
                 // Each ring has 2 to 4 arcs, each spanning 35 to 90°.
                 int parca = 2 + rnd.Next(3);
                 float baslangic = (float)rnd.NextDouble() * 360f;
@@ -551,14 +551,14 @@ namespace Miteria.Oyun
                     yay.transform.localPosition = new Vector3((float)rnd.NextDouble() - 0.5f, (float)rnd.NextDouble() * 1.6f - 0.8f,
                         (float)rnd.NextDouble() - 0.5f) * 1.6f;
                     yay.transform.localRotation = Quaternion.Euler((float)rnd.NextDouble() * 10 - 5, 0, (float)rnd.NextDouble() * 10 - 5);
-                    yay.AddComponent<MeshFilter>().sharedMesh = Sahiplen(kok, Modeller.Yay(yaricap, tuple, baslangic, aci, 14, 6));
+                    yay.AddComponent<MeshFilter>().sharedMesh = Sahiplen(kok, Modeller.Yay(yaricap, kalinlik, baslangic, aci, 14, 6));
                     yay.AddComponent<MeshRenderer>().sharedMaterial = Kaynak.Istasyon;
 
                     var damar = new GameObject("Damar"); damar.transform.SetParent(yay.transform, false);
                     // The glowing vein sits on top of its arc and covers its middle 76%, starting
                     // 12% of the way in.
-                    damar.transform.localPosition = new Vector3(0, tuple * 0.92f, 0);
-                    damar.AddComponent<MeshFilter>().sharedMesh = Sahiplen(kok, Modeller.Yay(yaricap, tuple * 0.16f, baslangic + aci * 0.12f, aci * 0.76f, 12, 5));
+                    damar.transform.localPosition = new Vector3(0, kalinlik * 0.92f, 0);
+                    damar.AddComponent<MeshFilter>().sharedMesh = Sahiplen(kok, Modeller.Yay(yaricap, kalinlik * 0.16f, baslangic + aci * 0.12f, aci * 0.76f, 12, 5));
                     var mr = damar.AddComponent<MeshRenderer>();
                     mr.sharedMaterial = Kaynak.Vurgu; mr.SetPropertyBlock(mpb);
                     // The gap before the next arc is 18 to 58°. The spans are not capped at 360°,

@@ -221,10 +221,10 @@ namespace Miteria.Oyun
             // list is never empty.
             if (cozunurluk.Count == 0) cozunurluk.Add(Screen.width + " × " + Screen.height);
             string mevcut = Screen.width + " × " + Screen.height;
-            var cote = new DropdownField("Çözünürlük", cozunurluk,
+            var cozunurlukSecimi = new DropdownField("Çözünürlük", cozunurluk,
                 Mathf.Max(0, cozunurluk.IndexOf(mevcut)));
-            cote.style.fontSize = 18f;
-            cote.RegisterValueChangedCallback((e) =>
+            cozunurlukSecimi.style.fontSize = 18f;
+            cozunurlukSecimi.RegisterValueChangedCallback((e) =>
             {
                 // Splits on the same '×' used to build the labels. A value that does not split
                 // into two integers changes nothing.
@@ -234,7 +234,7 @@ namespace Miteria.Oyun
                 if (p.Length == 2 && int.TryParse(p[0].Trim(), out int w) && int.TryParse(p[1].Trim(), out int h))
                     Screen.SetResolution(w, h, Screen.fullScreenMode);
             });
-            sol.Add(cote);
+            sol.Add(cozunurlukSecimi);
 
             // Kare sınırı V-Sync kapalıyken uygulamanın sınırsız kareye koşmasını önler.
             var kareSec = new List<string> { "Sınırsız", "30", "60", "120", "144", "240" };
@@ -277,10 +277,10 @@ namespace Miteria.Oyun
             orta.Add(cikis);
 
             // Oyundan çık: Application.Quit yalnız derlenmiş oyunda etkilidir (editörde etkisiz).
-            var cikGame = new Button(() => UnityEngine.Application.Quit()) { text = "OYUNDAN ÇIK" };
-            cikGame.AddToClassList("dugme-ikincil"); cikGame.style.marginTop = 8f; cikGame.style.height = 44f;
-            cikGame.style.backgroundColor = new Color(0.45f, 0.1f, 0.1f, 0.85f);
-            orta.Add(cikGame);
+            var oyundanCik = new Button(() => UnityEngine.Application.Quit()) { text = "OYUNDAN ÇIK" };
+            oyundanCik.AddToClassList("dugme-ikincil"); oyundanCik.style.marginTop = 8f; oyundanCik.style.height = 44f;
+            oyundanCik.style.backgroundColor = new Color(0.45f, 0.1f, 0.1f, 0.85f);
+            orta.Add(oyundanCik);
 
             orta.Add(SurumYazisi());
         }
@@ -535,19 +535,19 @@ namespace Miteria.Oyun
             sol.Add(g);
             var ePosta = Alan(false, 120); ePosta.value = eposta;
             sol.Add(ePosta);
-            var sObss = Arayuz.Kutu("satir"); sObss.style.marginTop = 6f;
-            var sEpo = Dugme(string.IsNullOrEmpty(eposta) ? "E-POSTA EKLE" : "E-POSTAYI DEĞİŞTİR", () => o.HesapIslemi(Ortak.HesapIslemTuru.EpostaAyarla, ePosta.value, ""));
-            sEpo.style.flexGrow = 1f;
-            sObss.Add(sEpo);
+            var epostaSatiri = Arayuz.Kutu("satir"); epostaSatiri.style.marginTop = 6f;
+            var epostaDugmesi = Dugme(string.IsNullOrEmpty(eposta) ? "E-POSTA EKLE" : "E-POSTAYI DEĞİŞTİR", () => o.HesapIslemi(Ortak.HesapIslemTuru.EpostaAyarla, ePosta.value, ""));
+            epostaDugmesi.style.flexGrow = 1f;
+            epostaSatiri.Add(epostaDugmesi);
             // Doğrulanmamış e-posta için bağlantı yeniden gönderilebilir.
             if (!string.IsNullOrEmpty(eposta) && !d.Dogru)
             {
                 var bagla = Dugme("BAĞLANTIYI YENİDEN GÖNDER", () => o.HesapIslemi(Ortak.HesapIslemTuru.DogrulamaGonder, "", ""));
                 bagla.style.flexGrow = 1f;
                 bagla.style.marginLeft = 8f;
-                sObss.Add(bagla);
+                epostaSatiri.Add(bagla);
             }
-            sol.Add(sObss);
+            sol.Add(epostaSatiri);
 
             var s = o.SosyalDurum;
             // Missing social state is treated as having a password, so the current-password field

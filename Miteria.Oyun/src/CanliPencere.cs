@@ -54,10 +54,10 @@ namespace Miteria.Oyun
                 // Faster particles also twinkle faster, and Faz keeps them out of step. The result
                 // stays in 0..1.
                 float nabiz = 0.5f + 0.5f * Mathf.Sin(t * (0.6f + z.Hiz * 40f) + z.Faz);
-                var rng = z.Ton == 0 ? Renk2 : z.Ton == 1 ? Renk1 : Color.white;
+                var renk = z.Ton == 0 ? Renk2 : z.Ton == 1 ? Renk1 : Color.white;
                 // Squaring the pulse keeps alpha near 0.10 most of the time with short peaks up to
                 // 0.52.
-                p.fillColor = new Color(rng.r, rng.g, rng.b, 0.10f + 0.42f * nabiz * nabiz);
+                p.fillColor = new Color(renk.r, renk.g, renk.b, 0.10f + 0.42f * nabiz * nabiz);
                 var m = new Vector2(x, y);
 
                 // Bazıları mini artı-yıldız
@@ -373,8 +373,8 @@ namespace Miteria.Oyun
             // Nefes alan hale ve simge
             float nabiz = 0.5f + 0.5f * Mathf.Sin(Time.unscaledTime * 3.2f);
             _hale.style.unityBackgroundImageTintColor = Gorsel.Saydam(Gorsel.Altin, 0.25f + 0.4f * nabiz);
-            float büyü = 1f + 0.06f * nabiz;
-            _simge.style.scale = new Scale(new Vector3(büyü, büyü, 1));
+            float olcek = 1f + 0.06f * nabiz;
+            _simge.style.scale = new Scale(new Vector3(olcek, olcek, 1));
 
             for (int i = 0; i < _adimlar.Length; i++)
             {

@@ -109,10 +109,10 @@ namespace Miteria.Oyun
             }
 
             // Aralığın sonuna yakın çek: ekranın açılışı bitmiş olsun.
-            float git = dolasan - i * _turAra;
+            float adimdaGecen = dolasan - i * _turAra;
             // Capture once, after 80% of the interval. With a 3 s interval, that is 2.4 s into the
             // step.
-            if (!_turCekildi && git > _turAra * 0.8f)
+            if (!_turCekildi && adimdaGecen > _turAra * 0.8f)
             {
                 _turCekildi = true;
                 // '@' and ':' in screen names are replaced so they do not end up in file names.

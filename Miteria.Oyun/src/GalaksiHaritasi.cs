@@ -128,8 +128,8 @@ namespace Miteria.Oyun
             if (Halka(a) || Halka(b))
             {
                 // Whichever end is not the ring sector is where the line starts.
-                var sektorSektor = Halka(a) ? b : a;
-                var hedef = Yer(sektorSektor);
+                var digerUc = Halka(a) ? b : a;
+                var hedef = Yer(digerUc);
                 var halka = Yer(13);
                 var merkez = Merkez;
                 var fark = hedef - merkez;
@@ -140,8 +140,8 @@ namespace Miteria.Oyun
                 // This must match the ring radius (yari) in Cizim.Ciz. Otherwise the link would
                 // stop short of, or overshoot, the drawn ring.
                 const float TasarR = 112f;
-                var mesafe = merkez + new Vector2(Mathf.Cos(aciBir) * TasarR * 1.14f, Mathf.Sin(aciBir) * TasarR * 0.93f);
-                p.BeginPath(); p.MoveTo(hedef); p.LineTo(mesafe);
+                var halkaNoktasi = merkez + new Vector2(Mathf.Cos(aciBir) * TasarR * 1.14f, Mathf.Sin(aciBir) * TasarR * 0.93f);
+                p.BeginPath(); p.MoveTo(hedef); p.LineTo(halkaNoktasi);
                 // Only route drawing continues along the ring to sector 13. Map links end where
                 // they meet the ring.
                 if (yayli)
@@ -377,19 +377,19 @@ namespace Miteria.Oyun
             }
             // The signature covers every input shown on the map and panel, plus the content
             // version. Anything left out of it will not refresh the window.
-            var tz = new System.Text.StringBuilder(o.Harita.No + "|" + _secili + "|" + o.RotaHedef + "|" + etkinlik + "|" + o.BenimTaraf + "|" + (o.Bilgi != null ? o.Bilgi.Seviye : 0) + "|" + string.Join(",", dolu) + "|" + string.Join(",", grupDolu) + "|", 40 + gimza.Length);
-            tz.Append(gimza);
-            tz.Append('|');
-            tz.Append(Icerik.Simdi.Surum);
-            var temel = tz.ToString();
+            var imzaYapici = new System.Text.StringBuilder(o.Harita.No + "|" + _secili + "|" + o.RotaHedef + "|" + etkinlik + "|" + o.BenimTaraf + "|" + (o.Bilgi != null ? o.Bilgi.Seviye : 0) + "|" + string.Join(",", dolu) + "|" + string.Join(",", grupDolu) + "|", 40 + gimza.Length);
+            imzaYapici.Append(gimza);
+            imzaYapici.Append('|');
+            imzaYapici.Append(Icerik.Simdi.Surum);
+            var temel = imzaYapici.ToString();
             // The breath bit flips every half second of unscaled time. Alone, it repaints the map
             // but never rebuilds the panel.
-            var tzci = temel + '|' + (int)(Time.unscaledTime * 2f) % 2;   // nefes ışığının yarım saniyelik adımı
+            var tamImza = temel + '|' + (int)(Time.unscaledTime * 2f) % 2;   // nefes ışığının yarım saniyelik adımı
             // An unchanged signature skips all work for this frame.
-            if (tzci == _imza) return;
+            if (tamImza == _imza) return;
             // Bilgi paneli yalnız nefes adımı dışında bir şey değişince yeniden kurulur.
-            var seriDegisti = _imza == null || temel != _bilgiImza;
-            _imza = tzci;
+            var bilgiDegisti = _imza == null || temel != _bilgiImza;
+            _imza = tamImza;
             _bilgiImza = temel;
 
             var seviye = o.Bilgi != null ? o.Bilgi.Seviye : 1;
@@ -405,7 +405,7 @@ namespace Miteria.Oyun
             _rozetler.MarkDirtyRepaint();
 
             // Sektör ışığı: kendi sektörünün düğmesi nefes alır, seçili sektör altın çerçeveli.
-            bool Nefes = ((int)(Time.unscaledTime * 2f)) % 2 == 0;
+            bool nefes = ((int)(Time.unscaledTime * 2f)) % 2 == 0;
             foreach (var h in HaritaTanimi.Hepsi)
             {
                 // Every sector in Hepsi is expected to have a button from the constructor. A
@@ -417,7 +417,7 @@ namespace Miteria.Oyun
                 // locked sector.
                 var yaban = h.Taraf != 0 && h.Taraf != o.BenimTaraf && !h.PvP; // yabancı iç bölge
                 b.style.backgroundColor = h.No == ben
-                    ? new Color(taban.r, taban.g, taban.b, Nefes ? 0.85f : 0.6f)
+                    ? new Color(taban.r, taban.g, taban.b, nefes ? 0.85f : 0.6f)
                     : new Color(taban.r * 0.25f, taban.g * 0.25f, taban.b * 0.25f, kilitli || yaban ? 0.5f : 0.92f);
                 var cerceve = h.No == _secili
                     ? new Color(1f, 0.82f, 0.4f)
@@ -452,7 +452,7 @@ namespace Miteria.Oyun
 
             // The panel is rebuilt only when something other than the breath bit has changed. This
             // keeps its scroll position from resetting every half second.
-            if (seriDegisti) BilgiCiz(o, ben, seviye, rota);
+            if (bilgiDegisti) BilgiCiz(o, ben, seviye, rota);
         }
 
         // Bilgi paneli: kaydırılan satırlar üstte, rota düğmeleri altta sabit.
@@ -533,20 +533,20 @@ namespace Miteria.Oyun
                     if (hedef != null) Satir("Bengü Yol: " + hedef.Ad + " sektörüne uzak geçit", Renkler.Taraf(4));
                 }
             // Sektördeki düşman türleri ve madenler.
-            var merak = new List<string>();
+            var dusmanAdlari = new List<string>();
             foreach (var nd in h.Npcler)
             {
                 var nt = NpcTuru.Bul((int)nd.Tur);
                 // Each enemy type is listed once, and only when it has a positive count.
-                if (nt != null && nd.Adet > 0 && !merak.Contains(nt.Ad)) merak.Add(nt.Ad);
+                if (nt != null && nd.Adet > 0 && !dusmanAdlari.Contains(nt.Ad)) dusmanAdlari.Add(nt.Ad);
             }
-            if (merak.Count > 0) Satir("Karanlık: " + string.Join(", ", merak), new Color(1f, 0.55f, 0.7f));
+            if (dusmanAdlari.Count > 0) Satir("Karanlık: " + string.Join(", ", dusmanAdlari), new Color(1f, 0.55f, 0.7f));
             var mad = new List<string>();
             foreach (var km in h.Kayalar)
                 if (km.Adet > 0 && !mad.Contains(Atolye.MadenAdi(km.Maden))) mad.Add(Atolye.MadenAdi(km.Maden));
             if (mad.Count > 0) Satir("Maden: " + string.Join(", ", mad), new Color(0.85f, 0.8f, 0.6f));
 
-            var ayvan = Arayuz.Kutu(); ayvan.style.height = 10; _satirKutu.Add(ayvan);
+            var bosluk = Arayuz.Kutu(); bosluk.style.height = 10; _satirKutu.Add(bosluk);
             if (_secili == ben)
             {
                 Satir("Şu an buradasın.", new Color(1f, 0.9f, 0.6f));
@@ -671,10 +671,10 @@ namespace Miteria.Oyun
                         if (h2 == null) continue;
                         // This relies on the Bolge enum order: Dar and every value after it count
                         // as dangerous.
-                        var diya = h.Bolge >= Bolge.ErMeydani || h2.Bolge >= Bolge.ErMeydani;
+                        var tehlikeli = h.Bolge >= Bolge.ErMeydani || h2.Bolge >= Bolge.ErMeydani;
                         var kesik = Halka(h.No) || Halka(h2.No);
-                        p.lineWidth = diya ? 2.5f : 2f;
-                        p.strokeColor = diya ? Gorsel.Saydam(Motif.Kor, 0.5f)
+                        p.lineWidth = tehlikeli ? 2.5f : 2f;
+                        p.strokeColor = tehlikeli ? Gorsel.Saydam(Motif.Kor, 0.5f)
                             : kesik ? Gorsel.Saydam(Renkler.Karanlik, 0.45f)
                             : new Color(0.45f, 0.65f, 0.85f, 0.35f);
                         // The long-range gate style overrides the danger and ring styles.

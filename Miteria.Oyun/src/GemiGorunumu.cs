@@ -65,12 +65,12 @@ namespace Miteria.Oyun
 
         private void IziBicimlendir(TrailRenderer iz, Transform agiz, Color alevRengi, bool premium, int agizSayisi)
         {
-            float sureX, kaliZ;
-            iz.widthCurve = IzEgrisi(Taraf, out sureX, out kaliZ);
+            float sureCarpani, kalinlikCarpani;
+            iz.widthCurve = IzEgrisi(Taraf, out sureCarpani, out kalinlikCarpani);
             // Multiplies the base time set in Kur. For a side-2 premium ship: 1 × 0.75 × 1.35 ≈
             // 1.01 s.
-            iz.time *= sureX * (premium ? 1.35f : 1f);
-            iz.widthMultiplier *= kaliZ * (premium ? 1.25f : 1f);
+            iz.time *= sureCarpani * (premium ? 1.35f : 1f);
+            iz.widthMultiplier *= kalinlikCarpani * (premium ? 1.25f : 1f);
             iz.numCapVertices = 2;
 
             // The side-4 gold fade only applies when no trail colour was bought and the ship is
@@ -454,9 +454,9 @@ namespace Miteria.Oyun
             _alevler = new Transform[agizlar.Length];
             _izler = new TrailRenderer[agizlar.Length];
             MaterialPropertyBlock mpb = new MaterialPropertyBlock();
-            Color tam2 = Npc ? Renkler.Karanlik
+            Color alevRengi = Npc ? Renkler.Karanlik
                 : Color.Lerp(UrunRengi(IzRengi) ?? (premium && sinif.Parlama != 0 ? RgbRenk(sinif.Parlama) : Renk), Color.white, 0.25f);
-            mpb.SetColor("_BaseColor", tam2 * 1.8f);
+            mpb.SetColor("_BaseColor", alevRengi * 1.8f);
             for (int i = 0; i < agizlar.Length; i++)
             {
                 GameObject ag = new GameObject("Alev" + i);
@@ -477,13 +477,13 @@ namespace Miteria.Oyun
                 iz.widthMultiplier = (premium ? 0.24f : 0.16f) * Boy / Mathf.Max(0.5f, Mathf.Sqrt(agizlar.Length));
                 iz.widthCurve = AnimationCurve.Linear(0f, 1f, 1f, 0f);
                 iz.minVertexDistance = 0.2f;
-                iz.startColor = tam2 * 0.9f;
-                iz.endColor = new Color(tam2.r, tam2.g, tam2.b, 0f);
+                iz.startColor = alevRengi * 0.9f;
+                iz.endColor = new Color(alevRengi.r, alevRengi.g, alevRengi.b, 0f);
                 iz.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
                 iz.emitting = false;
                 _izler[i] = iz;
                 // İz biçimi ve çekirdek yalnız oyuncu gemilerinde.
-                if (!Npc) IziBicimlendir(iz, ag.transform, tam2, premium, agizlar.Length);
+                if (!Npc) IziBicimlendir(iz, ag.transform, alevRengi, premium, agizlar.Length);
             }
 
             if (!Npc && mf.sharedMesh != null) AmblemKur(mf.sharedMesh.bounds, premium);
@@ -588,14 +588,14 @@ namespace Miteria.Oyun
             if (_mayinMesh != null) return _mayinMesh;
             List<CombineInstance> parcalar = new List<CombineInstance>();
             parcalar.Add(new CombineInstance { mesh = Modeller.Kure(24), transform = Matrix4x4.Scale(Vector3.one * 0.62f) });
-            Mesh dikdortgen = Modeller.Silindir(0.085f, 0f, 0.34f, 8);
+            Mesh diken = Modeller.Silindir(0.085f, 0f, 0.34f, 8);
             foreach (Vector3 yon in new[] { Vector3.up, -Vector3.up, -Vector3.right, Vector3.right, Vector3.forward, -Vector3.forward })
-                parcalar.Add(new CombineInstance { mesh = dikdortgen, transform = Matrix4x4.TRS(yon * 0.42f, Quaternion.FromToRotation(Vector3.up, yon), Vector3.one) });
+                parcalar.Add(new CombineInstance { mesh = diken, transform = Matrix4x4.TRS(yon * 0.42f, Quaternion.FromToRotation(Vector3.up, yon), Vector3.one) });
             for (int i = 0; i < 4; i++)
             {
                 float a = (45f + i * 90f) * Mathf.Deg2Rad;
                 Vector3 yon = new Vector3(Mathf.Cos(a), 0f, Mathf.Sin(a));
-                parcalar.Add(new CombineInstance { mesh = dikdortgen, transform = Matrix4x4.TRS(yon * 0.38f, Quaternion.FromToRotation(Vector3.up, yon), new Vector3(0.8f, 0.7f, 0.8f)) });
+                parcalar.Add(new CombineInstance { mesh = diken, transform = Matrix4x4.TRS(yon * 0.38f, Quaternion.FromToRotation(Vector3.up, yon), new Vector3(0.8f, 0.7f, 0.8f)) });
             }
             parcalar.Add(new CombineInstance { mesh = Modeller.Simit(0.36f, 0.035f, 24, 6), transform = Matrix4x4.identity });
             _mayinMesh = new Mesh { name = "Mayin" };

@@ -49,19 +49,19 @@ public static class GemiModeli
             // Winding order in this index list does not matter, because Parca flips any triangle
             // whose normal points toward the part's centre.
             y.Parca(kanat, new[] { 0,1,2, 0,2,3, 4,6,5, 4,7,6, 0,4,5, 0,5,1, 1,5,6, 1,6,2, 2,6,7, 2,7,3, 3,7,4, 3,4,0 }, 0);
-            var madde = new[]
+            var kanatUcu = new[]
             {
                 new UnityEngine.Vector3(s*1.45f,-0.04f,-0.8f), new UnityEngine.Vector3(s*1.56f,-0.06f,-1.32f),
                 new UnityEngine.Vector3(s*1.62f,-0.30f,-1.36f), new UnityEngine.Vector3(s*1.52f,-0.26f,-0.95f),
                 new UnityEngine.Vector3(s*1.50f,-0.04f,-0.8f), new UnityEngine.Vector3(s*1.60f,-0.06f,-1.32f),
                 new UnityEngine.Vector3(s*1.66f,-0.30f,-1.36f), new UnityEngine.Vector3(s*1.56f,-0.26f,-0.95f),
             };
-            y.Parca(madde, new[] { 0,1,2, 0,2,3, 4,6,5, 4,7,6, 0,4,5, 0,5,1, 1,5,6, 1,6,2, 2,6,7, 2,7,3, 3,7,4, 3,4,0 }, 1);
+            y.Parca(kanatUcu, new[] { 0,1,2, 0,2,3, 4,6,5, 4,7,6, 0,4,5, 0,5,1, 1,5,6, 1,6,2, 2,6,7, 2,7,3, 3,7,4, 3,4,0 }, 1);
             // Motor gövdesi: her yanda altıgen kesitli, arkaya doğru uzanan üç halka.
             var yuvalar = new UnityEngine.Vector3[3][];
             // Ring z positions run back from -0.35 to -1.45; the last one sits just in front of
             // the flame points at z -1.48 in MotorAgizlari.
-            float[] biaci = { -0.35f, -1.05f, -1.45f };
+            float[] halkaZ = { -0.35f, -1.05f, -1.45f };
             float[] yari = { 0.10f, 0.19f, 0.16f };
             for (int q = 0; q < 3; q++)
             {
@@ -74,7 +74,7 @@ public static class GemiModeli
                     float a = k*Mathf.PI/3 + Mathf.PI/6;
                     // The ring centre x of s*0.34 and y of 0.05 match the MotorAgizlari entries,
                     // so flames line up with the housings.
-                    yuvalar[q][k] = new UnityEngine.Vector3(s*0.34f + Mathf.Cos(a)*yari[q], 0.05f + Mathf.Sin(a)*yari[q], biaci[q]);
+                    yuvalar[q][k] = new UnityEngine.Vector3(s*0.34f + Mathf.Cos(a)*yari[q], 0.05f + Mathf.Sin(a)*yari[q], halkaZ[q]);
                 }
             }
             y.Govde(yuvalar, 0);
@@ -128,14 +128,14 @@ public static class GemiModeli
             // k=3 that is every 120 degrees.
             nokta[i + 1] = taban + (a*Mathf.Cos(t) + b*Mathf.Sin(t))*r;
         }
-        var uc3 = new List<int>();
+        var ucgenler = new List<int>();
         // Side triangles run from the tip, index 0, to each base edge; the modulo closes the last
         // edge back to base point 1.
-        for (int i = 0; i < k; i++) { uc3.Add(0); uc3.Add(1 + i); uc3.Add(1 + (i + 1)%k); }
+        for (int i = 0; i < k; i++) { ucgenler.Add(0); ucgenler.Add(1 + i); ucgenler.Add(1 + (i + 1)%k); }
         // A fan from base point 1 caps the base with k-2 triangles, so k must be at least 3 for a
         // closed cone.
-        for (int i = 1; i + 1 < k; i++) { uc3.Add(1); uc3.Add(1 + i); uc3.Add(2 + i); }
-        y.Parca(nokta, uc3.ToArray(), altAg);
+        for (int i = 1; i + 1 < k; i++) { ucgenler.Add(1); ucgenler.Add(1 + i); ucgenler.Add(2 + i); }
+        y.Parca(nokta, ucgenler.ToArray(), altAg);
     }
     /// <summary>Sekiz yüzlü elmas.</summary>
     static void Elmas(Yapici y, UnityEngine.Vector3 m, UnityEngine.Vector3 boy, int altAg)
@@ -163,14 +163,14 @@ public static class GemiModeli
     /// <summary>102 Sürüngen: arka arkaya üç gövde parçası, yanlarında bacaklar; önde iki çatal göz.</summary>
     static void Surungen(Yapici y)
     {
-        float[] zm = { .9f, .1f, -.75f }; float[] kan = { .45f, .55f, .4f };
+        float[] zm = { .9f, .1f, -.75f }; float[] genislik = { .45f, .55f, .4f };
         for (int i = 0; i < 3; i++)
         {
-            y.Govde(new[]{ Kesit(zm[i] + .42f, kan[i]*.5f, kan[i]*.35f, kan[i]*.3f, 0),
-                           Kesit(zm[i],        kan[i],    kan[i]*.7f,  kan[i]*.5f, 0),
-                           Kesit(zm[i] - .42f, kan[i]*.55f,kan[i]*.40f,kan[i]*.3f, 0) }, 0);
+            y.Govde(new[]{ Kesit(zm[i] + .42f, genislik[i]*.5f, genislik[i]*.35f, genislik[i]*.3f, 0),
+                           Kesit(zm[i],        genislik[i],    genislik[i]*.7f,  genislik[i]*.5f, 0),
+                           Kesit(zm[i] - .42f, genislik[i]*.55f,genislik[i]*.40f,genislik[i]*.3f, 0) }, 0);
             for (int s = -1; s <= 1; s += 2)
-                Koni(y, new UnityEngine.Vector3(s*kan[i]*.8f, 0, zm[i]), new UnityEngine.Vector3(s*(kan[i]+.55f), -.25f, zm[i]-.35f), .07f, 3, 0);
+                Koni(y, new UnityEngine.Vector3(s*genislik[i]*.8f, 0, zm[i]), new UnityEngine.Vector3(s*(genislik[i]+.55f), -.25f, zm[i]-.35f), .07f, 3, 0);
         }
         for (int s = -1; s <= 1; s += 2) // çatallı göz
         {

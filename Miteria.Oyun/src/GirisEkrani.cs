@@ -336,7 +336,7 @@ namespace Miteria.Oyun
 
             // ---- UÇUŞA BAŞLA ----
             // Yeniden bağlanırken düğme vazgeçip giriş ekranına döner
-            _basla = new Button(() => { var lr = OyunYoneticisi.O; if (lr.YenidenBaglaniyor) lr.GirisEkraninaDon(); else lr.Baglan(); }) { text = "UÇUŞA BAŞLA" };
+            _basla = new Button(() => { var oy = OyunYoneticisi.O; if (oy.YenidenBaglaniyor) oy.GirisEkraninaDon(); else oy.Baglan(); }) { text = "UÇUŞA BAŞLA" };
             _basla.AddToClassList("dugme-ana");
             Arayuz.Baslik(_basla);
             _govde.Add(_basla);
@@ -533,9 +533,9 @@ namespace Miteria.Oyun
                 if (_guncellemeYazi.text != s) _guncellemeYazi.text = s;
                 // While a download, check, unpack or restart is in progress the button is disabled
                 // so a second update cannot start.
-                bool meshgul = Guncelleyici.D == Guncelleyici.Durum.Indiriliyor || Guncelleyici.D == Guncelleyici.Durum.Dogrulaniyor
+                bool mesgul = Guncelleyici.D == Guncelleyici.Durum.Indiriliyor || Guncelleyici.D == Guncelleyici.Durum.Dogrulaniyor
                             || Guncelleyici.D == Guncelleyici.Durum.Aciliyor || Guncelleyici.D == Guncelleyici.Durum.Yeniden;
-                _guncelleDugme.SetEnabled(!meshgul);
+                _guncelleDugme.SetEnabled(!mesgul);
                 // After an error, or without automatic update support, the button only offers a
                 // download, matching the click handler's store-page fallback.
                 string etiket = Guncelleyici.D == Guncelleyici.Durum.Hata || !_otomatik ? "İNDİR" : "GÜNCELLE";

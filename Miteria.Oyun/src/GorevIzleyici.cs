@@ -74,24 +74,24 @@ namespace Miteria.Oyun
             if (s != null)
             {
                 bool bitti = h.SeferIlerleme >= s.Gereken;
-                VisualElement src = Arayuz.Kutu("satir");
-                src.style.marginTop = 3;
-                src.style.marginBottom = 4;
+                VisualElement seferSatiri = Arayuz.Kutu("satir");
+                seferSatiri.style.marginTop = 3;
+                seferSatiri.style.marginBottom = 4;
                 Label st = Arayuz.Yazi((bitti ? "★ " : "◆ ") + "SEFER · " + Sefer.Hedef(s, o.BenimTaraf), "yazi-mini");
                 st.style.color = bitti ? new Color(1f, 0.85f, 0.4f) : new Color(1f, 0.75f, 0.45f);
                 st.style.flexShrink = 1;
                 st.style.flexGrow = 1;
                 st.style.flexBasis = 0;
                 st.style.whiteSpace = WhiteSpace.Normal;
-                src.style.alignItems = Align.FlexStart;
-                src.Add(st);
+                seferSatiri.style.alignItems = Align.FlexStart;
+                seferSatiri.Add(st);
                 // İlerleme gerekeni aşsa da gösterilen sayı gerekende durur, örneğin 7 ilerleme ve
                 // 5 gereken "5/5" olur.
                 Label si = Arayuz.Yazi(Mathf.Min(h.SeferIlerleme, s.Gereken) + "/" + s.Gereken, "yazi-mini");
                 si.style.flexShrink = 0;
                 si.style.marginLeft = 8;
-                src.Add(si);
-                _liste.Add(src);
+                seferSatiri.Add(si);
+                _liste.Add(seferSatiri);
             }
             foreach (Gorev g in h.Gorevler)
             {

@@ -97,48 +97,48 @@ namespace Miteria.Oyun
             kutu = e.LocalToWorld(e.contentRect);
             sinir = GuvenliAlan.Alan(kok);
             dikeySerbest = false;
-            bool yatayGorunur = false;
+            bool yataySerbest = false;
             VisualElement cur = e;
             // The walk is capped at 40 levels. It stops at the root or at an absolutely positioned
             // element, which escapes its parents' clipping.
             for (int i = 0; i < 40; i++)
             {
-                VisualElement atayici = cur.hierarchy.parent;
-                if (atayici == null || atayici == kok ||
+                VisualElement ebeveyn = cur.hierarchy.parent;
+                if (ebeveyn == null || ebeveyn == kok ||
                     cur.resolvedStyle.position == Position.Absolute) break;
-                Rect a = atayici.LocalToWorld(atayici.contentRect);
+                Rect a = ebeveyn.LocalToWorld(ebeveyn.contentRect);
                 // A viewport clips only on the axes its ScrollView does not scroll. Once an axis
                 // scrolls, no outer box may clip it any more.
-                if (atayici.ClassListContains("unity-scroll-view__content-viewport"))
+                if (ebeveyn.ClassListContains("unity-scroll-view__content-viewport"))
                 {
-                    var sv = atayici.GetFirstAncestorOfType<ScrollView>();
+                    var sv = ebeveyn.GetFirstAncestorOfType<ScrollView>();
                     // With no ScrollView found, the mode is treated as vertical.
                     int m = sv != null ? (int)sv.mode : 0; // 0 dikey, 1 yatay, 2 ikisi
-                    if (m != 1 && !yatayGorunur)
+                    if (m != 1 && !yataySerbest)
                         sinir = Rect.MinMaxRect(Mathf.Max(sinir.xMin, a.xMin), sinir.yMin, Mathf.Min(sinir.xMax, a.xMax), sinir.yMax);
                     if (m != 0 && !dikeySerbest)
                         sinir = Rect.MinMaxRect(sinir.xMin, Mathf.Max(sinir.yMin, a.yMin), sinir.xMax, Mathf.Min(sinir.yMax, a.yMax));
                     if (m != 1) dikeySerbest = true;
-                    if (m != 0) yatayGorunur = true;
-                    cur = atayici;
+                    if (m != 0) yataySerbest = true;
+                    cur = ebeveyn;
                     continue;
                 }
                 // content-container'ın kutusu içeriğin kendisidir; sınır olarak sayılmaz.
-                if (!atayici.ClassListContains("unity-scroll-view__content-container") &&
+                if (!ebeveyn.ClassListContains("unity-scroll-view__content-container") &&
                     a.width > 0f && a.height > 0f)
                 {
-                    float xMin = yatayGorunur ? sinir.xMin : Mathf.Max(sinir.xMin, a.xMin);
-                    float xMax = yatayGorunur ? sinir.xMax : Mathf.Min(sinir.xMax, a.xMax);
+                    float xMin = yataySerbest ? sinir.xMin : Mathf.Max(sinir.xMin, a.xMin);
+                    float xMax = yataySerbest ? sinir.xMax : Mathf.Min(sinir.xMax, a.xMax);
                     float yMin = dikeySerbest ? sinir.yMin : Mathf.Max(sinir.yMin, a.yMin);
                     float yMax = dikeySerbest ? sinir.yMax : Mathf.Min(sinir.yMax, a.yMax);
                     sinir = Rect.MinMaxRect(xMin, yMin, xMax, yMax);
                 }
-                cur = atayici;
+                cur = ebeveyn;
             }
             // A scrolling axis gets a bound far larger than any screen, so it never counts as
             // overflowing.
             if (dikeySerbest) sinir = Rect.MinMaxRect(sinir.xMin, -100000f, sinir.xMax, 100000f);
-            if (yatayGorunur) sinir = Rect.MinMaxRect(-100000f, sinir.yMin, 100000f, sinir.yMax);
+            if (yataySerbest) sinir = Rect.MinMaxRect(-100000f, sinir.yMin, 100000f, sinir.yMax);
         }
 
         public static bool Sarar(TextElement e)
@@ -312,10 +312,10 @@ namespace Miteria.Oyun
             float gen = Mathf.Min(geo.xMax, sinir.xMax) - Mathf.Max(geo.xMin, sinir.xMin);
             float yuk = dikeyS ? 100000f
                       : Mathf.Min(geo.yMax, sinir.yMax) - Mathf.Max(geo.yMin, sinir.yMin);
-            float uygulananNow = k.Uygulanan > 0f ? k.Uygulanan : k.Asil;
+            float simdikiPunto = k.Uygulanan > 0f ? k.Uygulanan : k.Asil;
             // Until the style reflects the size last applied, measurements would use stale glyph
             // sizes.
-            bool guncel = Mathf.Abs(orijinal - uygulananNow) < 0.01f;
+            bool guncel = Mathf.Abs(orijinal - simdikiPunto) < 0.01f;
             string metin = e.text;
             if (metin == k.Metin && Mathf.Abs(gen - k.SinirGen) <= 0.5f
                 && Mathf.Abs(yuk - k.SinirYuk) <= 0.5f
@@ -344,7 +344,7 @@ namespace Miteria.Oyun
                     float sutun = Mathf.Abs(geo.width - dogal) < 2f ? sinir.width : gen;
                     // Returns to the base size only if the text would still fit at that size with
                     // 1 unit to spare.
-                    if (dogal * k.Asil / uygulananNow <= sutun - 1f) // burada küçülmüş olmasaydı tam sığardı
+                    if (dogal * k.Asil / simdikiPunto <= sutun - 1f) // burada küçülmüş olmasaydı tam sığardı
                     {
                         Uygula(e, k, k.Asil);
                         k.BuyutmeKaresi = _kare; k.Metin = metin; k.Gen = -1f;
@@ -373,15 +373,15 @@ namespace Miteria.Oyun
             if (yeniMetin && k.Metin != null && metin.Length != (k.Metin ?? "").Length)
                 k.BuyutmeYasakUzunluk = -1;
 
-            float punto = uygulananNow;
+            float punto = simdikiPunto;
             if (oran < 1f)
                 punto = Mathf.Max(taban, Mathf.Floor(punto * oran * 0.985f * 2f) / 2f);
             // Truncation applies when the text still overflows but the size is already at the
             // floor.
-            bool kesik = oran < 1f && punto >= uygulananNow - 0.01f;
+            bool kesik = oran < 1f && punto >= simdikiPunto - 0.01f;
 
             // One step per frame: the new size must resolve before it is measured again.
-            if (punto < uygulananNow - 0.01f) { Uygula(e, k, punto); k.Metin = metin; k.Gen = -1f; return; }
+            if (punto < simdikiPunto - 0.01f) { Uygula(e, k, punto); k.Metin = metin; k.Gen = -1f; return; }
 
             // Wrapping text is never given an ellipsis.
             if (kesik != k.Kesildi && !sarar)

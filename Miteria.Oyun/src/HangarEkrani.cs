@@ -191,9 +191,9 @@ namespace Miteria.Oyun
             // rendering only on the ship tab.
             var acik = o.HangarAcik && o.Ekran == Ekran.Oyunda;
             _pencere.Goster(acik);
-            var herhangi = acik && _sekme == Sekme.Gemi;
-            if (herhangi) _onizleme.Tut();
-            _onizleme.Goster(o.AktifGemi, o.BenimTaraf, herhangi, o.Hangar?.Boya ?? 0);
+            var onizlemeAcik = acik && _sekme == Sekme.Gemi;
+            if (onizlemeAcik) _onizleme.Tut();
+            _onizleme.Goster(o.AktifGemi, o.BenimTaraf, onizlemeAcik, o.Hangar?.Boya ?? 0);
             if (!acik) return;
 
             // Labels are written every frame through Yaz, which skips the assignment when the text
@@ -474,18 +474,18 @@ namespace Miteria.Oyun
             _oncekiGemi = o.AktifGemi;
             _oncekiVar = true;
 
-            var iki = Arayuz.Kutu("satir");
-            iki.style.alignItems = Align.Stretch;
-            iki.style.flexGrow = 1;
-            iki.style.minHeight = 0;
-            _icerik.Add(iki);
+            var sutunlar = Arayuz.Kutu("satir");
+            sutunlar.style.alignItems = Align.Stretch;
+            sutunlar.style.flexGrow = 1;
+            sutunlar.style.minHeight = 0;
+            _icerik.Add(sutunlar);
 
             var yuvalar = Gorsel.Kaydir();
             yuvalar.style.width = new Length(18.5f, LengthUnit.Percent);
             yuvalar.style.flexShrink = 0;
             YuvaBolumu(yuvalar, o, h, "LAZERLER", YuvaTuru.Lazer, donanim.Lazerler, gemi.LazerYuvasi);
             YuvaBolumu(yuvalar, o, h, "EK MODÜLLER", YuvaTuru.Ek, donanim.Ekler, gemi.EkYuva);
-            iki.Add(yuvalar);
+            sutunlar.Add(yuvalar);
 
             var orta = Arayuz.Kutu();
             orta.style.flexGrow = 1;
@@ -541,11 +541,11 @@ namespace Miteria.Oyun
             }
 
 
-            var esliklik = Gorsel.BolumBasligi("EŞLİKÇİLER", YuvaRengi(YuvaTuru.Eslikci),
+            var eslikciBasligi = Gorsel.BolumBasligi("EŞLİKÇİLER", YuvaRengi(YuvaTuru.Eslikci),
                 $"{Mathf.Min(h.Eslikciler.Count, gemi.Eslikci)} / {gemi.Eslikci}");
-            esliklik.style.marginTop = 0;
-            esliklik.style.marginBottom = 2;
-            orta.Add(esliklik);
+            eslikciBasligi.style.marginTop = 0;
+            eslikciBasligi.style.marginBottom = 2;
+            orta.Add(eslikciBasligi);
             var esyaSira = Arayuz.Kutu("satir");
             esyaSira.style.justifyContent = Justify.Center;
             esyaSira.style.flexWrap = Wrap.Wrap;
@@ -554,23 +554,23 @@ namespace Miteria.Oyun
                 esyaSira.Add(Yuva(o, h, YuvaTuru.Eslikci, i, h.Eslikciler[i].Esya, i < gemi.Eslikci));
             if (h.Eslikciler.Count == 0)
             {
-                var acRef = Metin(gemi.Eslikci > 0
+                var bilgiYazisi = Metin(gemi.Eslikci > 0
                     ? "Henüz eşlikçin yok. Eşlikçi fazladan lazer ya da kalkan taşır."
                     : gemi.Ad + " eşlikçi taşımaz.");
-                acRef.style.marginRight = 12;
-                acRef.style.flexShrink = 1;
-                esyaSira.Add(acRef);
+                bilgiYazisi.style.marginRight = 12;
+                bilgiYazisi.style.flexShrink = 1;
+                esyaSira.Add(bilgiYazisi);
                 if (gemi.Eslikci > 0) esyaSira.Add(MagazayaGit("MAĞAZADA BUL", KristalMagazasi.Sekme.Donanim));
             }
             orta.Add(esyaSira);
 
-            iki.Add(orta);
+            sutunlar.Add(orta);
 
             var sag = Gorsel.Kaydir();
             sag.style.width = new Length(18.5f, LengthUnit.Percent);
             sag.style.flexShrink = 0;
             YuvaBolumu(sag, o, h, "JENERATÖRLER", YuvaTuru.Jenerator, donanim.Jeneratorler, gemi.KalkanYuvasi);
-            iki.Add(sag);
+            sutunlar.Add(sag);
 
             var pano = Arayuz.Kutu();
             pano.style.width = new Length(29.5f, LengthUnit.Percent);
@@ -578,7 +578,7 @@ namespace Miteria.Oyun
             pano.style.marginLeft = 10;
             if (_yuvaSira >= 0) YuvaPanosu(pano, o, h, gemi, donanim, v);
             else ToplamPanosu(pano, o, h, gemi, v, degisti);
-            iki.Add(pano);
+            sutunlar.Add(pano);
         }
 
 
@@ -1353,7 +1353,7 @@ namespace Miteria.Oyun
                 h.Eslikciler.Count + " / 5"));
             // Up to three unfitted lasers or generators are offered for each empty escort slot,
             // with higher definition numbers and upgrades first.
-            var boyaSonra = h.Eslikciler == null ? null : h.Esyalar
+            var uygunParcalar = h.Eslikciler == null ? null : h.Esyalar
                 .Where(e => !h.Takili(e.Id))
                 .Select(e => new { e, t = EsyaTanimi.Bul(e.No) })
                 .Where(x => x.t.Tur == EsyaTuru.Lazer || x.t.Tur == EsyaTuru.Kalkan)
@@ -1367,8 +1367,8 @@ namespace Miteria.Oyun
                 // only the next one to buy links to the shop.
                 var acik = sira < h.Eslikciler.Count;
                 // Escorts beyond the active ship's capacity are owned but do not fly.
-                var aktifBerat = acik && sira < gemi.Eslikci;
-                var renk = aktifBerat ? YuvaRengi(YuvaTuru.Eslikci) : Gorsel.Soluk;
+                var ucar = acik && sira < gemi.Eslikci;
+                var renk = ucar ? YuvaRengi(YuvaTuru.Eslikci) : Gorsel.Soluk;
                 var ic = Gorsel.Kart(renk, null);
                 ic.style.width = new Length(19.2f, LengthUnit.Percent);
                 ic.style.marginRight = new Length(0.8f, LengthUnit.Percent);
@@ -1391,7 +1391,7 @@ namespace Miteria.Oyun
                 }
                 else
                 {
-                    if (!aktifBerat) ic.Add(Gorsel.Rozet("Bu gemide uçmaz", Gorsel.Tehlike, simge: SimgeTuru.Yok, yazi: 15));
+                    if (!ucar) ic.Add(Gorsel.Rozet("Bu gemide uçmaz", Gorsel.Tehlike, simge: SimgeTuru.Yok, yazi: 15));
                     var esya = h.Esya(h.Eslikciler[sira].Esya);
                     if (esya != null)
                     {
@@ -1418,7 +1418,7 @@ namespace Miteria.Oyun
                         etiket.style.marginTop = 4;
                         ic.Add(etiket);
                         var takSira = sira;
-                        foreach (var b in boyaSonra.Take(3))
+                        foreach (var b in uygunParcalar.Take(3))
                         {
                             var id = b.e.Id;
                             var renkB = Gorsel.TurRengi(b.t.Tur);
@@ -1428,7 +1428,7 @@ namespace Miteria.Oyun
                             buton.style.marginTop = 6;
                             ic.Add(buton);
                         }
-                        if (boyaSonra.Count == 0)
+                        if (uygunParcalar.Count == 0)
                             ic.Add(Metin("Depoda boş lazer/kalkan yok."));
                     }
                 }

@@ -463,22 +463,22 @@ namespace Miteria.Oyun
                 // Without galaxy data the Otağ is treated as unowned.
                 byte t = g == null ? (byte)0 : kutlu ? g.KutTaraf : g.OtagTaraf;
                 // An unowned Otağ (faction 0) is drawn in gold.
-                Color yn = t != 0 ? Renkler.Taraf(t) : new Color(1f, 0.69f, 0.18f);  // Sahibi yok — altın
+                Color otagRengi = t != 0 ? Renkler.Taraf(t) : new Color(1f, 0.69f, 0.18f);  // Sahibi yok — altın
                 Vector2 og = new Vector2(h.OtagX * kx, h.OtagY * ky);
                 // The boundary circle never shrinks below 6 px, so it stays visible on a large
                 // map.
                 float yar = Mathf.Max(6f, Icerik.Simdi.Galaksi.OtagYaricapi * kx);
-                p.strokeColor = yn * new Color(1, 1, 1, 0.5f); p.lineWidth = 1.5f;
+                p.strokeColor = otagRengi * new Color(1, 1, 1, 0.5f); p.lineWidth = 1.5f;
                 p.BeginPath(); p.Arc(og, yar, Angle.Degrees(0), Angle.Degrees(360), ArcDirection.Clockwise); p.Stroke();
                 // Progress arrives as a percentage; 50 becomes half an arc starting from the top.
                 float ilerleme = g == null ? 0f : (kutlu ? 1f : g.OtagIlerleme / 100f);
                 // Arcs under 1% are skipped.
                 if (ilerleme > 0.01f)
                 {
-                    p.strokeColor = yn; p.lineWidth = 3f;
+                    p.strokeColor = otagRengi; p.lineWidth = 3f;
                     p.BeginPath(); p.Arc(og, yar + 2.5f, Angle.Degrees(-90), Angle.Degrees(-90 + 360f * ilerleme), ArcDirection.Clockwise); p.Stroke();
                 }
-                p.fillColor = yn;
+                p.fillColor = otagRengi;
                 p.BeginPath(); p.MoveTo(og + new Vector2(0, -4)); p.LineTo(og + new Vector2(4, 0)); p.LineTo(og + new Vector2(0, 4)); p.LineTo(og + new Vector2(-4, 0)); p.ClosePath(); p.Fill();
             }
 
@@ -501,18 +501,18 @@ namespace Miteria.Oyun
                 if (g == null || g.Ben || g.Mayin) continue;
                 // Positions are converted to integer map coordinates before being scaled to
                 // pixels.
-                Donusum.Haritaya(g.transform.position, out int kxx, out int kyy);
+                Donusum.Haritaya(g.transform.position, out int haritaX, out int haritaY);
                 p.fillColor = g.Kaya ? GemiGorunumu.MadenRengi(g.Sinif) * 0.7f : g.Kutu ? new Color(1f, 0.82f, 0.4f)
                     : g.Npc ? new Color(1f, 0.25f, 0.5f) : g.Taraf == o.BenimTaraf ? Renkler.Taraf(g.Taraf) : new Color(1f, 0.3f, 0.3f);
                 float bu = g.Kaya ? 1.5f : (g.Npc ? 2.2f : 3f);
-                Vector2 q = new Vector2(kxx * kx, kyy * ky);
+                Vector2 q = new Vector2(haritaX * kx, haritaY * ky);
                 p.BeginPath(); p.MoveTo(q + new Vector2(-bu, -bu)); p.LineTo(q + new Vector2(bu, -bu)); p.LineTo(q + new Vector2(bu, bu)); p.LineTo(q + new Vector2(-bu, bu)); p.ClosePath(); p.Fill();
             }
             // Kendi gemin — üçgen + baktığı yön.
             if (o.Benim != null)
             {
-                Donusum.Haritaya(o.Benim.transform.position, out int kxx, out int kyy);
-                Vector2 q = new Vector2(kxx * kx, kyy * ky);
+                Donusum.Haritaya(o.Benim.transform.position, out int haritaX, out int haritaY);
+                Vector2 q = new Vector2(haritaX * kx, haritaY * ky);
                 p.strokeColor = new Color(1f, 1f, 1f, 0.18f); p.lineWidth = 1f;
                 // This faint ring shows a 3200 world-unit radius around your own ship.
                 p.BeginPath(); p.Arc(q, 3200f * kx, Angle.Degrees(0), Angle.Degrees(360), ArcDirection.Clockwise); p.Stroke();

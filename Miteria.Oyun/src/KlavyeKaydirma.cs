@@ -35,15 +35,15 @@ namespace Miteria.Oyun
             float klavYuk = TouchScreenKeyboard.area.height;
             // Keyboard height is converted from screen pixels to root units. When the platform
             // reports no height, 55% of the root is assumed.
-            float klavOran = klavYuk > 1f ? (klavYuk / Screen.height) * olcek : olcek * VarsayilanOran;
+            float klavyeYuksekligi = klavYuk > 1f ? (klavYuk / Screen.height) * olcek : olcek * VarsayilanOran;
 
-            // Hedef, görünen bölge (0..olcek - klavOran) içinde hesaplanır.
+            // Hedef, görünen bölge (0..olcek - klavyeYuksekligi) içinde hesaplanır.
             var katman = Katman(metin);
             if (katman == null) return;
             // Switching layers resets the old one first, so only one layer stays shifted.
             if (_kayan != katman) { Birak(); _kayan = katman; }
 
-            float gorunen = olcek - klavOran;
+            float gorunen = olcek - klavyeYuksekligi;
             // Adding the current shift cancels the translate already applied, giving the field's
             // unshifted bottom.
             float hedef = metin.worldBound.yMax - _kok.worldBound.yMin + _kayma;

@@ -320,9 +320,9 @@ namespace Miteria.Oyun
 
         void PencereAc(ref bool alan)
         {
-            bool degisti = !alan;            // kapalıysa aç, zaten açıksa kapat
+            bool ac = !alan;            // kapalıysa aç, zaten açıksa kapat
             PencereleriKapat();
-            alan = degisti;
+            alan = ac;
         }
 
         // ---------- komut satırından sınama komutları ----------
@@ -975,15 +975,15 @@ namespace Miteria.Oyun
                     DogusMs = 0;
                     KilitHedef = 0;
                     Saldiriyor = false;
-                    var _yeniHarita = HaritaTanimi.Bul(h.HaritaNo);
+                    var yeniHarita = HaritaTanimi.Bul(h.HaritaNo);
                     // Yarık haritası dışında yarık durumu tutulmaz
-                    if (_yeniHarita == null || !_yeniHarita.Yarik) Yarik = null;
-                    if (_yeniHarita != null)
+                    if (yeniHarita == null || !yeniHarita.Yarik) Yarik = null;
+                    if (yeniHarita != null)
                     {
-                        if (Harita == null || _yeniHarita.No != Harita.No || _sektor == null)
+                        if (Harita == null || yeniHarita.No != Harita.No || _sektor == null)
                         {
                             if (_sektor != null) Destroy(_sektor.gameObject);
-                            Harita = _yeniHarita;
+                            Harita = yeniHarita;
                             _sektor = Arkaplan.Kur(_dunyaKoku, Harita);
                         }
                     }
@@ -1085,12 +1085,12 @@ namespace Miteria.Oyun
                                 _sonSunucuHizi = r.Hareket.Hiz;
                             // Bekleyen kendi hareketlerimizden biri onaylandıysa ona kadar olanlar düşer;
                             // ardından hâlâ bekleyen varsa kendi tahminimiz korunur.
-                            int _idx = -1;
+                            int onaylananSira = -1;
                             for (int k = _bekleyenHareketler.Count - 1; k >= 0; k--)
-                                if (_bekleyenHareketler[k].X == r.Hareket.HedefX && _bekleyenHareketler[k].Y == r.Hareket.HedefY) { _idx = k; break; }
-                            if (_idx >= 0)
+                                if (_bekleyenHareketler[k].X == r.Hareket.HedefX && _bekleyenHareketler[k].Y == r.Hareket.HedefY) { onaylananSira = k; break; }
+                            if (onaylananSira >= 0)
                             {
-                                _bekleyenHareketler.RemoveRange(0, _idx + 1);
+                                _bekleyenHareketler.RemoveRange(0, onaylananSira + 1);
                                 if (_bekleyenHareketler.Count > 0) break;
                             }
                             else _bekleyenHareketler.Clear();
@@ -1420,7 +1420,7 @@ namespace Miteria.Oyun
                 case AtisTuru.Fuze:
                 {
                     var rMm = MuhimmatTanimi.Gorselden(MuhimmatTuru.Roket, bayrakGorsel);
-                    Color rket = rMm != null && rMm.Renk != 0 ? GemiGorunumu.RgbRenk(rMm.Renk) : new Color(1f, 0.7f, 0.35f);
+                    Color roketRengi = rMm != null && rMm.Renk != 0 ? GemiGorunumu.RgbRenk(rMm.Renk) : new Color(1f, 0.7f, 0.35f);
                     if (at.Hasar < 0)                                  // fırlatma: uçuş + başlangıç alevi
                     {
                         if (saldiran != null && hedef != null)
@@ -1428,7 +1428,7 @@ namespace Miteria.Oyun
                             if (rMm == null)
                             {
                                 for (int k = 0; k < 3; k++)
-                                    Efektler.O.FuzeAt(saldiran.transform, hedef.transform, rket, 0.7f, k);
+                                    Efektler.O.FuzeAt(saldiran.transform, hedef.transform, roketRengi, 0.7f, k);
                                 Ses.O.Cal("fuze", 0.55f, 1f, saldiran.transform.position);
                             }
                             else
@@ -1437,7 +1437,7 @@ namespace Miteria.Oyun
                                 float yanlama = salvo == 0 ? 0f : salvo - 2f;
                                 Vector3 cikis = saldiran.Namlu - saldiran.transform.forward * 0.2f * saldiran.Boy + saldiran.transform.right * (yanlama * 0.32f * saldiran.Boy) + Vector3.up * 0.15f;
                                 float kusak = rMm.No == 23 || rMm.No == 26 ? 1.35f : rMm.No == 25 ? 0.85f : 1.1f;   // Kılıç ağır gövde, Şima kompakt
-                                Efektler.O.RoketAt(cikis, hedef.transform, rket * 1.3f, rMm.UcusMs / 1000f + (salvo > 1 ? (salvo - 1) * 0.15f : 0f), yanlama, kusak);
+                                Efektler.O.RoketAt(cikis, hedef.transform, roketRengi * 1.3f, rMm.UcusMs / 1000f + (salvo > 1 ? (salvo - 1) * 0.15f : 0f), yanlama, kusak);
                                 float carpan = rMm.No == 25 ? 1.6f : rMm.No == 23 ? 0.7f : rMm.No == 26 ? 0.82f : rMm.No == 24 ? 1.25f : 1f;
                                 if (salvo <= 1) Ses.O.Cal("fuze", saldiran.Ben ? 0.7f : 0.5f, carpan, saldiran.transform.position);
                                 if (saldiran.Ben) SonRoketAtisi = Time.unscaledTime;
@@ -1450,12 +1450,12 @@ namespace Miteria.Oyun
                         Vector3 u = hedef.transform.position;
                         float k = rMm == null ? 1f : Mathf.Clamp(0.9f + rMm.Hasar / 2600f, 1f, 2.4f);
                         Ses.O.Cal(k > 1.5f ? "patlama" : "patlama_kucuk", Mathf.Clamp(0.35f + k * 0.15f, 0.4f, 0.8f), rMm != null && rMm.No == 24 ? 1.7f : 1.3f / Mathf.Sqrt(k), u);
-                        Efektler.O.LekeAt(u, rket * 2.5f, 1f * k, 3.5f * k, 0.3f);
-                        Efektler.O.Kivilcimlar(u, Vector3.zero, rket, (int)(18 * k), 9);
+                        Efektler.O.LekeAt(u, roketRengi * 2.5f, 1f * k, 3.5f * k, 0.3f);
+                        Efektler.O.Kivilcimlar(u, Vector3.zero, roketRengi, (int)(18 * k), 9);
                         if (rMm != null)
                         {
-                            Efektler.O.IsikPatlat(u, rket, 3f * k, 10f * k, 0.3f);
-                            if (rMm.No == 26) { Efektler.O.Dalga(u, 2.6f, rket * 2.5f, 0.35f, 0.1f); Efektler.O.Kivilcimlar(u, Vector3.up, Color.white, 14, 5f, 0.5f); }
+                            Efektler.O.IsikPatlat(u, roketRengi, 3f * k, 10f * k, 0.3f);
+                            if (rMm.No == 26) { Efektler.O.Dalga(u, 2.6f, roketRengi * 2.5f, 0.35f, 0.1f); Efektler.O.Kivilcimlar(u, Vector3.up, Color.white, 14, 5f, 0.5f); }
                             if (rMm.No == 25) Efektler.O.Dalga(u, 3.2f, Color.white * 2.5f, 0.22f, 0.06f);
                             if (hedef.Ben || (saldiran != null && saldiran.Ben)) Takip.Salla(hedef.Ben ? 0.35f * k : 0.12f * k);
                         }
@@ -1709,16 +1709,16 @@ namespace Miteria.Oyun
         {
             if (Hangar == null || !MuhimmatDestekli) return;
             ushort secili = SeciliMuhimmat(t);
-            ushort bir = secili;
+            ushort sonraki = secili;
             var hepsi = MuhimmatTanimi.Hepsi;
             int yer = -1;
             for (int i = 0; i < hepsi.Length; i++) if (hepsi[i].No == secili) { yer = i; break; }
             for (int a = 1; a <= hepsi.Length; a++)
             {
                 var d = hepsi[(yer + a + hepsi.Length) % hepsi.Length];
-                if (d.Tur == t && MuhimmatAdet(d.No) > 0) { bir = d.No; break; }
+                if (d.Tur == t && MuhimmatAdet(d.No) > 0) { sonraki = d.No; break; }
             }
-            if (bir != secili) MuhimmatSec(bir);
+            if (sonraki != secili) MuhimmatSec(sonraki);
         }
 
         public int MuhimmatAdet(int no)

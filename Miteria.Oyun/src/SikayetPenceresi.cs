@@ -25,15 +25,15 @@ namespace Miteria.Oyun
         {
             _kok = Pencere.Kur(ust, "ŞİKÂYET ET", 780, () => OyunYoneticisi.O.SikayetAcik = false, out var icerik);
 
-            var kimse = Arayuz.Kutu("satir");
-            kimse.style.alignItems = Align.Center;
-            kimse.Add(Arayuz.Yazi("Pilot:", "yazi-kucuk"));
+            var hedefSatiri = Arayuz.Kutu("satir");
+            hedefSatiri.style.alignItems = Align.Center;
+            hedefSatiri.Add(Arayuz.Yazi("Pilot:", "yazi-kucuk"));
             _hedef = Arayuz.Yazi("", "yazi-orta");
             _hedef.AddToClassList("ceviri-yok");
             _hedef.style.marginLeft = 8;
             Arayuz.Baslik(_hedef);
-            kimse.Add(_hedef);
-            icerik.Add(kimse);
+            hedefSatiri.Add(_hedef);
+            icerik.Add(hedefSatiri);
 
             _ileti = Arayuz.Yazi("", "yazi-kucuk");
             _ileti.AddToClassList("ceviri-yok");

@@ -140,8 +140,8 @@ namespace Miteria.Oyun
         // --- Android -------------------------------------------------------
         private void AndroidBaslat()
         {
-            using (var okuyucu = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
-            using (var activity = okuyucu.GetStatic<AndroidJavaObject>("currentActivity"))
+            using (var oyuncuSinifi = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+            using (var activity = oyuncuSinifi.GetStatic<AndroidJavaObject>("currentActivity"))
             using (var sinif = new AndroidJavaClass("com.evvozo.miteria.auth.MiteriaGoogleGiris"))
             {
                 sinif.CallStatic("iste", activity, GoogleWebIstemci, _nonce, "g" + _surec, new GoogleDinleyici(this, _surec));
@@ -189,9 +189,9 @@ namespace Miteria.Oyun
 
         private void AppleWebBaslat()
         {
-            var rng = new byte[32];
-            using (var r = RandomNumberGenerator.Create()) r.GetBytes(rng);
-            _durum = Onaltilik(rng);
+            var durumBaytlari = new byte[32];
+            using (var r = RandomNumberGenerator.Create()) r.GetBytes(durumBaytlari);
+            _durum = Onaltilik(durumBaytlari);
             var adres = AppleYetkiAdresi
                 + "?client_id=" + Uri.EscapeDataString(AppleWebIstemci)
                 + "&redirect_uri=" + Uri.EscapeDataString(AppleDonusAdresi)
@@ -405,8 +405,8 @@ namespace Miteria.Oyun
             var i = adres.IndexOf('?');
             if (i < 0) return null;
             var q = adres.Substring(i + 1);
-            var dies = q.IndexOf('#');
-            if (dies >= 0) q = q.Substring(0, dies);
+            var diyez = q.IndexOf('#');
+            if (diyez >= 0) q = q.Substring(0, diyez);
             foreach (var parca in q.Split('&'))
             {
                 var e = parca.IndexOf('=');

@@ -115,16 +115,16 @@ namespace Miteria.Oyun
             r.timeout = 6;
             yield return r.SendWebRequest();
             s.GecikmeMs = Mathf.RoundToInt((Time.realtimeSinceStartup - t0) * 1000f);
-            Saglik sn = null;
+            Saglik yanit = null;
             if (r.result == UnityWebRequest.Result.Success)
             {
-                try { sn = UnityEngine.JsonUtility.FromJson<Saglik>(r.downloadHandler.text); }
+                try { yanit = UnityEngine.JsonUtility.FromJson<Saglik>(r.downloadHandler.text); }
                 catch { }
             }
             // A server counts as up only if the health reply parses and reports tamam; a timeout,
             // HTTP error or bad JSON all mark it down.
-            s.Durum = (sn != null && sn.tamam) ? Durum.Acik : Durum.Kapali;
-            s.Cevrimici = sn != null ? sn.cevrimici : 0;
+            s.Durum = (yanit != null && yanit.tamam) ? Durum.Acik : Durum.Kapali;
+            s.Cevrimici = yanit != null ? yanit.cevrimici : 0;
             Degisti?.Invoke();
         }
 

@@ -116,7 +116,7 @@ namespace Miteria.Oyun
             if (float.IsNaN(alan.width) || (alan.width <= 0 && alan.height <= 0)) return;
             var metin = e.text;
             var ad = Ad(e);
-            var gvn = GuvenliAlan.Alan(kok);
+            var guvenliAlan = GuvenliAlan.Alan(kok);
             // Sütunun dışına taşınmış öğe.
             var sutundaDegil = yazi.xMin < -50000f;
             Rect cizim;
@@ -172,27 +172,27 @@ namespace Miteria.Oyun
 
             if (!sarar && !sutundaDegil)
             {
-                var panoBuyuk = Mathf.Max(yazi.yMin - cizim.yMin, cizim.yMax - yazi.yMax);
+                var dikeyTasma = Mathf.Max(yazi.yMin - cizim.yMin, cizim.yMax - yazi.yMax);
                 // This applies only to single-line text: a line taller than its box by more than 3
                 // px is reported as vertical overflow.
-                if (!MetinAlani.Sarar(e) && panoBuyuk > 3f)
-                    satirlar.Add(Satir(ekran, "dikey", ad, panoBuyuk, metin));
-                var tasar2 = Mathf.Max(gvn.xMin - e.worldBound.xMin, e.worldBound.xMax - gvn.xMax);
-                var tasar1 = Mathf.Max(tasar2, Mathf.Max(gvn.yMin - e.worldBound.yMin, e.worldBound.yMax - gvn.yMax));
+                if (!MetinAlani.Sarar(e) && dikeyTasma > 3f)
+                    satirlar.Add(Satir(ekran, "dikey", ad, dikeyTasma, metin));
+                var yatayTasma = Mathf.Max(guvenliAlan.xMin - e.worldBound.xMin, e.worldBound.xMax - guvenliAlan.xMax);
+                var ekranTasmasi = Mathf.Max(yatayTasma, Mathf.Max(guvenliAlan.yMin - e.worldBound.yMin, e.worldBound.yMax - guvenliAlan.yMax));
                 // This uses the element's whole world bounds against the safe area. Bare text near
                 // the edge is ignored; only buttons and elements with a visible background are
                 // reported.
-                if (tasar1 > Pay && (e is Button || e.resolvedStyle.backgroundColor.a > 0.05f)) // yalnız buton ya da zeminli öğe ekrandan taşarsa
-                    satirlar.Add(Satir(ekran, "ekran", ad, tasar1, metin));
+                if (ekranTasmasi > Pay && (e is Button || e.resolvedStyle.backgroundColor.a > 0.05f)) // yalnız buton ya da zeminli öğe ekrandan taşarsa
+                    satirlar.Add(Satir(ekran, "ekran", ad, ekranTasmasi, metin));
             }
 
             // Örtüşme için yazının çizilen kısmı: satır boşluğu düşülür.
-            var puntoOlca = ((VisualElement)e).resolvedStyle.fontSize * MetinAlani.Olcek(e);
+            var olcekliPunto = ((VisualElement)e).resolvedStyle.fontSize * MetinAlani.Olcek(e);
             // Wrapped text loses 20% of the font size at its top and bottom. A single line keeps a
             // band of about 0.7 × the font size around its centre. Example: height 30 and font 20
             // give (30-14)/2 = 8 px trimmed at each end.
-            var bosOlca = MetinAlani.Sarar(e) ? puntoOlca * 0.2f : Mathf.Max(0f, (cizim.height - puntoOlca * 0.7f) / 2);
-            cizim = Rect.MinMaxRect(cizim.xMin, cizim.yMin + bosOlca, cizim.xMax, cizim.yMax - bosOlca);
+            var kirpilanBosluk = MetinAlani.Sarar(e) ? olcekliPunto * 0.2f : Mathf.Max(0f, (cizim.height - olcekliPunto * 0.7f) / 2);
+            cizim = Rect.MinMaxRect(cizim.xMin, cizim.yMin + kirpilanBosluk, cizim.xMax, cizim.yMax - kirpilanBosluk);
             if (cizim.width > 0f && cizim.height > 0f && (!(sarar || sutundaDegil) || GorunurMu(e, cizim)))
                 yazilar.Add(new Yazi { E = e, R = cizim, Ad = ad });
         }

@@ -86,11 +86,11 @@ namespace Miteria.Oyun
                     var merkez = new Vector3(bu.position.x, 0, bu.position.z);
                     // The object lies below the plane, so its depth is taken as the framing
                     // radius.
-                    float yariap = -bu.position.y;
+                    float yaricap = -bu.position.y;
                     float rad = o.Takip.Egim * Mathf.Deg2Rad;
                     // Shifts the centre back along z by depth times cot(tilt), so the tilted
                     // camera looks at the object instead of the plane point above it.
-                    merkez.z -= yariap * Mathf.Cos(rad) / Mathf.Sin(rad);
+                    merkez.z -= yaricap * Mathf.Cos(rad) / Mathf.Sin(rad);
                     o.Takip.Serbest(merkez);
                     o.Takip.Uzaklik = ad == "Gezegen" ? 85 : 40;
                     o.Takip.Yakinlas(ad == "Gezegen" ? 10 : -0.6f);
