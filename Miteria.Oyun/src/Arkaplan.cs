@@ -42,7 +42,7 @@ namespace Miteria.Oyun
             kok.SetParent(ebeveyn, false);
             kok.gameObject.AddComponent<Sahiplik>();
             // Map units are scaled by 0.01 into world units, so a width of 16500 becomes 165.
-            float gen = h.Genislik * 0.01f, yuk = h.Yukseklik * 0.01f;
+            float gen = h.Genislik * Donusum.Olcek, yuk = h.Yukseklik * Donusum.Olcek;
             // This is the centre of the map in world space. The map runs along +x from 0 and along
             // -z from 0, which is why z is negative.
             var m = new Vector3(gen / 2f, 0, -yuk / 2f);

@@ -24,7 +24,7 @@ namespace Miteria.Oyun
             go.transform.position = konum + Vector3.up * 0.02f;
             OtagGorunumu g = go.AddComponent<OtagGorunumu>();
             // Galaksi.OtagYaricapi is scaled by 0.01 to give the ring radius in scene units.
-            g._r = Icerik.Simdi.Galaksi.OtagYaricapi * 0.01f;
+            g._r = Icerik.Simdi.Galaksi.OtagYaricapi * Donusum.Olcek;
             g._cember = Cizgi(go.transform, "Cember", 0.16f);
             g._yay = Cizgi(go.transform, "Ilerleme", 0.5f);
             // Altın direkler ve aralarında dönen ışıklı kasnaklar.

@@ -116,7 +116,7 @@ namespace Miteria.Oyun
         void YenidenBaglan()
         {
             string hata = Hata;
-            Ac(new GirisMesaji { Surum = 13, Ad = _oturumAd ?? PilotAdi, Belirtec = _oturumBelirteci }, true);
+            Ac(new GirisMesaji { Surum = Protokol.Surum, Ad = _oturumAd ?? PilotAdi, Belirtec = _oturumBelirteci }, true);
             Hata = hata;
         }
 
@@ -518,7 +518,7 @@ namespace Miteria.Oyun
             Kamera.fieldOfView = 42;
             Kamera.nearClipPlane = 1f;
             Kamera.farClipPlane = 1500f;
-            Kamera.cullingMask = ~(1 << 30);      // 30. katman bu kamerada çizilmez
+            Kamera.cullingMask = ~(1 << GemiOnizleme.Katman);      // önizleme katmanı bu kamerada çizilmez
             var urpKam = kamNesne.AddComponent<UniversalAdditionalCameraData>();
             urpKam.renderPostProcessing = true;
             urpKam.antialiasing = AntialiasingMode.SubpixelMorphologicalAntiAliasing;
@@ -573,7 +573,7 @@ namespace Miteria.Oyun
             Hata = null;
             if (!string.IsNullOrEmpty(KayitliBelirtec))
             {
-                Ac(new GirisMesaji { Surum = 13, Ad = KayitliAd, Belirtec = KayitliBelirtec }, false);
+                Ac(new GirisMesaji { Surum = Protokol.Surum, Ad = KayitliAd, Belirtec = KayitliBelirtec }, false);
                 return;
             }
             PilotAdi = (PilotAdi ?? "").Trim();
@@ -582,10 +582,10 @@ namespace Miteria.Oyun
             if (KayitKipi)
             {
                 if (ParolaTekrar != Parola && !Komut.Var("-kayit")) { Hata = "Parolalar aynı değil."; return; }
-                Ac(new KayitMesaji { Surum = 13, Ad = PilotAdi, Parola = Parola, Taraf = SeciliTaraf, Eposta = (Eposta ?? "").Trim() },
+                Ac(new KayitMesaji { Surum = Protokol.Surum, Ad = PilotAdi, Parola = Parola, Taraf = SeciliTaraf, Eposta = (Eposta ?? "").Trim() },
                    false);
             }
-            else Ac(new GirisMesaji { Surum = 13, Ad = PilotAdi, Parola = Parola }, false);
+            else Ac(new GirisMesaji { Surum = Protokol.Surum, Ad = PilotAdi, Parola = Parola }, false);
         }
 
         public void SosyalGirisBaslat(SosyalSaglayici s)
@@ -607,7 +607,7 @@ namespace Miteria.Oyun
             if (!Kurallar.AdGecerli(ad)) { SosyalKayitHata = "Pilot adı 3-16 karakter olmalı; harf, rakam ve alt çizgi kullanılabilir."; return; }
             SosyalKayitHata = null;
             PilotAdi = ad; SeciliTaraf = taraf; _sosyalKayitGitti = true;
-            Ac(new SosyalKayitMesaji { Surum = 13, BekleyenKimlik = SosyalBekleyen, Ad = ad, Taraf = taraf }, false);
+            Ac(new SosyalKayitMesaji { Surum = Protokol.Surum, BekleyenKimlik = SosyalBekleyen, Ad = ad, Taraf = taraf }, false);
         }
         public void SosyalKayitVazgec() { SosyalBekleyen = null; SosyalKayitHata = null; _sosyalKayitGitti = false; }
 
@@ -1376,7 +1376,7 @@ namespace Miteria.Oyun
                         bool kalkanli = hedef.Kalkan > 0;
                         Vector3 geri = (saldiran.transform.position - hedef.transform.position).normalized;
                         var atan = saldiran; var vurulan = hedef; var mtYerel = lazerMm; var r2 = atisRenk;
-                        float isikGuc_ = isikGuc; int kv_ = yogunluk; bool arkaAci_ = (at.Bayrak & 1) != 0;
+                        float isikGuc_ = isikGuc; int kv_ = yogunluk; bool arkaAci_ = (at.Bayrak & AtisBayragi.ArkaAci) != 0;
                         Action<Vector3> isabet = p =>
                         {
                             if (kalkanli && vurulan != null) Efektler.O.KalkanVurusu(vurulan.transform.position, vurulan.Boy, geri,
@@ -1445,7 +1445,7 @@ namespace Miteria.Oyun
                         }
                         break;
                     }
-                    if (hedef != null && (at.Bayrak & 2) == 0)
+                    if (hedef != null && (at.Bayrak & AtisBayragi.Kacindi) == 0)
                     {
                         Vector3 u = hedef.transform.position;
                         float k = rMm == null ? 1f : Mathf.Clamp(0.9f + rMm.Hasar / 2600f, 1f, 2.4f);
@@ -1513,7 +1513,7 @@ namespace Miteria.Oyun
                     Efektler.O.IsikPatlat(merkez, new Color(0.7f, 0.85f, 1f), 7f, 20f, 0.6f);
                     break;
                 case EfektTuru.AlanHasari:
-                    float yaricap = (kaynak != null && kaynak.NpcTuru != null && kaynak.NpcTuru.Davranis == NpcDavranisi.Patron ? 1300 : 650) * 0.01f;
+                    float yaricap = (kaynak != null && kaynak.NpcTuru != null && kaynak.NpcTuru.Davranis == NpcDavranisi.Patron ? Savas.PatronAlanYaricapi : Savas.AlanYaricapi) * Donusum.Olcek;
                     Efektler.O.Dalga(merkez, yaricap, Renkler.Karanlik * 2.5f, 0.7f, 0.12f);
                     Efektler.O.LekeAt(merkez, Renkler.Karanlik * 2f, yaricap * 0.5f, yaricap * 2f, 0.5f);
                     break;
@@ -1548,7 +1548,7 @@ namespace Miteria.Oyun
                  {
                      var mayin = kaynak != null && kaynak.Mayin ? MuhimmatTanimi.Bul(kaynak.Sinif) : null;
                      Color mayinRenk = mayin != null && mayin.Renk != 0 ? GemiGorunumu.RgbRenk(mayin.Renk) : new Color(1f, 0.5f, 0.3f);
-                     float myr = (mayin != null ? mayin.Yaricap : 420) * 0.01f;
+                     float myr = (mayin != null ? mayin.Yaricap : 420) * Donusum.Olcek;
                      ushort mmNo = mayin != null ? mayin.No : (ushort)41;
                      if (mmNo == 41) { Efektler.O.Patlama(merkez, 1.5f, mayinRenk); Ses.O.Cal("patlama", 0.8f, 0.9f, merkez); }
                      else if (mmNo == 42) { Ses.O.Cal("kaya_kirildi", 0.7f, 1.5f, merkez); Efektler.O.Kivilcimlar(merkez, Vector3.up, Color.white, 40, 6f); }
@@ -1569,7 +1569,7 @@ namespace Miteria.Oyun
                 {
                     var alanMm = MuhimmatTanimi.Bul(ef.Kaynak);
                     Color alanRenk = alanMm != null && alanMm.Renk != 0 ? GemiGorunumu.RgbRenk(alanMm.Renk) : new Color(1f, 0.45f, 0.25f);
-                    float alanYaricap = (alanMm != null ? alanMm.Yaricap : 380) * 0.01f;
+                    float alanYaricap = (alanMm != null ? alanMm.Yaricap : 380) * Donusum.Olcek;
                     merkez = Donusum.Dunyaya(ef.X, ef.Y);
                     Efektler.O.Patlama(merkez, 1.3f, alanRenk);
                     Efektler.O.Dalga(merkez, alanYaricap, alanRenk * 2.4f, 0.5f, 0.12f);
@@ -1865,7 +1865,7 @@ namespace Miteria.Oyun
             if (Benim == null || Harita == null || !Harita.IstasyonVar) return false;
             Donusum.Haritaya(Benim.transform.position, out int bx, out int by);
             long dx = bx - Harita.IstasyonX, dy = by - Harita.IstasyonY;
-            return dx * dx + dy * dy <= 1200L * 1200L;
+            return dx * dx + dy * dy <= (long)Savas.GuvenliBolgeYaricapi * Savas.GuvenliBolgeYaricapi;
         }
 
         // ---------- kazma ışını/vuruşu ----------
@@ -1975,7 +1975,7 @@ namespace Miteria.Oyun
             if (Tuslar.Basildi(Eylem.RoketAt)) RoketAt();
             if (Tuslar.Basildi(Eylem.MayinBirak)) MayinBirak();
             if (Tuslar.Basildi(Eylem.RoketDegistir)) SonrakiMuhimmat(MuhimmatTuru.Roket);
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < Kisayollar.Sayi; i++)
                 if (Tuslar.Basildi(Kisayollar.Tus(i))) Kisayollar.Calistir(this, i);
             if (Tuslar.Basildi(Eylem.Saldiri) || (k.leftCtrlKey.wasPressedThisFrame && Tuslar.Al(Eylem.Saldiri) == UnityEngine.InputSystem.Key.Space))
                 SaldiriDegistir();

@@ -134,7 +134,7 @@ namespace Miteria.Oyun
 
         private SosyalGirisMesaji Mesaj()
         {
-            return new SosyalGirisMesaji { Surum = 13, Amac = _amac, Saglayici = _saglayici, Nonce = _nonce };
+            return new SosyalGirisMesaji { Surum = Protokol.Surum, Amac = _amac, Saglayici = _saglayici, Nonce = _nonce };
         }
 
         // --- Android -------------------------------------------------------
