@@ -30,8 +30,8 @@ namespace Miteria.Oyun
 
         private readonly Dictionary<Eylem, Button> _tusDugmeleri = new Dictionary<Eylem, Button>();
         private readonly Dictionary<Eylem, Button> _kisayolTus = new Dictionary<Eylem, Button>();
-        private readonly Label[] _kisayolAd = new Label[5];
-        private readonly Label[] _kisayolAciklama = new Label[5];
+        private readonly Label[] _kisayolAd = new Label[Kisayollar.Sayi];
+        private readonly Label[] _kisayolAciklama = new Label[Kisayollar.Sayi];
         private Eylem? _bekleyen;
         private float _mesajZamani;
 
@@ -106,8 +106,8 @@ namespace Miteria.Oyun
         private void EngelCiz(OyunYoneticisi o)
         {
             _engel.Clear();
-            // The count is shown against a fixed figure of 200.
-            _engel.Add(Arayuz.Yazi("ENGELLENEN PİLOTLAR  ·  " + o.Engellenenler.Count + " / " + 200, "alan-baslik"));
+            // The count is shown against the block-list cap.
+            _engel.Add(Arayuz.Yazi("ENGELLENEN PİLOTLAR  ·  " + o.Engellenenler.Count + " / " + Ortak.Sosyal.EngelEnCok, "alan-baslik"));
             var k = Arayuz.Yazi("Engellediğin pilotun sohbet ve özel iletileri, grup/klan davetleri ve arkadaşlık istekleri sana ulaşmaz; arkadaşsanız arkadaşlığınız kalkar. Sohbette bir pilotun adına sağ tıklayarak (telefonda basılı tutarak) da engelleyebilir ya da şikâyet edebilirsin.", "yazi-kucuk");
             k.style.whiteSpace = WhiteSpace.Normal; k.style.color = new Color(0.7f, 0.78f, 0.88f);
             _engel.Add(k);
@@ -123,7 +123,7 @@ namespace Miteria.Oyun
 
             var ekle = Arayuz.Kutu("satir");
             ekle.style.marginTop = 10f;
-            var ad = Alan(false, 16); ad.style.flexGrow = 1f;
+            var ad = Alan(false, Ortak.Kurallar.AdEnCok); ad.style.flexGrow = 1f;
             ekle.Add(ad);
             // Input is trimmed, and a blank name sends nothing.
             var btn = Dugme("ENGELLE", () => { var n = (ad.value ?? "").Trim(); if (n.Length > 0) o.EngelIslemi(Ortak.EngelIslemTuru.Ekle, n); });
@@ -375,7 +375,7 @@ namespace Miteria.Oyun
             // Dokunmatik panel açıkken yuvaların tuş düğmesi gösterilmez.
             bool dokun = DokunmatikPanel.Acik;
 
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < Kisayollar.Sayi; i++)
             {
                 int yuva = i;
                 var satir = Arayuz.Kutu("satir");
@@ -437,7 +437,7 @@ namespace Miteria.Oyun
 
         private void KisayolYazilari()
         {
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < Kisayollar.Sayi; i++)
             {
                 // Skips slots whose labels were never built, so a change event cannot touch a
                 // missing label.
@@ -559,7 +559,7 @@ namespace Miteria.Oyun
             if (parolaVar)
             {
                 sol.Add(Arayuz.Yazi("Şu anki parola", "yazi-mini"));
-                eski = Alan(true, 64);
+                eski = Alan(true, Ortak.Kurallar.ParolaEnCok);
                 sol.Add(eski);
             }
             else
@@ -569,7 +569,7 @@ namespace Miteria.Oyun
                 sol.Add(aciklama);
             }
             sol.Add(Arayuz.Yazi("Yeni parola (en az 6 karakter)", "yazi-mini"));
-            var yeni = Alan(true, 64);
+            var yeni = Alan(true, Ortak.Kurallar.ParolaEnCok);
             sol.Add(yeni);
             var parolaBtn = Dugme(parolaVar ? "PAROLAYI DEĞİŞTİR" : "PAROLAYI BELİRLE", () => o.HesapIslemi(
                 Ortak.HesapIslemTuru.ParolaDegistir,
@@ -617,7 +617,7 @@ namespace Miteria.Oyun
             if (parolaVar)
             {
                 sag.Add(Arayuz.Yazi("Parola", "yazi-mini"));
-                sp = Alan(true, 64);
+                sp = Alan(true, Ortak.Kurallar.ParolaEnCok);
                 sag.Add(sp);
             }
             // Silme, parolası olmayan pilot için de onay kutusuyla bilinçli bir işarete bağlı.

@@ -60,8 +60,8 @@ namespace Miteria.Oyun
         /// <summary>
         /// Every ellipse and direction calculation is measured around this sector's position.
         /// </summary>
-        private static Vector2 Merkez { get { return Yer(29); } } // Galaksinin kalbi
-        private static bool Halka(int no) { return no == 13; }
+        private static Vector2 Merkez { get { return Yer(HaritaTanimi.Kizilelma); } } // Galaksinin kalbi
+        private static bool Halka(int no) { return no == HaritaTanimi.KaranlikSiniri; }
 
         // Uzak geçitle bağlı iki sektör: düz çizgi merkezden geçerdi, oraya yay çiziliyor.
         private static bool UzakBagli(int a, int b)
@@ -130,7 +130,7 @@ namespace Miteria.Oyun
                 // Whichever end is not the ring sector is where the line starts.
                 var digerUc = Halka(a) ? b : a;
                 var hedef = Yer(digerUc);
-                var halka = Yer(13);
+                var halka = Yer(HaritaTanimi.KaranlikSiniri);
                 var merkez = Merkez;
                 var fark = hedef - merkez;
                 // A sector at the map centre has no direction to the ring, so nothing is drawn for

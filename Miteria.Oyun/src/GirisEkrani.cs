@@ -202,19 +202,19 @@ namespace Miteria.Oyun
             _form.Add(Arayuz.Yazi("PİLOT ADI", "alan-baslik"));
             // Pilot name is capped at 16 characters, passwords at 64 and e-mail at 120 by the
             // field's maxLength.
-            _ad = Alan(16);
+            _ad = Alan(Kurallar.AdEnCok);
             _ad.RegisterValueChangedCallback(e => OyunYoneticisi.O.PilotAdi = e.newValue);
             _form.Add(_ad);
 
             _form.Add(Arayuz.Yazi("PAROLA", "alan-baslik"));
-            _parola = Alan(64, parola: true);
+            _parola = Alan(Kurallar.ParolaEnCok, parola: true);
             _parola.RegisterValueChangedCallback(e => OyunYoneticisi.O.Parola = e.newValue);
             _form.Add(_parola);
 
             // Yeni pilotta: parola tekrarı ve isteğe bağlı e-posta. Girişte hiçbiri gösterilmez.
             _parolaTekrarKutu = Arayuz.Kutu();
             _parolaTekrarKutu.Add(Arayuz.Yazi("PAROLA (TEKRAR)", "alan-baslik"));
-            _parolaTekrar = Alan(64, parola: true);
+            _parolaTekrar = Alan(Kurallar.ParolaEnCok, parola: true);
             _parolaTekrar.RegisterValueChangedCallback(e => OyunYoneticisi.O.ParolaTekrar = e.newValue);
             _parolaTekrarKutu.Add(_parolaTekrar);
             _parolaTekrarKutu.Add(Arayuz.Yazi("E-POSTA  (isteğe bağlı · parolanı unutursan hesabını kurtarmak için)", "alan-baslik"));
@@ -232,7 +232,7 @@ namespace Miteria.Oyun
             satirTaraf.style.marginRight = -7;
             satirTaraf.style.flexWrap = Wrap.Wrap;
             _kartlarKutu.Add(satirTaraf);
-            for (byte t = 1; t <= 4; t++)
+            for (byte t = 1; t <= Taraflar.Sayi; t++)
             {
                 // Copy the loop variable so each click handler captures its own faction number,
                 // not the final value of t.
@@ -568,7 +568,7 @@ namespace Miteria.Oyun
             if (_gosterilenTaraf != o.SeciliTaraf)
             {
                 _gosterilenTaraf = o.SeciliTaraf;
-                for (byte t = 1; t <= 4; t++)
+                for (byte t = 1; t <= Taraflar.Sayi; t++)
                 {
                     bool secili = o.SeciliTaraf == t;
                     _kartlar[t].EnableInClassList("taraf-kart-secili", secili);

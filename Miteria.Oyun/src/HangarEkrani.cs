@@ -669,7 +669,7 @@ namespace Miteria.Oyun
                 else if (t.Tur == EsyaTuru.Kalkan) enKalkan = Math.Max(enKalkan, t.Deger);
                 else if (t.Tur == EsyaTuru.Itici) enHiz = Math.Max(enHiz, t.Deger);
             }
-            var carpan = EsyaTanimi.YukseltmeCarpani(10);
+            var carpan = EsyaTanimi.YukseltmeCarpani(Atolye.EnYuksekYukseltme);
             var tavanYaylim = (float)((s.LazerYuvasi + s.Eslikci) * enLazer * carpan * (1 + s.HasarBonus) * 1.05);
             var tavanKalkan = (float)(s.KalkanYuvasi * enKalkan * carpan * (1 + s.KalkanBonus));
             var tavanHiz = (float)(s.Hiz + enHiz * carpan * 2);
@@ -710,7 +710,7 @@ namespace Miteria.Oyun
             panel.Add(Cubuk("Hız", v.Hiz, farkGoster ? taban.Hiz : -1,
                 v.Hiz / Mathf.Max(1f, tavanHiz), taban.Hiz / Mathf.Max(1f, tavanHiz),
                 Gorsel.TurRengi(EsyaTuru.Itici), SimgeTuru.Hiz));
-            panel.Add(Gorsel.DegerCubugu("Menzil", Arayuz.Sayi(1000), 1f, new Color(0.8f, 0.7f, 1f),
+            panel.Add(Gorsel.DegerCubugu("Menzil", Arayuz.Sayi(Savas.LazerMenzili), 1f, new Color(0.8f, 0.7f, 1f),
                 SimgeTuru.Menzil, null, 0, 1f));
 
             var rozetler = Arayuz.Kutu("satir");
@@ -834,7 +834,7 @@ namespace Miteria.Oyun
                 var cikar = Islem("ÇIKAR", () => o.HangarIslemi(HangarIslemTuru.Cikar, id), Gorsel.Tehlike, dolu: false);
                 cikar.style.flexGrow = 1;
                 dugmeler.Add(cikar);
-                if (esya.Yukseltme < 10)
+                if (esya.Yukseltme < Atolye.EnYuksekYukseltme)
                 {
                     var atolye = Gorsel.SimgeliDugme(SimgeTuru.Cekic, "ATÖLYE",
                         () => { _sekme = Sekme.Atolye; _yuvaSira = -1; _kirli = true; }, Vurgu);
@@ -1231,7 +1231,7 @@ namespace Miteria.Oyun
                 var rozetler = Arayuz.Kutu("satir");
                 rozetler.style.marginTop = 5;
                 // Ten blocks are drawn because +10 is the highest upgrade level.
-                for (var k = 1; k <= 10; k++)
+                for (var k = 1; k <= Atolye.EnYuksekYukseltme; k++)
                 {
                     var blok = Arayuz.Kutu();
                     blok.style.width = 20;
@@ -1254,7 +1254,7 @@ namespace Miteria.Oyun
                 eylem.style.flexShrink = 1;
                 eylem.style.marginLeft = 10;
                 eylem.style.minWidth = 0;
-                var enSon = e.Yukseltme >= 10;
+                var enSon = e.Yukseltme >= Atolye.EnYuksekYukseltme;
                 var etki = Arayuz.Kutu("satir");
                 etki.style.flexWrap = Wrap.Wrap;
                 etki.Add(Metin(Deger(t, e.Yukseltme), 19, Color.white));

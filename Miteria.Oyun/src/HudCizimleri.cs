@@ -446,7 +446,7 @@ namespace Miteria.Oyun
                 p.strokeColor = Renkler.Taraf(h.Taraf) * new Color(1, 1, 1, 0.35f);
                 // The station range ring uses 1200 world units, scaled by kx only, so it stays a
                 // circle even when the two axis scales differ.
-                p.BeginPath(); p.Arc(q, 1200f * kx, Angle.Degrees(0), Angle.Degrees(360), ArcDirection.Clockwise); p.Stroke();
+                p.BeginPath(); p.Arc(q, Savas.GuvenliBolgeYaricapi * kx, Angle.Degrees(0), Angle.Degrees(360), ArcDirection.Clockwise); p.Stroke();
                 p.fillColor = Renkler.Taraf(h.Taraf);
                 p.BeginPath(); p.Arc(q, 5f, Angle.Degrees(0), Angle.Degrees(360), ArcDirection.Clockwise); p.Fill();
             }
@@ -515,7 +515,7 @@ namespace Miteria.Oyun
                 Vector2 q = new Vector2(haritaX * kx, haritaY * ky);
                 p.strokeColor = new Color(1f, 1f, 1f, 0.18f); p.lineWidth = 1f;
                 // This faint ring shows a 3200 world-unit radius around your own ship.
-                p.BeginPath(); p.Arc(q, 3200f * kx, Angle.Degrees(0), Angle.Degrees(360), ArcDirection.Clockwise); p.Stroke();
+                p.BeginPath(); p.Arc(q, Kurallar.GorusYaricapi * kx, Angle.Degrees(0), Angle.Degrees(360), ArcDirection.Clockwise); p.Stroke();
                 Vector3 fw = o.Benim.transform.forward;
                 // World z is flipped because minimap y grows downwards. sag is perpendicular to
                 // yon and gives the triangle its width.
