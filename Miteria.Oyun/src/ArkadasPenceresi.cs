@@ -21,7 +21,7 @@ namespace Miteria.Oyun
             // Üstte: pilot adı + istek gönder
             var satir = Arayuz.Kutu("satir");
             satir.style.marginBottom = 6f;
-            _ad = new TextField { maxLength = 16 };
+            _ad = new TextField { maxLength = Miteria.Ortak.Kurallar.AdEnCok };
             _ad.AddToClassList("alan");
             _ad.style.flexGrow = 1f;
             _ad.RegisterCallback<KeyDownEvent>(e => { if (e.keyCode == KeyCode.Return || e.keyCode == KeyCode.KeypadEnter) IstekGonder(); });
@@ -91,7 +91,7 @@ namespace Miteria.Oyun
             foreach (var s in m.Satirlar) if (s.Durum == Miteria.Ortak.ArkadasDurum.Arkadas) { arkadas++; if (s.Cevrimici) cevrimici++; }
             // Only accepted friends count toward the total. Pending requests in either direction
             // are not counted.
-            _ozet.text = "Arkadaş: " + arkadas + " / " + 100 + "   ·   çevrimiçi: " + cevrimici;
+            _ozet.text = "Arkadaş: " + arkadas + " / " + Miteria.Ortak.Sosyal.ArkadasEnCok + "   ·   çevrimiçi: " + cevrimici;
 
             var liste = new ScrollView { style = { height = 470f } };
             Bolum(liste, o, m, Miteria.Ortak.ArkadasDurum.Gelen, "GELEN İSTEKLER");

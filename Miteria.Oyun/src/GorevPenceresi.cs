@@ -125,7 +125,7 @@ namespace Miteria.Oyun
                 string odulM = "Ödül: " + Arayuz.Sayi(g.OdulKredi) + " kredi · " + Arayuz.Sayi(g.OdulDeneyim) + " deneyim";
                 for (int m = 0; m < 3; m++)
                     if (g.OdulMaden[m] > 0) odulM += " · " + g.OdulMaden[m] + " " + Atolye.MadenAdi((Maden)m);
-                odulM += " · " + 250L + " sezon puanı";
+                odulM += " · " + Gorevler.GorevPuani + " sezon puanı";
                 Label odul = Arayuz.Yazi(odulM, "yazi-mini", "yazi-altin");
                 odul.style.flexShrink = 1f;
                 odul.style.whiteSpace = WhiteSpace.Normal;
@@ -152,7 +152,7 @@ namespace Miteria.Oyun
         {
             // Missing data falls back to 17 zero counters and no unlocked achievements, so the tab
             // still draws.
-            long[] say = h.Sayaclar ?? new long[17];
+            long[] say = h.Sayaclar ?? new long[Basarimlar.SayacAdedi];
             List<ushort> acik = h.AcilanBasarimlar ?? new List<ushort>();
             // The signature tracks the counters and the number of unlocked achievements, not which
             // ones. A list that changed while keeping the same count would not redraw.

@@ -99,7 +99,7 @@ namespace Miteria.Oyun
             if (k == null && !_formAcik)
             {
                 _icerik.Add(Durumlar.Bos(SimgeTuru.Filo, Gorsel.Altin, "BİR KLANDA DEĞİLSİN", "Klan: ortak etiket, klan sohbeti ve klan sıralaması. Kendi klanını kur ya da bir klanın liderinden davet iste.",
-                    "KLAN KUR", () => { _formAcik = true; }, "KLANLARA BAK", () => { o.SiralamayaGit(); SiralamaPenceresi.AcilacakTur = 1; }));
+                    "KLAN KUR", () => { _formAcik = true; }, "KLANLARA BAK", () => { o.SiralamayaGit(); SiralamaPenceresi.AcilacakTur = (int)SiralamaTuru.Klan; }));
                 return;
             }
             if (k == null)
@@ -129,9 +129,9 @@ namespace Miteria.Oyun
             _icerik.Add(_ad);
             // Both field values are read when the button is clicked, not when the form is built,
             // so whatever the user has typed is sent.
-            Button kur = Dugme("KLANI KUR  ·  " + Arayuz.Sayi(250000L) + " KREDİ", () => o.KlanIslemi(KlanIslemTuru.Kur, _etiket.value, _ad.value), true);
+            Button kur = Dugme("KLANI KUR  ·  " + Arayuz.Sayi(Sosyal.KlanBedeli) + " KREDİ", () => o.KlanIslemi(KlanIslemTuru.Kur, _etiket.value, _ad.value), true);
             _icerik.Add(kur);
-            _icerik.Add(Arayuz.Yazi("Klan sohbeti, ortak etiket ve klan sıralaması; üye en çok " + 50 + ".", "yazi-mini"));
+            _icerik.Add(Arayuz.Yazi("Klan sohbeti, ortak etiket ve klan sıralaması; üye en çok " + Sosyal.KlanEnCok + ".", "yazi-mini"));
         }
         private void Uyeler(OyunYoneticisi o, KlanDurumuMesaji k)
         {
@@ -139,14 +139,14 @@ namespace Miteria.Oyun
             ad.style.color = new Color(1f, 0.85f, 0.45f);
             Arayuz.Baslik(ad);
             _icerik.Add(ad);
-            _icerik.Add(Arayuz.Yazi("Rolün: " + Sosyal.RolAdi(k.Rolum) + "   ·   Üye: " + k.Uyeler.Count + " / " + 50, "yazi-kucuk"));
+            _icerik.Add(Arayuz.Yazi("Rolün: " + Sosyal.RolAdi(k.Rolum) + "   ·   Üye: " + k.Uyeler.Count + " / " + Sosyal.KlanEnCok, "yazi-kucuk"));
             // Any role other than plain member, such as an officer, gets the invite row, but only
             // the leader gets the per-member buttons below.
             if (k.Rolum != KlanRolu.Uye)
             {
                 VisualElement davet = Arayuz.Kutu("satir");
                 davet.style.marginTop = 10;
-                _davetAd = new TextField { maxLength = 16 };
+                _davetAd = new TextField { maxLength = Kurallar.AdEnCok };
                 _davetAd.AddToClassList("alan");
                 _davetAd.style.flexGrow = 1;
                 davet.Add(_davetAd);

@@ -77,8 +77,7 @@ namespace Miteria.Oyun
             aciklamaBasligi.Add(_sayac);
             icerik.Add(aciklamaBasligi);
 
-            // The 300 limit here must match the counter text in SayacYaz.
-            _aciklama = new TextField { maxLength = 300, multiline = true };
+            _aciklama = new TextField { maxLength = Sosyal.SikayetAciklamaEnUzun, multiline = true };
             _aciklama.AddToClassList("alan");
             _aciklama.AddToClassList("ceviri-yok");
             _aciklama.style.height = 110;
@@ -119,7 +118,7 @@ namespace Miteria.Oyun
         private void SayacYaz()
         {
             // A null value is counted as zero characters.
-            _sayac.text = (_aciklama.value ?? "").Length + " / " + 300;
+            _sayac.text = (_aciklama.value ?? "").Length + " / " + Sosyal.SikayetAciklamaEnUzun;
         }
 
         private void Boya()

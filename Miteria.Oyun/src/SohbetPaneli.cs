@@ -87,7 +87,7 @@ namespace Miteria.Oyun
             _kok.Add(_liste);
 
             _alan = new TextField();
-            _alan.maxLength = 200;
+            _alan.maxLength = Sosyal.MesajEnUzun;
             _alan.AddToClassList("alan");
             _alan.style.height = 36;
             _alan.style.fontSize = 18;

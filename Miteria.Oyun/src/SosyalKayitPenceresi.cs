@@ -174,7 +174,7 @@ namespace Miteria.Oyun
             kart.Add(Arayuz.Yazi("PİLOT ADI", "alan-baslik"));
             // The 16-character limit is enforced only in this field; the value is passed on
             // unchanged.
-            _ad = new TextField { maxLength = 16 };
+            _ad = new TextField { maxLength = Kurallar.AdEnCok };
             _ad.AddToClassList("alan");
             _ad.RegisterCallback<KeyDownEvent>(e =>
             {
