@@ -23,8 +23,8 @@ namespace Miteria.Oyun
         {
             // This is the inverse of Dunyaya, rounded to whole server units; scene (2.5, 0, -1)
             // gives back (250, 100). Scene height is dropped.
-            x = Mathf.RoundToInt(p.x / (float)Olcek);
-            y = Mathf.RoundToInt(-p.z / (float)Olcek);
+            x = Mathf.RoundToInt(p.x / Olcek);
+            y = Mathf.RoundToInt(-p.z / Olcek);
         }
     }
 }

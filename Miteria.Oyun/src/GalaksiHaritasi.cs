@@ -434,7 +434,7 @@ namespace Miteria.Oyun
                 b.tooltip = string.Join(" · ", ipucu);
             }
             var secili = HaritaTanimi.Bul(_secili);
-            AdKoy(_benAd, o.Harita, "● ", _secili == ben ? 0 : 0);
+            AdKoy(_benAd, o.Harita, "● ", 0);
             // When the selection is the current sector, only the "●" label is shown, so the two
             // labels never stack.
             if (_secili == ben) _secimAd.style.display = DisplayStyle.None; else AdKoy(_secimAd, secili, "", 0f);

@@ -375,14 +375,13 @@ namespace Miteria.Oyun
                 // Boyama (Magaza): ürün rengi, yoksa taraf rengi.
                 if (Npc)
                 {
-                    NpcTuru nt2 = NpcTuru;
-                    bool pN = nt2 != null && nt2.Parlama != 0;
-                    _mpb.SetColor("_TarafRengi", pN ? RgbRenk(nt2.Parlama) : Renkler.Karanlik);
+                    bool pN = nt != null && nt.Parlama != 0;
+                    _mpb.SetColor("_TarafRengi", pN ? RgbRenk(nt.Parlama) : Renkler.Karanlik);
                     _mpb.SetFloat("_ParlamaGucu", pN ? 4.4f : 3.2f);
                     _mpb.SetFloat("_KaplamaOlcek", 0f);
                     _mpb.SetFloat("_Metal", 0.25f); _mpb.SetFloat("_Parlaklik", 0.85f);
                     _mpb.SetColor("_KenarRengi", pN
-                        ? Color.Lerp(new Color(0.7f, 0.12f, 0.45f), RgbRenk(nt2.Parlama), 0.6f)
+                        ? Color.Lerp(new Color(0.7f, 0.12f, 0.45f), RgbRenk(nt.Parlama), 0.6f)
                         : new Color(0.7f, 0.12f, 0.45f));
                     _mpb.SetFloat("_Nabiz", 1f);
                     _mpb.SetColor("_Ton", new Color(1.1f, 0.85f, 1.2f));

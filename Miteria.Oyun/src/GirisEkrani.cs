@@ -313,8 +313,7 @@ namespace Miteria.Oyun
             _form.Add(_onay);
 
             // Parola sıfırlama sayfası (aynı web sitesi)
-            var unuttum = new Button(() => Application.OpenURL(OyunYoneticisi.O.WebAdresi + "/hesap/sifirla")) { text = "Parolamı unuttum" };
-            _unuttum = unuttum;
+            _unuttum = new Button(() => Application.OpenURL(OyunYoneticisi.O.WebAdresi + "/hesap/sifirla")) { text = "Parolamı unuttum" };
             _unuttum.AddToClassList("dugme-ikincil");
             _unuttum.style.height = 30;
             _unuttum.style.fontSize = 15;

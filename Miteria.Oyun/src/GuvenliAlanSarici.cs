@@ -278,7 +278,7 @@ namespace Miteria.Oyun
 
         private static float SatirIci(TextElement e, out bool var)
         {
-            StyleLength f = ((VisualElement)e).style.fontSize;
+            StyleLength f = e.style.fontSize;
             // An inline size counts only when it is an explicit positive value, not a keyword.
             var = f.keyword == StyleKeyword.Undefined && f.value.value > 0f;
             return var ? f.value.value : 0f;
@@ -370,7 +370,7 @@ namespace Miteria.Oyun
             if (oran < 1f && _kare - k.BuyutmeKaresi <= 4)
                 k.BuyutmeYasakUzunluk = metin.Length;
             // A change in text length lifts the block on enlarging again.
-            if (yeniMetin && k.Metin != null && metin.Length != (k.Metin ?? "").Length)
+            if (yeniMetin && k.Metin != null && metin.Length != k.Metin.Length)
                 k.BuyutmeYasakUzunluk = -1;
 
             float punto = simdikiPunto;
@@ -387,20 +387,20 @@ namespace Miteria.Oyun
             if (kesik != k.Kesildi && !sarar)
             {
                 k.Kesildi = kesik;
-                ((VisualElement)e).EnableInClassList(Kesik, kesik);
+                e.EnableInClassList(Kesik, kesik);
                 if (kesik) Ipucu.Kesikler.Add(e); else Ipucu.Kesikler.Remove(e);
                 if (kesik)
                 {
-                    ((VisualElement)e).style.overflow = Overflow.Hidden;
-                    ((VisualElement)e).style.textOverflow = TextOverflow.Ellipsis;
+                    e.style.overflow = Overflow.Hidden;
+                    e.style.textOverflow = TextOverflow.Ellipsis;
                     // An existing tooltip is kept, and an added one is not removed when truncation
                     // ends.
-                    if (string.IsNullOrEmpty(((VisualElement)e).tooltip)) ((VisualElement)e).tooltip = metin;
+                    if (string.IsNullOrEmpty(e.tooltip)) e.tooltip = metin;
                 }
                 else
                 {
-                    ((VisualElement)e).style.overflow = StyleKeyword.Null;
-                    ((VisualElement)e).style.textOverflow = StyleKeyword.Null;
+                    e.style.overflow = StyleKeyword.Null;
+                    e.style.textOverflow = StyleKeyword.Null;
                 }
             }
             k.Metin = metin; k.Gen = geo.width; k.Yuk = geo.height;
@@ -415,10 +415,10 @@ namespace Miteria.Oyun
             if (Mathf.Abs(punto - k.Asil) < 0.01f)
             {
                 if (k.AsilSatirIci)
-                { ((VisualElement)e).style.fontSize = k.Asil; k.Uygulanan = k.Asil; }
-                else { ((VisualElement)e).style.fontSize = StyleKeyword.Null; k.Uygulanan = 0f; }
+                { e.style.fontSize = k.Asil; k.Uygulanan = k.Asil; }
+                else { e.style.fontSize = StyleKeyword.Null; k.Uygulanan = 0f; }
             }
-            else { ((VisualElement)e).style.fontSize = punto; k.Uygulanan = punto; }
+            else { e.style.fontSize = punto; k.Uygulanan = punto; }
         }
     }
 }

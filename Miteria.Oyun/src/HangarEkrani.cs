@@ -601,7 +601,7 @@ namespace Miteria.Oyun
             var tanim = esya != null ? EsyaTanimi.Bul(esya.No) : null;
             var acik = _yuvaSira == sira && _yuvaTuru == tur;
             var renk = tanim != null ? Gorsel.TurRengi(tanim.Tur) : YuvaRengi(tur);
-            var ic = new Button(() =>
+            var d = new Button(() =>
             {
                 if (_yuvaSira == sira && _yuvaTuru == tur) _yuvaSira = -1;
                 else
@@ -613,7 +613,6 @@ namespace Miteria.Oyun
                 _kirli = true;
                 Ses.O.Cal("tik", 0.4f, 1.2f);
             }) { text = "" };
-            var d = ic;
             d.AddToClassList("zyuva");
             if (tanim != null)
             {

@@ -50,12 +50,11 @@ namespace Miteria.Oyun
             // collapse.
             if (w < 2f) return;
             Painter2D p = mgc.painter2D;
-            float boyut = Mathf.Min(w, h);
             Vector2 m = new Vector2(w / 2f, h * 0.4f);
-            // This overwrites the size from the line above: the height is scaled by 0.78 because
-            // the icon centre sits at 40% of the height, leaving room below. With a 100×100 rect
-            // the size is 78 and the stroke half-size b is 23.4.
-            boyut = Mathf.Min(w, h * 0.78f);
+            // The height is scaled by 0.78 because the icon centre sits at 40% of the height,
+            // leaving room below. With a 100×100 rect the size is 78 and the stroke half-size b is
+            // 23.4.
+            float boyut = Mathf.Min(w, h * 0.78f);
             float b = boyut * 0.3f;
             // Perde is drawn in orange; every other ability uses the default blue.
             Color renk = Yetenek == Yetenek.FuzeSalvosu ? new Color(1f, 0.72f, 0.38f) : _renk;
@@ -159,14 +158,13 @@ namespace Miteria.Oyun
             if (_bekleme > 0f)
             {
                 p.fillColor = new Color(0f, 0f, 0f, 0.55f);
-                Vector2 s = m;
                 p.BeginPath();
                 // Starting the path at the centre turns the arc into a pie slice instead of a thin
                 // band along the rim.
-                p.MoveTo(s);
+                p.MoveTo(m);
                 // The sweep starts at the top (-90 degrees) and runs clockwise by 360 × the
                 // fraction, so 0.25 covers the top-right quarter and 1 covers the whole circle.
-                p.Arc(s, boyut * 0.5f, Angle.Degrees(-90f), Angle.Degrees(-90f + 360f * _bekleme), ArcDirection.Clockwise);
+                p.Arc(m, boyut * 0.5f, Angle.Degrees(-90f), Angle.Degrees(-90f + 360f * _bekleme), ArcDirection.Clockwise);
                 p.ClosePath();
                 p.Fill();
             }

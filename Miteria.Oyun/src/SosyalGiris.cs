@@ -347,12 +347,11 @@ namespace Miteria.Oyun
                 if (surec != _surec) return;
                 Debug.LogWarning("[Miteria] tarayıcı dönüşü okunamadı: " + ex.Message);
             }
-            var ikinci = donus;
             _anaIs.Enqueue(() =>
             {
                 if (surec != _surec || !Mesgul) return;
-                if (ikinci == null) { Bitir(null, "Tarayıcıdan yanıt gelmedi; yeniden dene."); return; }
-                DonusIsle(ikinci, SosyalIstemci.Masaustu);
+                if (donus == null) { Bitir(null, "Tarayıcıdan yanıt gelmedi; yeniden dene."); return; }
+                DonusIsle(donus, SosyalIstemci.Masaustu);
             });
         }
 

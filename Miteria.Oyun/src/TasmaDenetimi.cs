@@ -133,7 +133,7 @@ namespace Miteria.Oyun
                 // right-aligned label that is too long spills out on the left side.
                 var yazX = hizaSag ? alan.xMax - m : hizaOrta ? alan.center.x - m / 2 : alan.xMin;
                 cizim = new Rect(yazX, alan.center.y - h / 2, m, h);
-                var kesik = ((VisualElement)e).ClassListContains("z-kesik");
+                var kesik = e.ClassListContains("z-kesik");
                 var tasX = Mathf.Max(yazi.xMin - cizim.xMin, cizim.xMax - yazi.xMax);
                 // An excess is reported under "yatay" only past the 1.5 px tolerance, but a
                 // "z-kesik" element is always reported as "kesik", even with zero or negative
@@ -187,7 +187,7 @@ namespace Miteria.Oyun
             }
 
             // Örtüşme için yazının çizilen kısmı: satır boşluğu düşülür.
-            var olcekliPunto = ((VisualElement)e).resolvedStyle.fontSize * MetinAlani.Olcek(e);
+            var olcekliPunto = e.resolvedStyle.fontSize * MetinAlani.Olcek(e);
             // Wrapped text loses 20% of the font size at its top and bottom. A single line keeps a
             // band of about 0.7 × the font size around its centre. Example: height 30 and font 20
             // give (30-14)/2 = 8 px trimmed at each end.
