@@ -57,17 +57,15 @@ namespace Miteria.Oyun
             if (n == _son && Mathf.Approximately(olcek, _sonOlcek)
                 && Screen.width == _sonGen && Screen.height == _sonYuk) return false;
             _son = n; _sonOlcek = olcek; _sonGen = Screen.width; _sonYuk = Screen.height;
-            // Screen space has its origin at the bottom left. So the local named ust holds the
-            // bottom inset and alt holds the top inset.
+            // Screen space has its origin at the bottom left, so the bottom inset is yMin and the
+            // top inset is the gap above yMax.
             float sol = n.xMin, sag = Screen.width - n.xMax;
-            float ust = n.yMin, alt = Screen.height - n.yMax;
-            if (_deneme != null) { sol = _deneme[0]; alt = _deneme[1]; sag = _deneme[2]; ust = _deneme[3]; }
+            float alt = n.yMin, ust = Screen.height - n.yMax;
+            if (_deneme != null) { sol = _deneme[0]; ust = _deneme[1]; sag = _deneme[2]; alt = _deneme[3]; }
             // Negative insets are clamped to zero, so a margin never pushes content outside the
             // root.
             Sol = Mathf.Max(0f, sol) * olcek; Sag = Mathf.Max(0f, sag) * olcek;
-            // The two are crossed here to turn them into panel space, which runs top-down. Ust
-            // therefore ends up as the top margin.
-            Ust = Mathf.Max(0f, alt) * olcek; Alt = Mathf.Max(0f, ust) * olcek;
+            Ust = Mathf.Max(0f, ust) * olcek; Alt = Mathf.Max(0f, alt) * olcek;
             return true;
         }
 
