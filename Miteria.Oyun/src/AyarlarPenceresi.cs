@@ -165,8 +165,8 @@ namespace Miteria.Oyun
             sutunlar.style.alignItems = Align.FlexStart;
             _genel.Add(sutunlar);
             var sol = Arayuz.Kutu(); sol.style.flexGrow = 1f; sol.style.flexBasis = 0f; sol.style.marginRight = 30f;
-            var orta = Arayuz.Kutu(); orta.style.flexGrow = 1f; orta.style.flexBasis = 0f;
-            sutunlar.Add(sol); sutunlar.Add(orta);
+            var sag = Arayuz.Kutu(); sag.style.flexGrow = 1f; sag.style.flexBasis = 0f;
+            sutunlar.Add(sol); sutunlar.Add(sag);
 
             sol.Add(Arayuz.Yazi("SES", "alan-baslik"));
             Kaydirici(sol, "Ana ses", Ayarlar.AnaSes, (v) => { Ayarlar.AnaSes = v; });
@@ -253,36 +253,36 @@ namespace Miteria.Oyun
 
             Anahtar(sol, "Dikey eşitleme (V-Sync)", Ayarlar.DikeyEsitleme, (v) => { Ayarlar.DikeyEsitleme = v; OyunYoneticisi.O.KaliteUygula(); });
 
-            orta.Add(Arayuz.Yazi("OYUN", "alan-baslik"));
-            Anahtar(orta, "Hasar sayılarını göster", Ayarlar.HasarSayilari, (v) => { Ayarlar.HasarSayilari = v; });
-            Anahtar(orta, "Gemi adlarını göster", Ayarlar.GemiAdlari, (v) => { Ayarlar.GemiAdlari = v; });
+            sag.Add(Arayuz.Yazi("OYUN", "alan-baslik"));
+            Anahtar(sag, "Hasar sayılarını göster", Ayarlar.HasarSayilari, (v) => { Ayarlar.HasarSayilari = v; });
+            Anahtar(sag, "Gemi adlarını göster", Ayarlar.GemiAdlari, (v) => { Ayarlar.GemiAdlari = v; });
             // Starts off every time the window is built. Turning it on resets the guide; the
             // toggle's state itself is not read back.
-            Anahtar(orta, "Yeni pilot rehberini yeniden göster", false, (v) => { if (v) Rehber.Sifirla(); });
+            Anahtar(sag, "Yeni pilot rehberini yeniden göster", false, (v) => { if (v) Rehber.Sifirla(); });
 
             var efekt = new RadioButtonGroup("Efekt kalitesi", new List<string> { "Düşük", "Orta", "Yüksek" }) { value = Ayarlar.EfektKalitesi };
             efekt.style.fontSize = 18f;
             efekt.RegisterValueChangedCallback((e) => { Ayarlar.EfektKalitesi = e.newValue; PlayerPrefs.Save(); });
-            orta.Add(efekt);
+            sag.Add(efekt);
 
-            Anahtar(orta, "Hareketi azalt (pencere geçişleri ve kutlamalar)", Ayarlar.HareketAzalt, (v) => { Ayarlar.HareketAzalt = v; PlayerPrefs.Save(); });
+            Anahtar(sag, "Hareketi azalt (pencere geçişleri ve kutlamalar)", Ayarlar.HareketAzalt, (v) => { Ayarlar.HareketAzalt = v; PlayerPrefs.Save(); });
 
-            orta.Add(Arayuz.Yazi("OTO  ·  Öncü Üyelik", "alan-baslik"));
+            sag.Add(Arayuz.Yazi("OTO  ·  Öncü Üyelik", "alan-baslik"));
             // Kept so Guncelle can sync it when OTO is changed elsewhere.
-            _otoAnahtar = Anahtar(orta, "OTO: düşmana dokununca saldır, roketler otomatik", Ayarlar.Oto, (v) => OyunYoneticisi.O.OtoAyarla(v));
-            Anahtar(orta, "OTO pilotlara da saldırsın (yalnız savaş bölgesinde)", Ayarlar.OtoPilot, (v) => Ayarlar.OtoPilot = v);
+            _otoAnahtar = Anahtar(sag, "OTO: düşmana dokununca saldır, roketler otomatik", Ayarlar.Oto, (v) => OyunYoneticisi.O.OtoAyarla(v));
+            Anahtar(sag, "OTO pilotlara da saldırsın (yalnız savaş bölgesinde)", Ayarlar.OtoPilot, (v) => Ayarlar.OtoPilot = v);
 
             var cikis = new Button(() => { var o = OyunYoneticisi.O; o.AyarlarAcik = false; o.BelirteciUnut(); o.GirisEkraninaDon(); }) { text = "PİLOT DEĞİŞTİR (ÇIKIŞ YAP)" };
             cikis.AddToClassList("dugme-ikincil"); cikis.style.marginTop = 30f; cikis.style.height = 44f;
-            orta.Add(cikis);
+            sag.Add(cikis);
 
             // Oyundan çık: Application.Quit yalnız derlenmiş oyunda etkilidir (editörde etkisiz).
             var oyundanCik = new Button(() => UnityEngine.Application.Quit()) { text = "OYUNDAN ÇIK" };
             oyundanCik.AddToClassList("dugme-ikincil"); oyundanCik.style.marginTop = 8f; oyundanCik.style.height = 44f;
             oyundanCik.style.backgroundColor = new Color(0.45f, 0.1f, 0.1f, 0.85f);
-            orta.Add(oyundanCik);
+            sag.Add(oyundanCik);
 
-            orta.Add(SurumYazisi());
+            sag.Add(SurumYazisi());
         }
 
         /// <summary>

@@ -523,8 +523,8 @@ namespace Miteria.Oyun
             OyunYoneticisi y = OyunYoneticisi.O;
             // Ownership is fixed when the mine is built. If the local side is unknown then, the
             // mine is shown as hostile.
-            bool T = y != null && Taraf == y.BenimTaraf;
-            Color r = T ? Renkler.Taraf(Taraf) : new Color(1f, 0.28f, 0.22f);
+            bool kendiMayini = y != null && Taraf == y.BenimTaraf;
+            Color r = kendiMayini ? Renkler.Taraf(Taraf) : new Color(1f, 0.28f, 0.22f);
             const int n = 32;
             GameObject hG = new GameObject("SahiplikHalkasi");
             hG.transform.SetParent(transform, false);
@@ -536,12 +536,12 @@ namespace Miteria.Oyun
             d.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
             // n+1 points with loop off close the ring by repeating the first point.
             d.positionCount = n + 1;
-            float R = 0.62f;
+            float yaricap = 0.62f;
             for (int k = 0; k <= n; k++)
             {
                 float a = k / (float)n * Mathf.PI * 2f;
                 // A hostile ring bulges up to 22% at four lobes, because of |sin 2a|.
-                float rk = T ? R : R * (1f + 0.22f * Mathf.Abs(Mathf.Sin(a * 2f)));
+                float rk = kendiMayini ? yaricap : yaricap * (1f + 0.22f * Mathf.Abs(Mathf.Sin(a * 2f)));
                 d.SetPosition(k, new Vector3(Mathf.Cos(a) * rk, 0.03f, Mathf.Sin(a) * rk));
             }
             d.startColor = d.endColor = r * 2.2f;
@@ -570,11 +570,11 @@ namespace Miteria.Oyun
             _hale.widthMultiplier = 0.04f;
             _hale.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
             _hale.positionCount = 36;
-            float y = 2.6f;
+            float yaricap = 2.6f;
             for (int i = 0; i < 36; i++)
             {
                 float a = i * (Mathf.PI * 2f / 36f);
-                _hale.SetPosition(i, new Vector3(Mathf.Cos(a) * y, 0.02f, Mathf.Sin(a) * y));
+                _hale.SetPosition(i, new Vector3(Mathf.Cos(a) * yaricap, 0.02f, Mathf.Sin(a) * yaricap));
             }
             MayinSahiplikHalkasi();
         }

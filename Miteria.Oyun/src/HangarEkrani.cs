@@ -1016,12 +1016,12 @@ namespace Miteria.Oyun
             liste.style.marginTop = 10;
             _icerik.Add(liste);
 
-            var kart = Arayuz.Kutu("satir");
-            kart.style.flexWrap = Wrap.Wrap;
-            kart.style.alignItems = Align.Stretch;
-            kart.style.paddingTop = 4;
-            kart.style.paddingLeft = 4;
-            liste.Add(kart);
+            var kartlar = Arayuz.Kutu("satir");
+            kartlar.style.flexWrap = Wrap.Wrap;
+            kartlar.style.alignItems = Align.Stretch;
+            kartlar.style.paddingTop = 4;
+            kartlar.style.paddingLeft = 4;
+            liste.Add(kartlar);
 
             var simdiki = GemiSinifi.Bul(o.AktifGemi);
             var azami = 1f;
@@ -1134,7 +1134,7 @@ namespace Miteria.Oyun
                     git2.style.marginTop = 8;
                     gemi.Add(git2);
                 }
-                kart.Add(gemi);
+                kartlar.Add(gemi);
             }
         }
 
@@ -1220,13 +1220,13 @@ namespace Miteria.Oyun
                 govde.style.marginLeft = 12;
                 govde.style.width = new Length(34f, LengthUnit.Percent);
                 govde.style.flexShrink = 1;
-                var had = Arayuz.Kutu("satir");
+                var adSatiri = Arayuz.Kutu("satir");
                 var eAd = Ad(t.Ad, 22, Color.Lerp(renk, Color.white, 0.5f));
                 eAd.style.flexShrink = 1;
                 eAd.style.marginRight = 8;
-                had.Add(eAd);
-                if (h.Takili(e.Id)) had.Add(Gorsel.Rozet("TAKILI", Gorsel.Olumlu, simge: SimgeTuru.Tik, yazi: 14));
-                govde.Add(had);
+                adSatiri.Add(eAd);
+                if (h.Takili(e.Id)) adSatiri.Add(Gorsel.Rozet("TAKILI", Gorsel.Olumlu, simge: SimgeTuru.Tik, yazi: 14));
+                govde.Add(adSatiri);
                 var rozetler = Arayuz.Kutu("satir");
                 rozetler.style.marginTop = 5;
                 // Ten blocks are drawn because +10 is the highest upgrade level.
@@ -1611,12 +1611,12 @@ namespace Miteria.Oyun
                     govde.style.flexGrow = 1;
                     govde.style.flexShrink = 1;
                     govde.style.minWidth = 0;
-                    var had = Arayuz.Kutu("satir");
+                    var adSatiri = Arayuz.Kutu("satir");
                     var ad = Ad(t.Ad, 22, Color.Lerp(renkT, Color.white, 0.5f));
                     ad.style.marginRight = 8;
-                    had.Add(ad);
-                    if (t.Premium) had.Add(new Simge(SimgeTuru.Yildiz8, Gorsel.Altin, 18));
-                    govde.Add(had);
+                    adSatiri.Add(ad);
+                    if (t.Premium) adSatiri.Add(new Simge(SimgeTuru.Yildiz8, Gorsel.Altin, 18));
+                    govde.Add(adSatiri);
                     var rozetler = Arayuz.Kutu("satir");
                     rozetler.style.flexWrap = Wrap.Wrap;
                     rozetler.style.marginTop = 2;
