@@ -37,10 +37,10 @@ public sealed partial class Dunya
             if (n.Gemi && h.Nesneler.ContainsKey(n.Id)) { Dolum(n, t, dt); Yanma(h, n, t); }
         }
         if (h.Yarik != null) YarikTik(h, t);
-        var dt2 = new DurumTopluMesaji();
+        var toplu = new DurumTopluMesaji();
         foreach (var n in h.Nesneler.Values)
-            if (n.Kirli) { n.Kirli = false; dt2.Kayitlar.Add(new DurumKaydi(n.Id, n.Govde, n.Kalkan)); }
-        if (dt2.Kayitlar.Count > 0) _o.HaritayaGonder(h, dt2);
+            if (n.Kirli) { n.Kirli = false; toplu.Kayitlar.Add(new DurumKaydi(n.Id, n.Govde, n.Kalkan)); }
+        if (toplu.Kayitlar.Count > 0) _o.HaritayaGonder(h, toplu);
     }
 
     private static void Artir(ref int deger, int enCok, ref double artik, double miktar)

@@ -24,7 +24,7 @@ public class ProtokolTestleri
         var eng = new EngelDurumuMesaji(); eng.Adlar.Add("Şahin");
         var mesajlar = new Mesaj[]
         {
-            new HareketEtMesaji { X = 100, Y = 200 }, new GirisMesaji { Surum = 13, Ad = "Pilot_1", Parola = "gizli123" },
+            new HareketEtMesaji { X = 100, Y = 200 }, new GirisMesaji { Surum = Protokol.Surum, Ad = "Pilot_1", Parola = "gizli123" },
             new KapiAtlaMesaji(), galaksi, mm, ic, et, eng,
             new MuhimmatKullanMesaji { Islem = MuhimmatIslemTuru.Sec, No = 5 },
             new SunucuKapaniyorMesaji { YenidenDeneMs = 5000 },
@@ -51,7 +51,7 @@ public class ProtokolTestleri
         Assert.Contains("fazla bayt", Assert.Throws<PaketHatasi>(() => Mesaj.Coz(fazla, fazla.Length)).Message);
         Assert.Throws<PaketHatasi>(() => Mesaj.Coz(hareket, hareket.Length - 1));
         Assert.Contains("999", Assert.Throws<PaketHatasi>(() => Mesaj.Coz(new byte[] { 0xE7, 0x03 }, 2)).Message);
-        var uzun = new GirisMesaji { Surum = 13, Ad = new string('a', 65), Parola = "x" }.Paketle();
+        var uzun = new GirisMesaji { Surum = Protokol.Surum, Ad = new string('a', 65), Parola = "x" }.Paketle();
         Assert.Throws<PaketHatasi>(() => Mesaj.Coz(uzun, uzun.Length));
         Assert.Throws<PaketHatasi>(() => Mesaj.Coz(new byte[] { 1 }, 1));
         Assert.Throws<PaketHatasi>(() => Mesaj.Coz(hareket, hareket.Length + 1));
