@@ -100,12 +100,13 @@ namespace Miteria.Oyun
             _kok.style.display = grup != null ? DisplayStyle.Flex : DisplayStyle.None;
             if (grup != null)
             {
-                // A cheap hash of count, hull, shield, map and name, so rows are rebuilt only when
-                // these change. A hash collision would leave stale rows. Lider, Seviye and
-                // BenimTaraf are not included, so changes to them alone do not redraw.
-                int imza = grup.Uyeler.Count;
+                // A cheap hash of what the rows show (count, hull, shield, map, name, level, leader
+                // and side), so rows are rebuilt only when these change. A hash collision would
+                // leave stale rows.
+                int imza = grup.Uyeler.Count * 7 + o.BenimTaraf;
                 foreach (GrupUyesi u in grup.Uyeler)
-                    imza = imza * 31 + u.GovdeYuzde * 7 + u.KalkanYuzde + u.HaritaNo * 131 + (u.Ad ?? "").GetHashCode();
+                    imza = imza * 31 + u.GovdeYuzde * 7 + u.KalkanYuzde + u.HaritaNo * 131 + (u.Ad ?? "").GetHashCode()
+                           + u.Seviye * 1009 + (u.Lider ? 17 : 0);
                 if (imza != _imza)
                 {
                     _imza = imza;

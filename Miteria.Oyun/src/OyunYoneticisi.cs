@@ -722,6 +722,9 @@ namespace Miteria.Oyun
             DogusMs = 0;
             KilitHedef = 0;
             Saldiriyor = false;
+            KazilanKaya = 0;
+            KazmaBaslangicMs = KazmaBitisMs = 0;
+            _kazmayaGidilen = 0;
             System.Array.Clear(YetenekHazirMs, 0, YetenekHazirMs.Length);
         }
 

@@ -81,9 +81,9 @@ public void Guncelle(OyunYoneticisi o)
 bool aktif = o.Ekran == Ekran.Oyunda
  && PlayerPrefs.GetInt("zg.rehber_bitti", 0) == 0
  && !Komut.Var("-otomatik");
-// The tutorial starts at step 0 only on the first frame it becomes eligible; afterwards the index
-// only moves forward.
-if (aktif && _sira < 0) { _sira = 0; _adimZamani = Time.unscaledTime; }
+// The tutorial starts at step 0 on the first frame it becomes eligible, and again when Sifirla
+// (Settings) clears the saved flag after it was closed or finished.
+if (aktif && (_sira < 0 || _sira >= Adimlar.Length)) { _sira = 0; _adimZamani = Time.unscaledTime; }
 aktif &= _sira >= 0 && _sira < Adimlar.Length && !o.PencereAcik;
 // Duyuru afişi ya da grup daveti görünürken rehber gizlenir ve adımın süresi yeniden başlar.
 bool band = aktif && (OyunHud.AfisGorunur || GrupPaneli.DavetGorunur);

@@ -25,10 +25,10 @@ namespace Miteria.Oyun
         private readonly TextField     _alan;
         private Kanal _kanal = Kanal.Genel;
         /// <summary>
-        /// Index into o.Sohbetler up to which messages have been checked, so each update adds only
-        /// the new ones.
+        /// The last message of o.Sohbetler that has been checked, so each update adds only the new
+        /// ones after it. A position would not do: the list drops its oldest lines past 200.
         /// </summary>
-        private int _gosterilen;
+        private SohbetMesaji _sonBakilan;
         private readonly VisualElement _sekmeSatiri;
         private readonly Dictionary<Kanal, Button> _sekmeler = new Dictionary<Kanal, Button>();
         private bool _ustunde, _odakli, _yenidenCiz = true;
@@ -227,16 +227,17 @@ namespace Miteria.Oyun
             if (_yenidenCiz)
             {
                 _liste.Clear();
-                _gosterilen = 0;
+                _sonBakilan = null;
                 _yenidenCiz = false;
             }
-            // If the message list shrank below the index, for example after being cleared, it is
-            // read again from the start. No Clear happens here, so old labels stay.
-            if (_gosterilen > o.Sohbetler.Count) _gosterilen = 0;
+            // If the last checked message is no longer in the list (cleared, or trimmed away with
+            // everything older), it is read from the start. No Clear happens here, so old labels stay.
+            int sira = o.Sohbetler.LastIndexOf(_sonBakilan) + 1;
             bool yeni = false;
-            while (_gosterilen < o.Sohbetler.Count)
+            for (; sira < o.Sohbetler.Count; sira++)
             {
-                SohbetMesaji ileti = o.Sohbetler[_gosterilen];
+                SohbetMesaji ileti = o.Sohbetler[sira];
+                _sonBakilan = ileti;
                 if (Goster(ileti, o))
                 {
                     Label l = new Label { pickingMode = PickingMode.Position };
@@ -264,7 +265,6 @@ namespace Miteria.Oyun
                     _liste.Add(l);
                     yeni = true;
                 }
-                _gosterilen++;
             }
             while (_liste.childCount > 80) _liste.RemoveAt(0);
             if (yeni)

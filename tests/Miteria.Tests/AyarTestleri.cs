@@ -82,6 +82,7 @@ public class AyarTestleri(SunucuOrtami ortam)
 
             K("tus Escape");
             Assert.False(o.AyarlarAcik);
+            OyunOrtami.Gor("1 / 5");   // the guide is back from its first step
             K("tus H");
             Assert.False(o.HangarAcik);
             K("tus Y");

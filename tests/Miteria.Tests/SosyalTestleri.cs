@@ -225,6 +225,11 @@ public class SosyalTestleri(SunucuOrtami ortam)
         // Clicking a name starts a whisper to it.
         Ekran("tikla selam " + ad);
         Assert.Contains("[/f " + iki.Ad + "_]", K.Ekran());
+
+        // The client keeps the last 200 lines; a line that comes after them still shows.
+        for (int i = 0; i < 200; i++) iki.Gonder(new SohbetGonderMesaji { Kanal = Kanal.Genel, Metin = "dolgu " + i });
+        Assert.True(OyunOrtami.Bekle(() => o.Sohbetler.Count == 200 && o.Sohbetler[^1].Metin == "dolgu 199"));
+        Soyle(iki, "iki yuzden sonra");
     }
 
     [Fact]
@@ -322,6 +327,8 @@ public class SosyalTestleri(SunucuOrtami ortam)
         Ekran("tikla KABUL ET");
         Assert.True(OyunOrtami.Gorunur("★ " + iki.Ad), K.Ekran());
         Assert.Matches(@"GRUP\s+\[AYRIL\]\s+★ " + iki.Ad + @"\s+\S+  Sv 1\s+" + ad, K.Ekran());
+        Sunucuda(s => { iki.P.Deneyim = OyunOrtami.SeviyeDeneyimi(5); });
+        OyunOrtami.Gor("  Sv 5");   // the leader levels up: the row follows
         Assert.DoesNotContain("seni grubuna davet ediyor", K.Ekran());
         Assert.True(Sunucuda(s => s.PilotBul(ad).Grup == iki.P.Grup));
 

@@ -216,6 +216,13 @@ public class UcusTestleri(SunucuOrtami ortam)
         // The lock is confirmed frames after the click, as over a real network.
         lock (ortam.S.Oyun.Kilit) Tikla(o, kaya);   // flies to within reach, then mines
         Assert.True(OyunOrtami.Bekle(() => o.KazilanKaya == kaya, 4));
+        // A dropped link stops the mining on the server; after reconnecting the client holds no rock.
+        Sunucuda("UcusMaden", (p, _) => { p.Baglanti.Kapat(); return 0; });
+        OyunOrtami.Gor("Yeniden bağlandın", 5);
+        Assert.Equal(0, o.KazilanKaya);
+        Assert.True(OyunOrtami.Bekle(() => o.Bul(kaya) != null));
+        Tikla(o, kaya);
+        Assert.True(OyunOrtami.Bekle(() => o.KazilanKaya == kaya, 4));
         Assert.True(OyunOrtami.Bekle(() => o.Bul(kaya) == null, 5));
         int adet = Sunucuda("UcusMaden", (p, _) => p.Hangar.Madenler[(int)Maden.Zegronit]);
         Assert.True(adet > 0);
