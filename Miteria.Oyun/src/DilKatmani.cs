@@ -26,22 +26,29 @@ namespace Miteria.Oyun
             _kok = kok;
             _yaziIsle = Isle;
             _ipucuIsle = IpucuIsle;
-            // A text is restored only if it still holds the translation; a text that other code
-            // has replaced since then is left alone.
             Dil.Degisti += () =>
             {
                 // Dil değiştiğinde çevrilmiş yazılar asıllarına döndürülür ve önbellek temizlenir.
-                foreach (KeyValuePair<TextElement, Kayit> girdi in _yazilar)
-                    if (girdi.Key.text == girdi.Value.Ceviri) girdi.Key.text = girdi.Value.Asil;
-                foreach (KeyValuePair<VisualElement, Kayit> girdi in _ipuclari)
-                    if (girdi.Key.tooltip == girdi.Value.Ceviri) girdi.Key.tooltip = girdi.Value.Asil;
-                _yazilar.Clear();
-                _ipuclari.Clear();
+                AsillarinaDondur();
                 // The cache is cleared first so that every element is looked up again in the new
                 // language on the next frames.
                 Dil.MetinUreticisiUygula(Kok);
             };
             Dil.MetinUreticisiUygula(Kok);
+        }
+
+        /// <summary>
+        /// Puts the originals back and clears the cache. A text is restored only if it still holds
+        /// the translation; a text that other code has replaced since then is left alone.
+        /// </summary>
+        private void AsillarinaDondur()
+        {
+            foreach (KeyValuePair<TextElement, Kayit> girdi in _yazilar)
+                if (girdi.Key.text == girdi.Value.Ceviri) girdi.Key.text = girdi.Value.Asil;
+            foreach (KeyValuePair<VisualElement, Kayit> girdi in _ipuclari)
+                if (girdi.Key.tooltip == girdi.Value.Ceviri) girdi.Key.tooltip = girdi.Value.Asil;
+            _yazilar.Clear();
+            _ipuclari.Clear();
         }
 
         // Kökün bağlı olduğu panelin bütün ağacı; panel yoksa kökün kendisi.
@@ -51,16 +58,15 @@ namespace Miteria.Oyun
         private void LateUpdate()
         {
             if (_kok == null || Dil.Turkce) return;
-            // The cache is capped so it stays bounded. Clearing it only costs one more lookup for
-            // each text still on screen.
-            if (_yazilar.Count > 5000) _yazilar.Clear();
+            // The cache is capped so it stays bounded. The originals are put back before it is
+            // cleared, so no text on screen is recorded again with its translation as original.
+            if (_yazilar.Count > 5000 || _ipuclari.Count > 5000) AsillarinaDondur();
             UnityEngine.UIElements.VisualElement kok = Kok;
             kok.Query<TextElement>().ForEach(_yaziIsle);
             // Unscaled time keeps tooltips updating while the game is paused with timeScale at 0.
             if (Time.unscaledTime - _ipucuZamani > 0.5f)
             {
                 _ipucuZamani = Time.unscaledTime;
-                if (_ipuclari.Count > 5000) _ipuclari.Clear();
                 kok.Query<VisualElement>().ForEach(_ipucuIsle);
             }
         }

@@ -253,23 +253,35 @@ namespace Miteria.Oyun
             _kare++;
             foreach (VisualElement kat in _katmanlar) Dolas(kat);
             // Every 300 frames, records for detached elements, or for elements not seen for 900
-            // frames, are dropped. Their tooltip entries are dropped with them.
+            // frames, are dropped. Their tooltip entries are dropped with them, and what this class
+            // applied is undone (the size, unless changed from outside since, and the cut), so a new
+            // record takes the element's own size as its base again.
             if (_kare % 300 == 0)
             {
                 _silinecek.Clear();
                 foreach (var kv in _kayitlar)
                     if (kv.Key.panel == null || _kare - kv.Value.SonKare > 900) _silinecek.Add(kv.Key);
-                foreach (var e in _silinecek) { _kayitlar.Remove(e); Ipucu.Kesikler.Remove(e); }
+                foreach (var e in _silinecek)
+                {
+                    Kayit k = _kayitlar[e];
+                    if (k.Uygulanan > 0f && Mathf.Abs(SatirIci(e, out _) - k.Uygulanan) < 0.01f) Uygula(e, k, k.Asil);
+                    if (k.Kesildi)
+                    {
+                        e.RemoveFromClassList(Kesik);
+                        e.style.overflow = StyleKeyword.Null;
+                        e.style.textOverflow = StyleKeyword.Null;
+                    }
+                    _kayitlar.Remove(e); Ipucu.Kesikler.Remove(e);
+                }
             }
         }
 
         private void Dolas(VisualElement e)
         {
             if (e.resolvedStyle.display == DisplayStyle.None) return;
+            if (e is TextInputBaseField<string> || e.ClassListContains(MetinAlani.Haric)) return; // girdi içi gezilmez
             var te = e as TextElement;
             if (te != null && !string.IsNullOrEmpty(te.text)) Isle(te);
-            // The element itself is still processed. Only its children are skipped.
-            if (e is TextInputBaseField<string> || e.ClassListContains(MetinAlani.Haric)) return; // girdi içi gezilmez
             int n = e.hierarchy.childCount;
             for (int i = 0; i < n; i++) Dolas(e.hierarchy[i]);
         }

@@ -54,7 +54,7 @@ namespace Miteria.Oyun
         readonly OdulAkisi _odul;
         readonly SeviyeAfisi _seviyeAfisi;
         readonly DunyaEtiketleri _dunya;
-        readonly List<(Button dugme, Eylem tus)> _pencereDugmeleri = new List<(Button, Eylem)>();
+        readonly List<(Button dugme, Eylem tus, string metin)> _pencereDugmeleri = new List<(Button, Eylem, string)>();
         readonly Dictionary<string, Eylem> _muhimmatTuslari = new Dictionary<string, Eylem>();
         readonly List<(Label yazi, float bitis)> _bildirimler = new List<(Label, float)>();
         List<AcilirMenu.Oge> _sonOgeler;
@@ -188,7 +188,7 @@ namespace Miteria.Oyun
                 d.name = "hud-" + p.ad;
                 d.style.flexGrow = 1; d.style.flexBasis = 0; d.style.marginLeft = i % 4 == 0 ? 0 : 4;
                 satir.Add(d);
-                _pencereDugmeleri.Add((d, p.tus));
+                _pencereDugmeleri.Add((d, p.tus, p.metin));
             }
             _haritaAdi = Arayuz.Yazi("", "alan-baslik");
             _haritaAdi.style.marginTop = 4;
@@ -654,8 +654,8 @@ namespace Miteria.Oyun
                 HangarEkrani.Yaz(_beklemeYazilari[i], kalan > 0 ? ((kalan + 999) / 1000).ToString() : "");
             }
             if (_yuvalarKirli)
-                foreach (var (d, t) in _pencereDugmeleri)
-                    d.tooltip = (int)t >= 0 && tuslu ? d.text + " (" + Tuslar.Ad(t) + ")" : "";
+                foreach (var (d, t, metin) in _pencereDugmeleri)
+                    d.tooltip = (int)t >= 0 && tuslu ? metin + " (" + Tuslar.Ad(t) + ")" : "";
             _yuvalarKirli = false;
             _nisan.Ayarla(o.KilitHedef != 0, o.Saldiriyor);
             // Gelen arkadaşlık istekleri ARKADAŞLAR düğmesinde sayılır.

@@ -31,6 +31,7 @@ namespace Miteria.Oyun
             ust.Add(_perde);
 
             _kutu = Arayuz.Kutu("panel", "panel-ust-cizgi");
+            _kutu.name = "oyuncu-menusu";
             _kutu.pickingMode = PickingMode.Position;
             _kutu.style.position = Position.Absolute;
             _kutu.style.width = Genislik;
@@ -106,8 +107,9 @@ namespace Miteria.Oyun
                 _liste.Add(not);
             }
 
-            // Taşmadan sığdır
-            float sw = _perde.layout.width, sh = _perde.layout.height;
+            // Taşmadan sığdır. The curtain is still hidden here and has no laid-out size, so what it
+            // fills, its parent layer, is measured.
+            float sw = _perde.parent.layout.width, sh = _perde.parent.layout.height;
             // Height is estimated rather than measured, since the new rows are not laid out yet:
             // six rows give 56 + 6 * 44 = 320.
             float tahmin = 56 + _liste.childCount * 44;

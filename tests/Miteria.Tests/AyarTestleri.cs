@@ -12,6 +12,7 @@ using Miteria.Sunucu;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.Rendering.Universal;
+using UnityEngine.UIElements;
 using Xunit;
 
 namespace Miteria.Tests;
@@ -45,6 +46,13 @@ public class AyarTestleri(SunucuOrtami ortam)
             Assert.Contains(s, e);
         k.Calistir("bekle 0.2");
         Assert.Contains("PILOT NAME", k.Calistir("tus Escape"));
+        // Past 5000 cached texts the language layer starts over from the originals: Turkish still comes back.
+        var dolgu = Enumerable.Range(0, 5001).Select(_ => new Label("dolgu")).ToList();
+        dolgu.ForEach(OyunYoneticisi.O.Arayuz.EkranKatmani.Add);
+        k.Calistir("bekle 0.1");
+        dolgu.ForEach(l => l.RemoveFromHierarchy());
+        k.Calistir("bekle 0.1");
+        Assert.Contains("PİLOT ADI", k.Calistir("sec 2 Türkçe"));
         Assert.False(k.Bitti);
         k.Calistir("cik");
         Assert.True(k.Bitti);
@@ -79,6 +87,19 @@ public class AyarTestleri(SunucuOrtami ortam)
             K("tikla KISAYOLLAR");
             K("tikla ›");
             Assert.Equal((KisayolEylemi.Kalkan, KisayolEylemi.Itki), (Kisayollar.Al(0), Kisayollar.Al(1)));
+
+            // The window buttons' tooltips are built from their own text: one rebuilt in English turns Turkish again.
+            K("tikla GENEL");
+            K("sec \"DİL · LANGUAGE\" English");
+            K("tikla KEYS");
+            K("tikla P");
+            K("tus O");
+            K("tus Escape");
+            K("bekle 0.2");
+            K("tikla SETTINGS");
+            K("tikla GENERAL");
+            K("sec \"DİL · LANGUAGE\" Türkçe");
+            Assert.Equal("MAĞAZA (O)", o.Arayuz.HudKatmani.Q<Button>("hud-magaza").tooltip);
 
             K("tus Escape");
             Assert.False(o.AyarlarAcik);
