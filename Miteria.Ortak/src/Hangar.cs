@@ -26,9 +26,6 @@ public enum Dizilim : byte
     Kama = 1,
     KalkanHalkasi = 2,
     Kuyruk = 3,
-    Dortuc331 = 4,
-    Dortuc1212 = 5,
-    UcGen = 6,
 }
 
 /// <summary>

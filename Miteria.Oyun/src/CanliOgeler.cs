@@ -90,7 +90,7 @@ namespace Miteria.Oyun
                 if (zaman - t.Bas >= t.Sure)
                 {
                     //  Hepsi aynı anda vurmaz; en sonuncu bitince ödül sayacı nefes alır.
-                    if (t.Son || i == 0) Canlandirma.Nabiz(t.Hedef);
+                    if (t.Son) Canlandirma.Nabiz(t.Hedef);
                     _taneler.RemoveAt(i);
                 }
             }

@@ -4,7 +4,7 @@ using UnityEngine.UIElements;
 
 namespace Miteria.Oyun
 {
-    // Dizilim simgesi: tekli (Üçgen), 4-3-3, 4-1-2-1-2, Denge — temel şekiller.
+    // Dizilim simgesi: Kama, Kalkan Halkası, Kuyruk ve dağınık (Yok) — temel şekiller.
     public sealed class DizilimSimgesi : VisualElement
     {
         private readonly Dizilim _d;
@@ -48,17 +48,17 @@ namespace Miteria.Oyun
             Vector2[] o;
             switch (_d)
             {
-                case Dizilim.Dortuc331: // 4-3-3 (bekler geride)
+                case Dizilim.Kama: // ikişer, dışa ve geriye kademeli
                     o = new[] {
                         new Vector2(-0.45f, -0.25f), new Vector2(0.45f, -0.25f),
                         new Vector2(-0.8f, 0.30f),   new Vector2(0.8f, 0.30f) };
                     break;
-                case Dizilim.Dortuc1212: // 4-1-2-1-2 (elmas, ön pivot ortada)
+                case Dizilim.KalkanHalkasi: // gemiyi saran çember
                     o = new[] {
                         new Vector2(0.0f, -0.85f), new Vector2(0.8f, -0.2f),
                         new Vector2(0.5f, 0.7f),   new Vector2(-0.5f, 0.7f), new Vector2(-0.8f, -0.2f) };
                     break;
-                case Dizilim.UcGen: // Tekli bekleme — üç savunmacı + pivot, orta saha merkezde
+                case Dizilim.Kuyruk: // tam arkada dar bir küme
                     o = new[] {
                         new Vector2(-0.25f, 0.55f), new Vector2(0.25f, 0.55f),
                         new Vector2(-0.4f, 0.9f),   new Vector2(0.4f, 0.9f) };
@@ -74,7 +74,7 @@ namespace Miteria.Oyun
             // Only this layout gets a ring. Its radius of 0.85 equals the top marker's distance
             // from centre, so that marker sits on the ring, and alpha 0.45 keeps the ring fainter
             // than the markers.
-            if (_d == Dizilim.Dortuc1212)
+            if (_d == Dizilim.KalkanHalkasi)
             {
                 p.strokeColor = new Color(_renk.r, _renk.g, _renk.b, 0.45f);
                 p.lineWidth = 1.5f;

@@ -219,29 +219,27 @@ namespace Miteria.Oyun
                 d.tooltip = h.Ad;
                 _alan.Add(d);
                 _dugum[no] = d;
-                // Gereken seviye sektörün dışında etiket; yalnız 20 ve üstü yazılır.
-                if (h.MinSeviye >= 20)
-                {
-                    var sv = Arayuz.Yazi(h.MinSeviye + "+", "yazi-mini");
-                    sv.AddToClassList("ceviri-yok");
-                    sv.AddToClassList("sigdirma-yok");
-                    sv.pickingMode = PickingMode.Ignore;
-                    sv.style.position = Position.Absolute; sv.style.width = 40;
-                    sv.style.unityTextAlign = TextAnchor.MiddleCenter;
-                    sv.style.fontSize = 12;
-                    // Etiket merkezden dışarı doğru: "kesik halka"nın dış yayını örtüyordu.
-                    var dir = v - Merkez;
-                    // A sector that sits on the centre gets a fixed up-right direction, because
-                    // normalizing a near-zero vector has no direction.
-                    dir = dir.sqrMagnitude < 1f ? new Vector2(0.75f, -0.66f) : dir.normalized;
-                    var t = v + dir * (boy / 2f + 11f);
-                    // The label is 40 wide and about 18 high, so subtracting 20 and 9 centres it
-                    // on the offset point.
-                    sv.style.left = t.x - 20; sv.style.top = t.y - 9;
-                    sv.style.color = new Color(1f, 0.74f, 0.4f);
-                    sv.style.unityFontStyleAndWeight = FontStyle.Bold;
-                    _seviye[no] = sv;
-                }
+                // Gereken seviye sektörün dışında etiket; Guncelle içerikteki seviyeyi yazar, yalnız
+                // 20 ve üstü görünür.
+                var sv = Arayuz.Yazi(h.MinSeviye + "+", "yazi-mini");
+                sv.AddToClassList("ceviri-yok");
+                sv.AddToClassList("sigdirma-yok");
+                sv.pickingMode = PickingMode.Ignore;
+                sv.style.position = Position.Absolute; sv.style.width = 40;
+                sv.style.unityTextAlign = TextAnchor.MiddleCenter;
+                sv.style.fontSize = 12;
+                // Etiket merkezden dışarı doğru: "kesik halka"nın dış yayını örtüyordu.
+                var dir = v - Merkez;
+                // A sector that sits on the centre gets a fixed up-right direction, because
+                // normalizing a near-zero vector has no direction.
+                dir = dir.sqrMagnitude < 1f ? new Vector2(0.75f, -0.66f) : dir.normalized;
+                var t = v + dir * (boy / 2f + 11f);
+                // The label is 40 wide and about 18 high, so subtracting 20 and 9 centres it
+                // on the offset point.
+                sv.style.left = t.x - 20; sv.style.top = t.y - 9;
+                sv.style.color = new Color(1f, 0.74f, 0.4f);
+                sv.style.unityFontStyleAndWeight = FontStyle.Bold;
+                _seviye[no] = sv;
             }
 
             // PvP ve kilit rozetleri düğümlerin üstünde çizilir.
@@ -413,6 +411,8 @@ namespace Miteria.Oyun
                 var b = _dugum[h.No];
                 var taban = Motif.SektorRengi(h);
                 var kilitli = seviye < h.MinSeviye;
+                _seviye[h.No].text = h.MinSeviye + "+";
+                _seviye[h.No].style.display = h.MinSeviye >= 20 ? DisplayStyle.Flex : DisplayStyle.None;
                 // A foreign sector is one owned by another side and not PvP. It is dimmed like a
                 // locked sector.
                 var yaban = h.Taraf != 0 && h.Taraf != o.BenimTaraf && !h.PvP; // yabancı iç bölge

@@ -733,12 +733,13 @@ namespace Miteria.Oyun
             // Konuma yumuşak inme; çok uzaksa (yeniden bağlanma) ışınla
             Vector3 once = transform.position;
             // A 16f squared distance is a 4-unit jump. Beyond that the ship teleports and the
-            // trails are cleared, so no streak is drawn across the map.
+            // main and core trails are cleared, so no streak is drawn across the map.
             if (_ilk || (once - _hedefKonum).sqrMagnitude > 16f)
             {
                 transform.position = _hedefKonum;
                 _ilk = false;
                 foreach (TrailRenderer i in _izler) i.Clear();
+                foreach (TrailRenderer i in _cekirdekIzler) i.Clear();
             }
             else transform.position = Vector3.Lerp(once, _hedefKonum, 1f - Mathf.Exp(-18f * dt));
 

@@ -45,7 +45,7 @@ namespace Miteria.Oyun
                     Quaternion ac = Quaternion.Euler(0f, i * 45f, 0f);
                     // Eight posts, 45 degrees apart, tilted inward by 38 degrees.
                     d.transform.localPosition = ac * new Vector3(0f, 0.6f, 2.6f);
-                    d.transform.localRotation = ac * Quaternion.Euler(-38f, 0f, 0f);
+                    d.transform.localRotation = ac * Quaternion.Euler(38f, 0f, 0f);
                     d.AddComponent<MeshFilter>().sharedMesh = Arkaplan.Sahiplen(kok, Modeller.Kutu(new Vector3(0.26f, 0.26f, 4.4f)));
                     d.AddComponent<MeshRenderer>().sharedMaterial = Kaynak.Istasyon;
                 }

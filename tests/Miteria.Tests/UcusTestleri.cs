@@ -302,6 +302,24 @@ public class UcusTestleri(SunucuOrtami ortam)
         OyunOrtami.Konsol.Calistir("tikla ROTAYI KALDIR");
         Assert.Equal(0, o.RotaHedef);
         Assert.DoesNotContain("ROTAYI KALDIR", Ekran);
+
+        // The server's content raises the home sector to level 27: its label on the map follows.
+        try
+        {
+            Sunucuda("UcusGecit", (p, s) =>
+            {
+                foreach (var parca in s.Durum.IcerikParcalari())
+                {
+                    int i = parca.Anahtarlar.IndexOf("sektor." + ev.No + ".seviye");
+                    if (i >= 0) parca.Degerler[i] = 27;
+                    parca.Surum++;
+                    s.Gonder(p, parca);
+                }
+                return 0;
+            });
+            OyunOrtami.Gor("27+");
+        }
+        finally { Icerik.Uygula(null); }
     }
 
 }
