@@ -265,12 +265,7 @@ namespace Miteria.Oyun
                 {
                     Kayit k = _kayitlar[e];
                     if (k.Uygulanan > 0f && Mathf.Abs(SatirIci(e, out _) - k.Uygulanan) < 0.01f) Uygula(e, k, k.Asil);
-                    if (k.Kesildi)
-                    {
-                        e.RemoveFromClassList(Kesik);
-                        e.style.overflow = StyleKeyword.Null;
-                        e.style.textOverflow = StyleKeyword.Null;
-                    }
+                    if (k.Kesildi) Kes(e, k, false, null);
                     _kayitlar.Remove(e); Ipucu.Kesikler.Remove(e);
                 }
             }
@@ -394,27 +389,30 @@ namespace Miteria.Oyun
             if (punto < simdikiPunto - 0.01f) { Uygula(e, k, punto); k.Metin = metin; k.Gen = -1f; return; }
 
             // Wrapping text is never given an ellipsis.
-            if (kesik != k.Kesildi && !sarar)
-            {
-                k.Kesildi = kesik;
-                e.EnableInClassList(Kesik, kesik);
-                if (kesik) Ipucu.Kesikler.Add(e); else Ipucu.Kesikler.Remove(e);
-                if (kesik)
-                {
-                    e.style.overflow = Overflow.Hidden;
-                    e.style.textOverflow = TextOverflow.Ellipsis;
-                    // An existing tooltip is kept, and an added one is not removed when truncation
-                    // ends.
-                    if (string.IsNullOrEmpty(e.tooltip)) e.tooltip = metin;
-                }
-                else
-                {
-                    e.style.overflow = StyleKeyword.Null;
-                    e.style.textOverflow = StyleKeyword.Null;
-                }
-            }
+            if (kesik != k.Kesildi && !sarar) Kes(e, k, kesik, metin);
             k.Metin = metin; k.Gen = geo.width; k.Yuk = geo.height;
             k.SinirGen = gen; k.SinirYuk = yuk;
+        }
+
+        /// Kesiği açar ya da kaldırır: sınıf, ipucu kaydı ve taşma stilleri birlikte.
+        private static void Kes(TextElement e, Kayit k, bool kesik, string metin)
+        {
+            k.Kesildi = kesik;
+            e.EnableInClassList(Kesik, kesik);
+            if (kesik) Ipucu.Kesikler.Add(e); else Ipucu.Kesikler.Remove(e);
+            if (kesik)
+            {
+                e.style.overflow = Overflow.Hidden;
+                e.style.textOverflow = TextOverflow.Ellipsis;
+                // An existing tooltip is kept, and an added one is not removed when truncation
+                // ends.
+                if (string.IsNullOrEmpty(e.tooltip)) e.tooltip = metin;
+            }
+            else
+            {
+                e.style.overflow = StyleKeyword.Null;
+                e.style.textOverflow = StyleKeyword.Null;
+            }
         }
 
         /// Asıl puntoya dönüşte, asıl değer satır içi değilse stil temizlenir.
